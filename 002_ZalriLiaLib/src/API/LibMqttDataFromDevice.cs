@@ -33,7 +33,7 @@ namespace ZalriLia.Lib.API
         {
             // Runtime responses always arrive on the RUN topic object; idx picks which runtime
             // structure this is.
-            Obj = (byte)EnumMqttDefaultTopics.RUN;
+            Obj = (byte)EnumMqttDefaultTopics.OBJ_RUNTIME;
             Idx = (byte)idx;
             StructVersion = 11;
         }

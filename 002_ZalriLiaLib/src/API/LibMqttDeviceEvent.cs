@@ -10,7 +10,7 @@ namespace ZalriLia.Lib.API
 
         public LibMqttDeviceEvent()
         {
-            Obj = (byte)EnumMqttDefaultTopics.RUN;
+            Obj = (byte)EnumMqttDefaultTopics.OBJ_RUNTIME;
             // Device events are received on RUN with QoS exactly-once.
             MqttTopic = new LibMqttTopic { Topic = "RUN", QoS = EnumQoS.ExactlyOnce, Direction = EnumMqttTopicDirection.Receive };
             Buffer = new byte[7];

@@ -1,7 +1,6 @@
 namespace ZalriLia.Lib.Logic.DeviceStatus
 {
     using API;
-    using Enums;
     using Models.Devices;
     using Models.MasterData;
     using System;

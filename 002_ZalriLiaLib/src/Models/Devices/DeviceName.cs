@@ -1,4 +1,3 @@
-using ZalriLia.Lib.Helpers;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 

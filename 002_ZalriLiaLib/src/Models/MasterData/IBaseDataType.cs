@@ -35,7 +35,7 @@ namespace ZalriLia.Lib.Models.MasterData
         /// This returns the decoded value as an object. The generic overload below returns it
         /// typed.
         /// </summary>
-        object GetValue();
+        dynamic GetValue();
 
         T GetValue<T>();
         /// <summary>

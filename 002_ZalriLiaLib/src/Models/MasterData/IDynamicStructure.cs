@@ -47,7 +47,7 @@ namespace ZalriLia.Lib.Models.MasterData
         /// </summary>
         int AddDataType(IDataType[] dataTypes);
 
-        object GetValue(string dataName);
+        dynamic GetValue(string dataName);
 
         T GetStructureValue<T>(string dataName);
         T GetValue<T>(string dataName);

@@ -1,6 +1,7 @@
 namespace ZalriLia.Lib.Models.MasterData
 {
     using Newtonsoft.Json;
+    using Translations;
     using System;
     using System.Collections.Generic;
     using System.Threading.Tasks;
@@ -54,7 +55,7 @@ namespace ZalriLia.Lib.Models.MasterData
         }
         public LibDataType(
             string name,
-            EnumDataTypes dataType,
+            EnumDataTypes dataType = EnumDataTypes.Byte,
             int? size = default(int?),
             string translation = null,
             byte translationId = 0,
@@ -243,7 +244,7 @@ namespace ZalriLia.Lib.Models.MasterData
             Index = idx;
         }
 
-        public object GetValue()
+        public dynamic GetValue()
         {
             return APIHelper.DataGetValue(this, nameof(this.Value));
         }

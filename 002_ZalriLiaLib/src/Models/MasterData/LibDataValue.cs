@@ -1,6 +1,7 @@
 namespace ZalriLia.Lib.Models.MasterData
 {
     using Newtonsoft.Json;
+    using Translations;
     using System;
     using System.Collections.Generic;
     using System.Xml.Serialization;
@@ -154,7 +155,7 @@ namespace ZalriLia.Lib.Models.MasterData
 
         public string ImageName { get; set; }
 
-        public object GetValue()
+        public dynamic GetValue()
         {
             return APIHelper.DataGetValue(this, nameof(this.Value));
         }

@@ -380,7 +380,7 @@ namespace ZalriLia.Lib.Models.MasterData
         /// </summary>
         /// <param name="dataName"></param>
         /// <returns></returns>
-        public virtual object GetValue(string dataName)
+        public virtual dynamic GetValue(string dataName)
         {
 
             // An unknown name yields null rather than throwing.

@@ -1,6 +1,5 @@
 namespace ZalriLia.Lib.Models.Devices.History
 {
-    using Enums;
     using MasterData;
     using Newtonsoft.Json;
     using System.Xml.Serialization;

@@ -33,9 +33,9 @@ namespace ZalriLia.Lib.Models.MasterData.AllowedDataDefault
             // Translations for several languages take precedence; Translation and ToolTip are then
             // ignored.
             if (item.Translations != null)
-                val_ = new LibDataValue(string.Format("{0}_{1}", Name, this.AllowedValues.Length), item.Value, item.Translations, state: item.State, image: item.ImageName);
+                val_ = new LibDataValue(string.Format("{0}_{1}", Name, this.AllowedValues.Length), item.Value, item.Translations, state: item.State, imageName: item.ImageName);
             else
-                val_ = new LibDataValue(string.Format("{0}_{1}", Name, this.AllowedValues.Length), item.Value, item.Translation, item.ToolTip, state: item.State, image: item.ImageName);
+                val_ = new LibDataValue(string.Format("{0}_{1}", Name, this.AllowedValues.Length), item.Value, item.Translation, item.ToolTip, state: item.State, imageName: item.ImageName);
             this.Add(val_);
             return val_;
 
