@@ -284,6 +284,8 @@ namespace ZalriLia.App.ViewModels.Devices
             return true;
         }
 
+        public Color StatusColor { get; set; }
+
         private Brush _StatusColorBursh;
 
         public Brush StatusColorBrush

@@ -57,6 +57,10 @@ namespace ZalriLia.App.ViewModels.V2
         void SetEnableStatusIdx(int idx, LibDataType workingValue, bool valuesEnable, params object[] enablingValues);
 
         void SetAlarmIdx(byte idx);
+
+        Xamarin.Forms.Color DisabledColor { get; set; }
+
+        void SetStatusColor(LibDataType statusList, params Models.Devices.StatusColor[] statusColors);
         /// <summary>
         /// Opacity used while enabled. OpacityDisabled is used otherwise.
         /// </summary>

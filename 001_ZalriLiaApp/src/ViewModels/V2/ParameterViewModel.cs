@@ -201,6 +201,11 @@ namespace ZalriLia.App.ViewModels.V2
             }
         }
 
+        private Color _IconColor;
+        private List<StatusColor> _StatusColors;
+        public Color EnabledColor { get; set; } = Color.FromHex(AppTheme.SVGSelectedColorHex);
+        public Color DisabledColor { get; set; } = Color.FromHex(AppTheme.DefaultImageDisabledHex);
+
         public Color IconColor { 
             get => _IconColor;
             set => SetProperty(ref _IconColor, value);

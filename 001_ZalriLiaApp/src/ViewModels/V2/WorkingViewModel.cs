@@ -45,6 +45,7 @@ namespace ZalriLia.App.ViewModels.V2
         }
 
         private EnumCMDIndex _CurrentCommand;
+        private Color _CommandColor;
 
         public string CMDImage
         {

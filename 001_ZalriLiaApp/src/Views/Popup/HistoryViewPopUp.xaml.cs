@@ -14,6 +14,7 @@ namespace ZalriLia.App.Views.Popup
         public ObservableCollection<HistoryLog> Logs { get; set; }= new ObservableCollection<HistoryLog>();
         public string Time { get; set; }
         public string Status { get; set; }
+        public Color StatusColor { get; set; }
 
         public double PopUpWidth
         {

@@ -11,6 +11,7 @@ namespace ZalriLia.App.Views.CView.Common
         bool Blink;
         bool showColor;
         Ellipse circle;
+        Color strokeColor;
 
         /// <summary>
         /// Timer callback: toggles the colour while blinking, and returning false stops the timer

@@ -72,7 +72,7 @@ namespace ZalriLia.App.Views.CView.V2.Settings
         /// </summary>
         private static void OnParameterChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            ((bindable as BaseInputView).SetParameter());
+            (bindable as BaseInputView).SetParameter();
         }
 
         public string ParameterName
@@ -187,7 +187,7 @@ namespace ZalriLia.App.Views.CView.V2.Settings
 
         private static void OnSettingParameterChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            ((bindable as BaseInputView).SetSettingParameter());
+            (bindable as BaseInputView).SetSettingParameter();
         }
 
         public string SettingParameterName
@@ -263,7 +263,7 @@ namespace ZalriLia.App.Views.CView.V2.Settings
         
         private static void OnHideParameter1ValuesChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            ((bindable as BaseInputView).SetHideParameter1());
+            (bindable as BaseInputView).SetHideParameter1();
         }
 
         public byte[] HideParameter1Values
@@ -278,7 +278,7 @@ namespace ZalriLia.App.Views.CView.V2.Settings
         
         private static void OnHideParameter1Changed(BindableObject bindable, object oldValue, object newValue)
         {
-            ((bindable as BaseInputView).SetHideParameter1());
+            (bindable as BaseInputView).SetHideParameter1();
         }
 
         public string HideParameter1Name
@@ -352,7 +352,7 @@ namespace ZalriLia.App.Views.CView.V2.Settings
         
         private static void OnHideParameter2ValuesChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            ((bindable as BaseInputView).SetHideParameter2());
+            (bindable as BaseInputView).SetHideParameter2();
         }
 
         public string HideParameter2Name
@@ -366,7 +366,7 @@ namespace ZalriLia.App.Views.CView.V2.Settings
         
         private static void OnHideParameter2Changed(BindableObject bindable, object oldValue, object newValue)
         {
-            ((bindable as BaseInputView).SetHideParameter2());
+            (bindable as BaseInputView).SetHideParameter2();
         }
 
         public static readonly BindableProperty HideParameter2DataFromProperty =
