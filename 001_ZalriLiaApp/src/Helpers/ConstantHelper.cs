@@ -7,7 +7,7 @@ namespace ZalriLia.App.Helpers
         /// <summary>
         /// Base address for service calls. Callers append their own path segments to it.
         /// </summary>
-        public const string ServiceBaseUrl = "https://api.cloud-service.example/api";
+        public static string ServiceBaseUrl { get; set; } = "https://api.cloud-service.example/api";
 
         public const string MqttUrl = "mqtt.cloud-service.example";
 
