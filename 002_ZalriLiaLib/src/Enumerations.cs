@@ -36,7 +36,8 @@ namespace ZalriLia.Lib
     }
     /// <summary>
     /// None is int.MinValue so that it can never collide with a real command index sent on the
-    /// wire.
+    /// wire. The App's names alias the command they mean; the commands new to it take the free
+    /// bytes after MachineStart and after LinkDevice.
     /// </summary>
     public enum EnumCMDIndex : int
     {
@@ -52,6 +53,14 @@ namespace ZalriLia.Lib
         /// <summary>Start Machine</summary>
         MachineStart = 0x3,
 
+        /// <summary>Work (work button)</summary>
+        CMD_WORK = 0x4,
+
+        /// <summary>Emergency stop (work button)</summary>
+        CMD_EMERGENCY = 0x5,
+
+        /// <summary>Reset the device after an alarm (work button)</summary>
+        CMD_DEVICE_RESET = 0x6,
 
         /// <summary>Service Disabled</summary>
         ServiceDisabled = 158,
@@ -63,17 +72,39 @@ namespace ZalriLia.Lib
         FirmwareUpdate = 160,
 
         /// <summary>Link device to user for mqtt</summary>
-        LinkDevice = 161             
+        LinkDevice = 161,
+
+        /// <summary>Connection test</summary>
+        CONNECTION_TEST = 162,
+
+        NONE = None,
+        ALARM_RESET = AlarmReset,
+        OPTION_STOP = MachineStop,
+        OPTION_START = MachineStart,
+        INIT_DISTRIBUTOR = LinkDevice
     }
     /// <summary>
     /// Members without explicit values are numbered from 0 in order, so inserting one renumbers all
     /// later types. Dummy and Unknown sit at the int extremes so that they stay out of that range.
+    /// The App's names are aliases of the type that decodes the way the App reads the value.
     /// </summary>
     public enum EnumDataTypes
     {
         ArrayOfBytes, Boolean, Byte, SByte, Char, Decimal, Double,
         Single, Int32, UInt32, Int64, UInt64, Int16, UInt16, String, PayloadToString, Switches, DateTime,
         DeviceStatus, Timer, Time, SystemTick,HHmm,MMss
+
+        ,
+
+        Bit = Boolean, ParameterStatus = Boolean,
+        UINT8 = Byte, Uint8Palette = Byte, Int8 = SByte, Int8Palette = SByte,
+        INT16 = Int16, Short = Int16, Int16Palette = Int16,
+        UINT16 = UInt16, Ushort = UInt16, Uint16Palette = UInt16,
+        INT32 = Int32, Int = Int32, UINT32 = UInt32,
+        Float = Single, FloatPoint = Decimal, GenericPalette = Decimal, GenericRange = Double,
+        Pass = PayloadToString, ENUM = Switches,
+        Date_time = SystemTick, P_SETTINGS_DATE = SystemTick,
+        TIME_12_UINT = HHmm, P_SETTINGS_TIME = HHmm, TIMING = MMss
 
         ,
 
@@ -96,16 +127,21 @@ namespace ZalriLia.Lib
         Irridrive = 5,
         Elephant = 6,
         SAM = 7,
-        Unknown = 255
+        Unknown = 255,
+        UNKNOWN = Unknown
     }
     /// <summary>
     /// NAN is 0. ACK 0xAA and NAK 0x55 are bitwise complements of each other, so the two responses
-    /// differ in every bit.
+    /// differ in every bit. Acknowledge (NAN) is the interim answer the App waits past;
+    /// REQ_NOT_ACCEPTED is NAK, and ACK is the positive answer.
     /// </summary>
-    public enum EnumDeviceResponse { NAN = 0, ACK = 0xAA, NAK = 0x55 }
+    public enum EnumDeviceResponse { NAN = 0, ACK = 0xAA, NAK = 0x55, Acknowledge = NAN, REQ_NOT_ACCEPTED = NAK }
     /// <summary>
-    /// StandBy through SubscriptionExpired are implicitly 1 to 6, and FirmwareUpdate is implicitly
-    /// 11. Connected starts a separate block at 10, and Disconnected is set apart at 99.
+    /// StandBy through Restoring are implicitly 1 to 9, and FirmwareUpdate and Connected_Unlock are
+    /// implicitly 11 and 12. Connected starts a separate block at 10, the App's STATUS_ states that
+    /// have no Lib status start one at 20, and Disconnected is set apart at 99.
+    /// The App's other names alias the status they mean. The work button's Working and Alarmed are
+    /// Running and Alarm, so a running or alarmed controller gets a command.
     /// </summary>
     public enum EnumDeviceStatus
     {
@@ -113,16 +149,28 @@ namespace ZalriLia.Lib
         StandBy,    Alarm,  Warnings, Busy,    Running,
         SubscriptionExpired
         ,
+        WaitCall, Alarming, Restoring,
         Connected = 10,
         FirmwareUpdate,
+        Connected_Unlock,
 
+        STATUS_PROGRAMMING = 20, STATUS_NOT_PAIRED, STATUS_STOCK,
 
+        Disconnected = 99,
 
-        Disconnected = 99
+        STATUS_UNKNOWN = Unknown,
+        STATUS_READY = StandBy, Ready = StandBy,
+        OnAlarm = Alarm, StatusAlarm = Alarm, Alarmed = Alarm,
+        STATUS_WARMING = Busy, Warmup = Busy,
+        STATUS_RUNNING = Running, Irrigation = Running, Irrigating = Running, Working = Running,
+        OutOfService = SubscriptionExpired, Expired = SubscriptionExpired,
+        ONLINE = Connected,
+        FirmwareUpdating = FirmwareUpdate,
+        Offline = Disconnected
     }
     /// <summary>
-    /// The numeric values follow HTTP status codes. Unknow is -1 so that it stays outside that
-    /// range.
+    /// The numeric values follow HTTP status codes. Unknow is -1 and CANT_SEND (nothing could be
+    /// sent) -2 so that they stay outside that range.
     /// </summary>
     public enum EnumErrorCode
     {
@@ -133,8 +181,10 @@ namespace ZalriLia.Lib
         BadGateway = 502,
 
         // custom
-        Unknow = -1
+        Unknow = -1,
+        CANT_SEND = -2,
 
+        OK = Ok
     }
     /// <summary>
     /// The values are grouped in blocks: 0 to 3 for state, 10 to 13 for irrigation, and 30 to 32
@@ -291,6 +341,9 @@ namespace ZalriLia.Lib
         /// <summary>Object Setup Program #4</summary>
         OBJ_PROGRAM_4 = 16,
 
+        /// <summary>Object Diagnostics</summary>
+        OBJ_SIMPLE_DIAGNOSTICS = 17,
+
 
 
         ///////////////////////////////// NOT INCLUDED IN PAYLOAD DATA /////////////////////////////////
@@ -314,7 +367,39 @@ namespace ZalriLia.Lib
         /// -1 is outside every object number used above, so it cannot be mistaken for a real
         /// object.
         /// </summary>
-        UNKNOWN = -1
+        UNKNOWN = -1,
+
+        ///////////////////////////////// NAMES USED BY THE APP /////////////////////////////////
+
+        // The run structure arrives raw on APP/{serial}/RUN, so every name the App reads live values
+        // from is the runtime object.
+        Run = OBJ_RUNTIME, OBJ_RUN = OBJ_RUNTIME, OBJ_DATA = OBJ_RUNTIME, Dash = OBJ_RUNTIME,
+        STATUS = OBJ_RUNTIME, Status = OBJ_RUNTIME, Data = OBJ_RUNTIME, Alarms = OBJ_RUNTIME,
+        Parameters = OBJ_RUNTIME, DataFromCommand = OBJ_RUNTIME, DataMachinery = OBJ_RUNTIME,
+        StatedTokFull = OBJ_RUNTIME, Counters = OBJ_RUNTIME, D02 = OBJ_RUNTIME,
+        device_status = OBJ_RUNTIME, WRITABLE_FROM_DEVICE = OBJ_RUNTIME,
+
+        // Settings go to the setup object that holds the field: mode, autoProgram and the pressures
+        // in the machine setup, E08/E09 and maxSpeed in the expert setup, M01..M23 and typeMachine
+        // in the manufacturer setup, programName in the manual and program objects
+        // (SET_MODE_0_PROG_NAME + 1..4 are OBJ_PROGRAM_1..4).
+        D07 = OBJ_SETUP_MACHINE, DataFromSetting = OBJ_SETUP_MACHINE, Settings = OBJ_SETUP_MACHINE,
+        settings = OBJ_SETUP_MACHINE, Root = OBJ_SETUP_MACHINE, SET_AUTO_PROGRAM = OBJ_SETUP_MACHINE,
+        CONFIGURATION_1 = OBJ_SETUP_MACHINE, PROGRAM = OBJ_SETUP_MACHINE,
+        OBJ_USER = OBJ_SETUP_USER, DeviceCalibration = OBJ_SETUP_USER,
+        D09 = OBJ_SETUP_EXPERT, DataFromEngineSetting = OBJ_SETUP_EXPERT, Limits = OBJ_SETUP_EXPERT,
+        OBJ_ADVANCED = OBJ_SETUP_EXPERT, ManufacturerCalibration = OBJ_SETUP_EXPERT,
+        OBJ_FACTORY = OBJ_SETUP_MANU, DeviceType = OBJ_SETUP_MANU, OBJ_SIMPLE_SETUP = OBJ_SETUP_MANU,
+        M03 = OBJ_SETUP_MANU, LocalSettings = OBJ_SETUP_MANU,
+        OBJ_PANEL = OBJ_SETUP_PANEL, Panel = OBJ_SETUP_PANEL,
+        OBJ_CROP_NAMES = OBJ_MANUAL, ProgramManual = OBJ_MANUAL, SET_MODE_0_PROG_NAME = OBJ_MANUAL,
+        programs = OBJ_MANUAL,
+        Program1 = OBJ_PROGRAM_1, programs1 = OBJ_PROGRAM_1, Program2 = OBJ_PROGRAM_2,
+        programs2 = OBJ_PROGRAM_2, Program3 = OBJ_PROGRAM_3, programs3 = OBJ_PROGRAM_3,
+        Program4 = OBJ_PROGRAM_4, programs4 = OBJ_PROGRAM_4,
+        BoardCalibration = OBJ_SETUP_BOARD, Diagnostic = OBJ_SIMPLE_DIAGNOSTICS,
+
+        None = OBJ_NONE, Unknown = UNKNOWN, UNDEFINED = UNKNOWN
     }
     /// <summary>
     /// The ordinals 0 to 7 are implicit, so this member order is the runtime index order.
