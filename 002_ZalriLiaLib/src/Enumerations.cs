@@ -13,6 +13,15 @@ namespace ZalriLia.Lib
         /// <summary>CCITT Kermit CRC16 using Polynom [0x8408] and Initial value [0x0000]</summary>
         CcittKermit = 0x8408  // 1000 0100 0000 1000
     }
+    /// <summary>
+    /// Bits of the run structure's workingState word that the diagnostic rows show, in this order
+    /// (0 to 13).
+    /// </summary>
+    public enum DiagnosticStructure
+    {
+        WIFISTATUS, WIFISIGNAL, WIFISSID, MQTTCONNECTION, ETHERNET, IOINPUT, BATTERYVOLTAGE, WPAN,
+        LUX, TEMPERATURE, SIGFOX, LORA, OUTPUT, OBSTACLESENSOR
+    }
     public enum EnumAllowedValuesType { Default, MinMax, List, CheckBox, Radio, Combo, Switches, SelectedValue }
     public enum EnumByteOrderType { Motorola, Intel }
     /// <summary>
@@ -402,6 +411,11 @@ namespace ZalriLia.Lib
         None = OBJ_NONE, Unknown = UNKNOWN, UNDEFINED = UNKNOWN
     }
     /// <summary>
+    /// Firmware codes (IDevice.Firmware) with settings pages: the pump controllers 2, 5 and 6 share
+    /// one layout, the irrigation machine 3 (as GetModel's Irridrive) has its own.
+    /// </summary>
+    public enum EnumMqttFirmwareType { NORROVAN_021 = 2, IRRIDRIVE = 3, NORROVAN_022S = 5, NORROVAN_024 = 6 }
+    /// <summary>
     /// The ordinals 0 to 7 are implicit, so this member order is the runtime index order.
     /// </summary>
     public enum EnumMqttRuntimeIdx
@@ -430,6 +444,23 @@ namespace ZalriLia.Lib
         /// <summary>RunTime per cambiamento dati motore pompa</summary>
         IDX_RUNT_ENGINE
     }
+    /// <summary>
+    /// Field names in the setup structures, used through nameof; the values mean nothing.
+    /// </summary>
+    public enum EnumMqttSpecificTopics
+    {
+        A02, A03, A04, A05, A06, A07, A08, A09, A10, A11, A12, A13, A14, A15,
+        E01, E02, E03, E04, E05, E06, E07, E08, E09, E12, E13, E14, E15, E16, E18,
+        M01, M02, M03, M04, M05, M06, M07, M08, M09, M10, M11, M12, M13, M14, M15, M16, M17, M18,
+        M19, M20, M21, M22, M23,
+        N03, N04, N06, N07, N08, N09, N10, N11, N12, N13, N14, N15,
+        P01, P02, P06, P07, P08, P09,
+        U01, U02, U03, U04, U05, U06, U07, U08, U09, U10,
+        diamIntReel, diamPipe, filterSpeed, kLenPipe, kReelFill, lenPipe, literTank_Irridrive,
+        maxSpeed, numPulses, polEmergency, pressionCheck, programName, rainfallEnable,
+        rpmRatio_Irridrive, rpmStarter_Irridrive, startPressure, tmOpenBypass, tmOpenHPress,
+        tmOpenLPress, tmOpenSprinkler, tolerance, typeMachine, withIntReel
+    }
     public enum EnumMqttTopicDirection { Send, Receive }
     public enum EnumNotificationType { Info,Warning,Alarm }
     /// <summary>
@@ -451,6 +482,11 @@ namespace ZalriLia.Lib
     /// The ordinals 0, 1 and 2 match the MQTT QoS levels.
     /// </summary>
     public enum EnumQoS { AtMostOnce, AtLeastOnce, ExactlyOnce }
+    /// <summary>
+    /// Compared with a picker's object number: 0 is no object (OBJ_NONE), so no device object gets
+    /// the empty picker.
+    /// </summary>
+    public enum EnumStructureType { ST_RECIPE_NEEBO = 0 }
     public enum EnumSystemResponse { Nothing, Accepted, Refused }
     /// <summary>
     /// The numeric values 0 to 4 are explicit, so reordering the members does not change them.
@@ -471,5 +507,37 @@ namespace ZalriLia.Lib
 
         /// <summary>Esprime un'informazione di scrittura di un comando specifico</summary>
         Command = 4
+    }
+    /// <summary>
+    /// Product families by firmware code, as LibDVCStatus's images: 2 diesel pump, 5 electric pump,
+    /// 6 inverter pump.
+    /// </summary>
+    public enum ID4ProductFamily
+    {
+        PumpsDevice = EnumMqttFirmwareType.NORROVAN_021,
+        Generic1_PumpsDevice = EnumMqttFirmwareType.NORROVAN_022S,
+        Generic2_PumpsDevice = EnumMqttFirmwareType.NORROVAN_024
+    }
+    /// <summary>
+    /// The app's language ids (AppViewModel.CurrentLanguage, the structures' TranslationId), in
+    /// picker order from 0.
+    /// </summary>
+    public enum LanguageTypes { I, GB, F, E, D }
+}
+namespace ZalriLia.Lib.Models
+{
+    public enum DataStructVersion { Ver_11_Uart = 11 }
+}
+namespace ZalriLia.Lib.Translations
+{
+    /// <summary>
+    /// Language ids as byte constants, so that they serve as case labels of a byte switch.
+    /// </summary>
+    public static class Language
+    {
+        public const byte IT = (byte)LanguageTypes.I;
+        public const byte FR = (byte)LanguageTypes.F;
+        public const byte ES = (byte)LanguageTypes.E;
+        public const byte DE = (byte)LanguageTypes.D;
     }
 }

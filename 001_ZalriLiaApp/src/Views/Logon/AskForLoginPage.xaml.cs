@@ -7,6 +7,7 @@ using ZalriLia.App.ViewModels;
 using ZalriLia.App.ViewModels.Logon;
 using ZalriLia.App.Helpers;
 using ZalriLia.App.Resx;
+using ZalriLia.Lib;
 using System.Collections.Generic;
 using Microsoft.AppCenter.Crashes;
 

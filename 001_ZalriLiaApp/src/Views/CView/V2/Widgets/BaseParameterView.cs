@@ -345,4 +345,13 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
             }
         }
     }
+
+    /// <summary>
+    /// ParameterDataFrom values that are no device object: View means the view sets the value
+    /// itself.
+    /// </summary>
+    public static class eParameterViewDataFrom
+    {
+        public const EnumMqttDefaultTopics View = EnumMqttDefaultTopics.None;
+    }
 }
