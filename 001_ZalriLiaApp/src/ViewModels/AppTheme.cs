@@ -218,7 +218,7 @@ namespace ZalriLia.App.ViewModels
         {
             // 255 is the sentinel for "never saved". It triggers detection from the device
             // culture, and the detected value is then stored so detection happens only once.
-            var _Default = App.Helpers.DatabaseHelper.GetEtcValue<byte>("Language", 255);
+            var _Default = Helpers.DatabaseHelper.GetEtcValue<byte>("Language", 255);
             if (_Default == 255)
             {
                 // Only it, en, fr, es and de map to their own codes 0 to 4. Any other culture
@@ -245,7 +245,7 @@ namespace ZalriLia.App.ViewModels
                         CurrentLanguage = 1;
                         break;
                 }
-                App.Helpers.DatabaseHelper.SetEtcValue("Language", CurrentLanguage);
+                Helpers.DatabaseHelper.SetEtcValue("Language", CurrentLanguage);
             }
             else
                 CurrentLanguage = _Default;
@@ -260,7 +260,7 @@ namespace ZalriLia.App.ViewModels
                 {
                     // Stored as the enum name text. A missing key yields "Street", and empty or
                     // unparsable text also falls back to Street.
-                    var _value = App.Helpers.DatabaseHelper.GetEtcValue("MapType", $"{Xamarin.Forms.Maps.MapType.Street}");
+                    var _value = Helpers.DatabaseHelper.GetEtcValue("MapType", $"{Xamarin.Forms.Maps.MapType.Street}");
                     if (!string.IsNullOrEmpty(_value) && Enum.TryParse(_value, out Xamarin.Forms.Maps.MapType _MapType))
                         return _MapType;
                     else
@@ -271,7 +271,7 @@ namespace ZalriLia.App.ViewModels
                     return Xamarin.Forms.Maps.MapType.Street;
                 }
             }
-            set => App.Helpers.DatabaseHelper.SetEtcValue("MapType", $"{value}");
+            set => Helpers.DatabaseHelper.SetEtcValue("MapType", $"{value}");
         }
 
         public string CurrentVersion => $"Rel. {Xamarin.Essentials.VersionTracking.CurrentBuild}";

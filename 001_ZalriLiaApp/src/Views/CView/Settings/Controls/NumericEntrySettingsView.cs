@@ -1,4 +1,4 @@
-using ZalriLia.App.ViewModels.AppViewModel;
+using ZalriLia.App.ViewModels;
 using ZalriLia.App.ViewModels.Devices.Settings;
 using ZalriLia.App.Views.CView.Settings.Controls.Popups;
 using ZalriLia.App.Resx;

@@ -35,7 +35,7 @@ namespace ZalriLia.App.Views.CView.V2.Settings
         /// This reads the detail page's current device on every access, so structures and limits
         /// come from whichever device is current when a property changes.
         /// </summary>
-        protected ID4Device ID4Device => Devices.V2.DeviceDetailPage.CurrentDevice;
+        protected ID4Device ID4Device => Views.Devices.V2.DeviceDetailPage.CurrentDevice;
 
         protected LibMqttDataFromDevice MainStructure { get; set; }
 

@@ -10,7 +10,7 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
         public ComboBoxPumpsView()
         {
             InitializeComponent();
-            BindingContext = new ViewModels.V2.ComboBoxPumpsViewModel(Devices.V2.DeviceDetailPage.CurrentDevice);
+            BindingContext = new ViewModels.V2.ComboBoxPumpsViewModel(Views.Devices.V2.DeviceDetailPage.CurrentDevice);
 
             var descs = new System.Collections.Generic.Dictionary<byte, LibDataType>();
 
@@ -18,7 +18,7 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
             {
                 // Five names, keys 0 to 4, each read from the topic offset by its key from
                 // SET_MODE_0_PROG_NAME.
-                descs.Add(i, Devices.V2.DeviceDetailPage.CurrentDevice.GetDataType("programName", Lib.EnumMqttDefaultTopics.SET_MODE_0_PROG_NAME + i));
+                descs.Add(i, Views.Devices.V2.DeviceDetailPage.CurrentDevice.GetDataType("programName", Lib.EnumMqttDefaultTopics.SET_MODE_0_PROG_NAME + i));
             }
 
             this.picker.SetDynamicDescriptions(descs);

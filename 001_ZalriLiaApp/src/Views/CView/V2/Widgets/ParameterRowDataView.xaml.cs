@@ -7,7 +7,7 @@ using ZalriLia.App.ViewModels.V2;
 namespace ZalriLia.App.Views.CView.V2.Widgets
 {
   [XamlCompilationAttribute(XamlCompilationOptions.Compile)]
-  public partial class ParameterRowDataView : Views.CView.V2.BaseParameterView
+  public partial class ParameterRowDataView : Views.CView.V2.Widgets.BaseParameterView
   {
 
     #region Properties
