@@ -1,6 +1,3 @@
-using ZalriLia.App.Controls.SettingsTemplates;
-using ZalriLia.App.Models.Devices.Settings;
-using ZalriLia.Lib.Models.Devices.Settings;
 using Xamarin.Forms;
 
 namespace ZalriLia.App.Helpers

@@ -1,12 +1,9 @@
 using System;
 using System.Resources;
-using ZalriLia.App.Controls.SettingsTemplates.V2;
 using ZalriLia.App.Interfaces;
 using ZalriLia.App.ViewModels;
-using ZalriLia.App.ViewModels.V2.Programs;
 using ZalriLia.App.Views.Devices;
 using ZalriLia.App.Views.Devices.V2;
-using ZalriLia.App.Views.V2.Controls;
 using Syncfusion.SfGauge.XForms;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,5 +1,3 @@
-using ZalriLia.App.Api.Models.Authentication;
-using ZalriLia.App.Api.Models.Orders;
 using ZalriLia.App.Helpers;
 using ZalriLia.App.Interfaces;
 using ZalriLia.App.Models;
@@ -9,7 +7,6 @@ using ZalriLia.App.ViewModels.Logon;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ZalriLia.App.Api.Models.Resources;
 using Acr.UserDialogs;
 using Syncfusion.XForms.ComboBox;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using ZalriLia.App.Models;
 using ZalriLia.App.ViewModels;
 using ZalriLia.App.ViewModels.Devices;
-using ZalriLia.App.ViewModels.Dialogs;
 using ZalriLia.Lib;
 using Xamarin.Forms;
 

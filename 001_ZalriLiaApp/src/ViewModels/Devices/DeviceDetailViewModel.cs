@@ -1,7 +1,6 @@
 using ZalriLia.App.Resx;
 using Xamarin.Forms;
 using ZalriLia.App.Helpers;
-using ZalriLia.App.Views.V2;
 
 namespace ZalriLia.App.ViewModels.Devices
 {

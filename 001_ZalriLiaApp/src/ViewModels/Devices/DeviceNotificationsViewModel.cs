@@ -1,6 +1,5 @@
 using ZalriLia.App.Helpers;
 using ZalriLia.App.Interfaces;
-using ZalriLia.App.Views.V2;
 using ZalriLia.Lib.Models.Devices;
 
 namespace ZalriLia.App.ViewModels.Devices

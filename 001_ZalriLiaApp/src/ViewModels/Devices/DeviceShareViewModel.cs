@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using ZalriLia.Lib.Models.MasterData.Customers;
 using Xamarin.Forms;
-using ZalriLia.App.Views.V2;
 using Newtonsoft.Json.Linq;
 
 namespace ZalriLia.App.ViewModels.Devices

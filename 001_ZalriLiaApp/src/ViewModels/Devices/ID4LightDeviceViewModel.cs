@@ -2,7 +2,6 @@ using ZalriLia.App.Helpers;
 using ZalriLia.App.Resx;
 using ZalriLia.App.Views.Devices.V2;
 using ZalriLia.Lib;
-using ZalriLia.Lib.Models.Detail;
 using ZalriLia.Lib.Models.MasterData;
 using ZalriLia.Lib.Models.Notifications;
 using System;

@@ -1,4 +1,3 @@
-using ZalriLia.App.Helpers.Devices;
 using ZalriLia.App.Models.Devices;
 using ZalriLia.App.Resx;
 using ZalriLia.Lib;

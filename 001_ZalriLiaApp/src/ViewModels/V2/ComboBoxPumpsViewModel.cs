@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using ZalriLia.App.Helpers.Devices;
 using ZalriLia.App.Models.Devices;
 using ZalriLia.App.Resx;
 using ZalriLia.App.ViewModels.Devices;

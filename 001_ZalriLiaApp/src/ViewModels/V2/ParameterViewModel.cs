@@ -1,10 +1,8 @@
 using Acr.UserDialogs;
 using ZalriLia.App.Models.Devices;
-using ZalriLia.App.Renderers.V2;
 using ZalriLia.App.Resx;
 using ZalriLia.App.ViewModels.Devices;
 using ZalriLia.App.ViewModels.Devices.Settings;
-using ZalriLia.App.ViewModels.Powerstation.SetUp;
 using ZalriLia.Lib;
 using ZalriLia.Lib.Models.MasterData;
 using Newtonsoft.Json;

@@ -6,7 +6,6 @@ using ZalriLia.App.ViewModels;
 using ZalriLia.App.ViewModels.Devices;
 using ZalriLia.App.Views;
 using ZalriLia.App.Views.Devices.V2;
-using ZalriLia.App.Views.Programs;
 using ZalriLia.Lib.Models.MasterData.Customers;
 using System;
 using Xamarin.Forms;

@@ -4,7 +4,6 @@ using ZalriLia.App.Interfaces;
 using ZalriLia.App.Resx;
 using ZalriLia.App.ViewModels;
 using ZalriLia.App.ViewModels.Devices;
-using ZalriLia.App.Views.Irrigation;
 using ZalriLia.Lib.Models.Devices;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.XForms.Buttons;

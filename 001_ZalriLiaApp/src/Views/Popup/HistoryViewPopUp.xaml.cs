@@ -1,5 +1,4 @@
 using ZalriLia.App.Helpers;
-using ZalriLia.App.Protocol;
 using System;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;

@@ -4,7 +4,6 @@ using ZalriLia.App.Views.CView.V2.Settings;
 using ZalriLia.App.Views.Devices.V2;
 using ZalriLia.Lib;
 using ZalriLia.Lib.API;
-using ZalriLia.Lib.Extensions;
 using ZalriLia.Lib.Models.MasterData;
 using System;
 using System.Collections.Generic;

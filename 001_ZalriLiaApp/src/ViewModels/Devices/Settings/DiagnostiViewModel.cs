@@ -1,5 +1,4 @@
 using ZalriLia.Lib.Models.MasterData;
-using ZalriLia.Lib.Helpers;
 using ZalriLia.Lib;
 using ZalriLia.Lib.API;
 

@@ -6,7 +6,6 @@ using ZalriLia.App.ViewModels;
 using ZalriLia.App.ViewModels.Devices;
 using ZalriLia.App.Views.CView.Devices.Gadgets;
 using ZalriLia.App.Views.Devices;
-using ZalriLia.App.Views.Menu;
 using ZalriLia.Lib.Models.MasterData.Customers;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using ZalriLia.App.ViewModels;
 using ZalriLia.App.ViewModels.Devices;
-using ZalriLia.App.ViewModels.Devices.Files;
 using ZalriLia.Lib;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using ZalriLia.App.ViewModels;
 using ZalriLia.App.ViewModels.Devices.Settings;
-using ZalriLia.App.Views.CView.Settings.Controls.Popups;
 using ZalriLia.App.Resx;
 using System;
 using System.Collections.ObjectModel;
@@ -12,7 +11,6 @@ using ZalriLia.Lib.API;
 using ZalriLia.Lib.Models.MasterData;
 using ZalriLia.Lib;
 using Xamarin.Essentials;
-using ZalriLia.Lib.Helpers;
 
 namespace ZalriLia.App.Views.CView.Settings.Controls
 {

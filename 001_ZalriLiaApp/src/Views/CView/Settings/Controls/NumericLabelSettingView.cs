@@ -2,9 +2,7 @@ using ZalriLia.App.Helpers;
 using ZalriLia.App.ViewModels.Devices.Settings;
 using System;
 using ZalriLia.Lib;
-using ZalriLia.Lib.Helpers;
 using ZalriLia.Lib.Models.MasterData;
-using ZalriLia.Lib.Models.Structures;
 using Xamarin.Forms;
 using ZalriLia.Lib.API;
 

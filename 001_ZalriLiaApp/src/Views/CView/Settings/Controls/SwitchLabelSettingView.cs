@@ -1,11 +1,9 @@
 using System;
-using ZalriLia.App.Config;
 using ZalriLia.App.Helpers;
 using ZalriLia.App.Resx;
 using ZalriLia.App.ViewModels;
 using ZalriLia.App.ViewModels.Devices;
 using ZalriLia.App.ViewModels.Devices.Settings;
-using ZalriLia.App.Views.Controls;
 using ZalriLia.Lib;
 using ZalriLia.Lib.API;
 using ZalriLia.Lib.Models.MasterData;

@@ -1,6 +1,4 @@
 using ZalriLia.App.Interfaces;
-using ZalriLia.App.Interfaces.V2;
-using ZalriLia.App.Modals;
 using ZalriLia.App.ViewModels;
 using ZalriLia.App.Views.CView.V2.Widgets;
 using ZalriLia.Lib;
