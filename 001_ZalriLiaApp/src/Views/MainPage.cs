@@ -14,7 +14,7 @@ namespace ZalriLia.App.Views
 
         public MainPage()
         {
-            Flyout = new MenuPage { Title = "Menu" };
+            Flyout = new MenuPage();
             Detail = _Devices = new CustomNavigationPage(new HomePage());
         }
 

@@ -1,37 +1,31 @@
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using ZalriLia.App.ViewModels;
+using ZalriLia.App.ViewModels.PopUp;
 using ZalriLia.App.Views.CView.Common;
 
 namespace ZalriLia.App.Views.Popup
 {
     /// <summary>
-    /// Popup page that shows a BasePopUpView over its own view model; a tap on the frame closes it.
+    /// Popup page that shows a BasePopUpView with its view model's title and an OK button.
     /// </summary>
     public class ID4PopUp : PopupPage
     {
         public ID4PopUp(BasePopUpView view)
         {
             BindingContext = view.PopUpViewModel;
-            var frame = new Frame
+            var title = new Label { FontSize = 18, TextColor = AppViewModel.TextColorStatic, HorizontalTextAlignment = TextAlignment.Center };
+            title.SetBinding(Label.TextProperty, nameof(BasePopUpViewModel.Title));
+            var ok = new Button { Text = "OK" };
+            ok.SetBinding(Button.CommandProperty, nameof(BasePopUpViewModel.OkCommand));
+            Content = new Frame
             {
                 BackgroundColor = AppViewModel.MainBackgroundColorStatic,
-                BorderColor = Color.White,
                 CornerRadius = 25,
                 Margin = 30,
                 VerticalOptions = LayoutOptions.Center,
-                Content = new StackLayout
-                {
-                    Children =
-                    {
-                        new Label { FontSize = 18, TextColor = AppViewModel.TextColorStatic, HorizontalTextAlignment = TextAlignment.Center },
-                        view
-                    }
-                }
+                Content = new StackLayout { Children = { title, view, ok } }
             };
-            ((Label)((StackLayout)frame.Content).Children[0]).SetBinding(Label.TextProperty, nameof(view.PopUpViewModel.Title));
-            frame.GestureRecognizers.Add(new TapGestureRecognizer { Command = view.PopUpViewModel.OkCommand });
-            Content = frame;
         }
     }
 }
