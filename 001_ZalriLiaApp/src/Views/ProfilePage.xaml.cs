@@ -12,6 +12,7 @@ using Xamarin.Forms.Xaml;
 using ZalriLia.App.Api.Models.Resources;
 using Acr.UserDialogs;
 using Syncfusion.XForms.ComboBox;
+using SelectionChangedEventArgs = Syncfusion.XForms.ComboBox.SelectionChangedEventArgs;
 
 namespace ZalriLia.App.Views
 {

@@ -10,6 +10,7 @@ using ZalriLia.Lib.Models.Devices;
 using ZalriLia.Lib.Models.MasterData;
 using Microsoft.AppCenter.Crashes;
 using Syncfusion.SfPicker.XForms;
+using SelectionChangedEventArgs = Syncfusion.SfPicker.XForms.SelectionChangedEventArgs;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;

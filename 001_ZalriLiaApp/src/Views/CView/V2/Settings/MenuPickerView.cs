@@ -8,6 +8,7 @@ using ZalriLia.App.Views.CView.V2.Settings;
 using ZalriLia.Lib;
 using ZalriLia.Lib.Models.MasterData;
 using Syncfusion.SfPicker.XForms;
+using SelectionChangedEventArgs = Syncfusion.SfPicker.XForms.SelectionChangedEventArgs;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
