@@ -309,7 +309,7 @@ namespace ZalriLia.App.ViewModels.Devices
         /// <summary>
         /// Returns the boxed int 0, not null, when the structure is missing or the read throws.
         /// </summary>
-        internal object GetValue(string paramName, EnumMqttDefaultTopics obj = EnumMqttDefaultTopics.OBJ_RUN)
+        internal dynamic GetValue(string paramName, EnumMqttDefaultTopics obj = EnumMqttDefaultTopics.OBJ_RUN)
         {
             try
             {

@@ -116,7 +116,7 @@ namespace ZalriLia.App.Views.Logon
                     if (!result.Success)
                     {
                         string message = AppResources.lblWrongLogin;  // Fallback
-                        if (result.ResponseCode == System.Net.HttpStatusCode.BadGateway) message = result.Message;
+                        if (result.ResponseCode == Lib.EnumErrorCode.BadGateway) message = result.Message;
                         if (result.Message == "503") message = AppResources.ConnectionError;
 
                         await DisplayAlert(AppResources.AlertErrorLabel, message, "OK");

@@ -42,7 +42,7 @@ namespace ZalriLia.App.Views.Popup
             {
                 // The device's structure has to be cloned before the payload is set. The buffer is
                 // decoded against these field definitions, in the current app language.
-                lib.CloneDataStructureFromDevice(status, language: Convert.ToByte(Resx.AppResources.LanguageId));
+                lib.CloneDataStructureFromDevice(status, languageId: Convert.ToByte(Resx.AppResources.LanguageId));
                 lib.SetIncomingBuffer(history.Payload);
 
 

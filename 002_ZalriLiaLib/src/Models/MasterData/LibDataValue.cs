@@ -187,7 +187,7 @@ namespace ZalriLia.Lib.Models.MasterData
         /// Same lookup as LibDataType: an exact firmware match wins, then the last Firmware-255
         /// entry, then an empty translation.
         /// </summary>
-        public ITranslation GetCurrentTranslation(byte? firmware)
+        public ITranslation GetCurrentTranslation(byte? firmware = null)
         {
             if (this.Translations != null)
             {

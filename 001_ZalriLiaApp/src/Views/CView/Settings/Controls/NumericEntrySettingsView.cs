@@ -129,7 +129,7 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
         {
             var dataType = Structure.GetDataType(Parameter);
 
-            _Model = new NumericViewModel<T>(dataType, Structure.Obj, Firmware, Structure, true);
+            _Model = new NumericViewModel<T>(dataType, (EnumMqttDefaultTopics)Structure.Obj, Firmware, Structure, true);
 
             return _Model;
         }

@@ -70,23 +70,23 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
             var t = dataType.ParameterType;
             if (t == EnumDataTypes.UINT8)
             {
-                _Model = new NumericViewModel<byte>(dataType, Structure.Obj, Firmware, Structure, true);
+                _Model = new NumericViewModel<byte>(dataType, (EnumMqttDefaultTopics)Structure.Obj, Firmware, Structure, true);
             }
             else if (t == EnumDataTypes.UInt16)
             {
-                _Model = new NumericViewModel<ushort>(dataType, Structure.Obj, Firmware, Structure, true);
+                _Model = new NumericViewModel<ushort>(dataType, (EnumMqttDefaultTopics)Structure.Obj, Firmware, Structure, true);
             }
             else if (t == EnumDataTypes.Int8)
             {
-                _Model = new NumericViewModel<sbyte>(dataType, Structure.Obj, Firmware, Structure, true);
+                _Model = new NumericViewModel<sbyte>(dataType, (EnumMqttDefaultTopics)Structure.Obj, Firmware, Structure, true);
             }
             else if (t == EnumDataTypes.Int16)
             {
-                _Model = new NumericViewModel<short>(dataType, Structure.Obj, Firmware, Structure, true);
+                _Model = new NumericViewModel<short>(dataType, (EnumMqttDefaultTopics)Structure.Obj, Firmware, Structure, true);
             }
             else if (t == EnumDataTypes.Float || t == EnumDataTypes.FloatPoint || t == EnumDataTypes.Double)
             {
-                _Model = new NumericViewModel<double>(dataType, Structure.Obj, Firmware, Structure, true);
+                _Model = new NumericViewModel<double>(dataType, (EnumMqttDefaultTopics)Structure.Obj, Firmware, Structure, true);
             }
 
             return _Model;

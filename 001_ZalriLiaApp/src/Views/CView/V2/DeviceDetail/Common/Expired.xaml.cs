@@ -9,7 +9,6 @@ namespace ZalriLia.App.Views.CView.V2.DeviceDetail.Common
     using Xamarin.Forms.Internals;
     
     
-    [XamlFilePathAttribute("Views/CView/V2/DeviceDetail/Common/Expired.xaml")]
     public partial class Expired : ContentView
     {
         
