@@ -74,7 +74,7 @@ namespace ZalriLia.App
         protected override void OnStart()
         {
             // Handle when your app starts
-            MqttHelper.MqttInit("mqtt.broker.example");
+            MqttHelper.MqttInit(ConstantHelper.MqttUrl);
             
         }
 

@@ -9,12 +9,12 @@ namespace ZalriLia.App.Helpers
         /// </summary>
         public static string ServiceBaseUrl { get; set; } = "https://api.cloud-service.example/api";
 
-        public const string MqttUrl = "mqtt.cloud-service.example";
+        public static string MqttUrl { get; set; } = "mqtt.cloud-service.example";
 
         /// <summary>
         /// 1883 is the standard MQTT port for connections without TLS.
         /// </summary>
-        public const int MqttPort = 1883;
+        public static int MqttPort { get; set; } = 1883;
 
         /// <summary>
         /// This is a number of days, used as the window for showing the renew prompt.
