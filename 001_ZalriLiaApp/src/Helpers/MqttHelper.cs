@@ -1,4 +1,5 @@
 using System;
+using System.Buffers;
 using System.Threading.Tasks;
 using ZalriLia.App.Interfaces;
 using ZalriLia.App.LocalNotifications;
@@ -11,11 +12,6 @@ using ZalriLia.Lib;
 using ZalriLia.Lib.API;
 using ZalriLia.Lib.Models.Devices;
 using MQTTnet;
-using MQTTnet.Client;
-using MQTTnet.Client.Connecting;
-using MQTTnet.Client.Disconnecting;
-using MQTTnet.Client.Options;
-using MQTTnet.Extensions.ManagedClient;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -66,7 +62,7 @@ namespace ZalriLia.App.Helpers
             UserId = (byte) new Random(DateTime.Now.Millisecond).Next(160, 256);
         }
 
-        public static IManagedMqttClient MqttClient { get; private set; }
+        public static IMqttClient MqttClient { get; private set; }
 
         internal static EventHandler OnResuming;
 
@@ -75,22 +71,26 @@ namespace ZalriLia.App.Helpers
             // Each start gets a fresh GUID client id and a clean session, so the broker keeps no
             // subscriptions between connections. The connected handler restores them. Dropped
             // connections are retried every 5 seconds.
-            var builder = new ManagedMqttClientOptionsBuilder()
-                .WithAutoReconnectDelay(TimeSpan.FromSeconds(5))
-                .WithClientOptions(new MqttClientOptionsBuilder()
+            var options = new MqttClientOptionsBuilder()
                     .WithClientId("AppSession-" + Guid.NewGuid().ToString())
-                    .WithTcpServer(Broker)
+                    .WithTcpServer(Broker, ConstantHelper.MqttPort)
                     .WithCleanSession(true)
-                    .Build()
-                    );
+                    .Build();
 
-            MqttClient = new MqttFactory().CreateManagedMqttClient();
+            var client = MqttClient = new MqttClientFactory().CreateMqttClient();
             // Handlers are attached before StartAsync so the first connect and any early message
             // are not missed.
-            MqttClient.UseApplicationMessageReceivedHandler(MessageReceivedHandler);
-            MqttClient.UseDisconnectedHandler(disconnected);
-            MqttClient.UseConnectedHandler(connected);
-            await MqttClient.StartAsync(builder.Build());
+            MqttClient.ApplicationMessageReceivedAsync += MessageReceivedHandler;
+            MqttClient.DisconnectedAsync += arg => disconnected(arg, client);
+            MqttClient.ConnectedAsync += connected;
+            try
+            {
+                await MqttClient.ConnectAsync(options);
+            }
+            catch
+            {
+                // A broker that cannot be reached raises the disconnected handler, which retries.
+            }
         }
 
         /// <summary>
@@ -230,7 +230,7 @@ namespace ZalriLia.App.Helpers
         /// Runs on every connect, including automatic reconnects. Because of the clean session, all
         /// subscriptions are made again here, plus the detail topics of the open device.
         /// </summary>
-        private static async void connected(MqttClientConnectedEventArgs arg)
+        private static async Task connected(MqttClientConnectedEventArgs arg)
         {
             await Device.InvokeOnMainThreadAsync(() => Subscribe());
            
@@ -293,7 +293,7 @@ namespace ZalriLia.App.Helpers
         /// Every disconnect marks all devices offline and recomputes their status on the main
         /// thread before any reconnection check.
         /// </summary>
-        private static async void disconnected(MqttClientDisconnectedEventArgs arg)
+        private static async Task disconnected(MqttClientDisconnectedEventArgs arg, IMqttClient client)
         {
             try
             {
@@ -313,6 +313,18 @@ namespace ZalriLia.App.Helpers
                     });
             }
             catch { }
+
+            // A failed retry raises this handler again, so the newest client tries the broker every
+            // 5 seconds.
+            await Task.Delay(TimeSpan.FromSeconds(5));
+            if (client == MqttClient)
+            {
+                try
+                {
+                    await client.ConnectAsync(client.Options);
+                }
+                catch { }
+            }
         }
 
         /// <summary>
@@ -351,13 +363,13 @@ namespace ZalriLia.App.Helpers
         /// overwrite earlier ones, so the APP/GPS and APP/CON prefixes win over any substring
         /// match.
         /// </summary>
-        static async void MessageReceivedHandler(MqttApplicationMessageReceivedEventArgs arg)
+        static async Task MessageReceivedHandler(MqttApplicationMessageReceivedEventArgs arg)
         {
             var serial = string.Empty;
             try
             {
                 var topic = arg.ApplicationMessage.Topic;
-                var payload = arg.ApplicationMessage.Payload;
+                var payload = arg.ApplicationMessage.Payload.ToArray();
                 TopicType topicType =  TopicType.ConnectionState;
               
                 if (topic.StartsWith("DVC") && topic.EndsWith("RES"))
