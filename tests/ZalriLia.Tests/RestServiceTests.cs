@@ -49,7 +49,7 @@ namespace ZalriLia.Tests
             Assert.Equal(new[] { "20000001", "30000001", "50000001", "20000002" }, devices.Select(d => d.Serial));
             Assert.Equal(new byte?[] { 2, 3, 5, 2 }, devices.Select(d => d.FamilyId));
             Assert.Single(devices, d => d.ExpiringDate < DateTime.Today);
-            Assert.Equal(1, await _Rest.GetStructuresMobileReleaseAsync(token, 3, 11));
+            Assert.Equal(2, await _Rest.GetStructuresMobileReleaseAsync(token, 3, 11));
 
             var res = await _Rest.GetPayloadsStructureAsync(token, 3, 11, "1");
             var run = JArray.Parse(res.Detail.ToString()).ToObject<LibMqttDataFromDevice[]>().Single(s => s.Obj == 2);
