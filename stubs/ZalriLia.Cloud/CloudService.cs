@@ -1,14 +1,18 @@
-// Stand-in for the cloud service behind the app's IService: HTTP on 127.0.0.1, state in memory seeded from CloudSeed.json.
+// Stand-in for the cloud service behind the app's IService: HTTP on 127.0.0.1, state in memory seeded from CloudSeed.json,
+// an MQTT broker on 127.0.0.1 and one simulated controller per device.
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
+using MQTTnet.Server;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using ZalriLia.Lib;
 using ZalriLia.Lib.API;
@@ -49,8 +53,15 @@ namespace ZalriLia.Cloud
         private readonly Seed _Seed = JsonConvert.DeserializeObject<Seed>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "CloudSeed.json")));
         private readonly Dictionary<string, string> _Tokens = new Dictionary<string, string>();
         private WebApplication _App;
+        private MqttServer _Broker;
+        private readonly Dictionary<string, SimulatedController> _Simulated = new Dictionary<string, SimulatedController>();
 
         public string BaseUrl { get; private set; }
+
+        /// <summary>
+        /// The broker's port on 127.0.0.1, the value for MqttPort.
+        /// </summary>
+        public int MqttPort { get; private set; }
 
         /// <summary>
         /// E-mail → the temporary password last sent to it by registration or password reset.
@@ -65,11 +76,13 @@ namespace ZalriLia.Cloud
         public event Action<string, LibMqttDataCommand> CommandReceived;
 
         /// <summary>
-        /// Starts listening on 127.0.0.1:port (0 = a free port); BaseUrl is then the value for ServiceBaseUrl.
+        /// Starts the broker on 127.0.0.1:mqttPort and the controllers, then HTTP on 127.0.0.1:port (0 = a free port, for either);
+        /// BaseUrl is then the value for ServiceBaseUrl.
         /// </summary>
-        public static async Task<CloudService> StartAsync(int port = 0)
+        public static async Task<CloudService> StartAsync(int port = 0, int mqttPort = 0)
         {
             var cloud = new CloudService();
+            await cloud._StartControllersAsync(mqttPort);
             var builder = WebApplication.CreateSlimBuilder();
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
@@ -95,7 +108,38 @@ namespace ZalriLia.Cloud
             return cloud;
         }
 
-        public Task StopAsync() => _App.StopAsync();
+        public async Task StopAsync()
+        {
+            foreach (var controller in _Simulated.Values)
+                await controller.StopAsync();
+            await _Broker.StopAsync();
+            await _App.StopAsync();
+        }
+
+        /// <summary>
+        /// One controller per device, with its family's structures; what the app sends a device is handed to its controller.
+        /// </summary>
+        private async Task _StartControllersAsync(int port)
+        {
+            if (port == 0)
+            {
+                var free = new TcpListener(IPAddress.Loopback, 0);
+                free.Start();
+                port = ((IPEndPoint)free.LocalEndpoint).Port;
+                free.Stop();
+            }
+            MqttPort = port;
+            var factory = new MqttServerFactory();
+            _Broker = factory.CreateMqttServer(factory.CreateServerOptionsBuilder().WithDefaultEndpoint().WithDefaultEndpointBoundIPAddress(IPAddress.Loopback).WithDefaultEndpointPort(port).Build());
+            await _Broker.StartAsync();
+            foreach (var device in _Seed.Controllers.Select(c => c.Device))
+            {
+                var controller = _Simulated[device.Serial] = new SimulatedController(_Broker, device, _StructuresOf(device.FamilyId.Value, device.StructVersion));
+                await controller.StartAsync();
+            }
+            SetupReceived += (serial, obj, setup, clientId) => _ = _Simulated[serial].SetupAsync(obj, setup, clientId);
+            CommandReceived += (serial, cmd) => _ = _Simulated[serial].CommandAsync(cmd);
+        }
 
         private static ResponseObj _Ok(object detail = null) => new ResponseObj(EnumErrorCode.Ok) { Detail = detail };
 
@@ -218,12 +262,14 @@ namespace ZalriLia.Cloud
             return d;
         }
 
+        private IEnumerable<JToken> _StructuresOf(byte familyId, byte structVersion) => _Seed.Structures.Where(s => s["Families"].Values<byte>().Contains(familyId) && (byte)s["StructVersion"] == structVersion);
+
         /// <summary>
         /// The family's structures; their texts are served for the requested language and every firmware.
         /// </summary>
         private ResponseObj _Structures(byte familyId, byte structVersion, byte languageId)
         {
-            var list = new JArray(_Seed.Structures.Where(s => s["Families"].Values<byte>().Contains(familyId) && (byte)s["StructVersion"] == structVersion).Select(s => s.DeepClone()));
+            var list = new JArray(_StructuresOf(familyId, structVersion).Select(s => s.DeepClone()));
             foreach (JObject t in list.SelectTokens("$..Translations[*]").ToList())
             {
                 t["TranslationId"] = languageId;
