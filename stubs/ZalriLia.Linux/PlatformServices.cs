@@ -1,0 +1,88 @@
+// Stand-ins for the services a phone's platform head registers in DependencyService: the SQLite
+// file, notifications, the photo picker, the status bar and the VAT lookup.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using SQLite;
+using ZalriLia.App.Interfaces;
+using ZalriLia.App.LocalNotifications;
+
+namespace ZalriLia.Linux
+{
+    public class LinuxSQLite : ISQLite
+    {
+        /// <summary>The folder that holds the database file, as the app's data folder on a phone.</summary>
+        public static string DataFolder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZalriLia");
+
+        private static string DatabasePath
+        {
+            get
+            {
+                Directory.CreateDirectory(DataFolder);
+                return Path.Combine(DataFolder, "zalrilia.db3");
+            }
+        }
+
+        // The app's helpers close every connection they get, so each call opens a new one.
+        public SQLiteConnection GetConnection() => new SQLiteConnection(DatabasePath);
+
+        public SQLiteAsyncConnection GetAsyncConnection() => new SQLiteAsyncConnection(DatabasePath);
+
+        public void CloseConnection()
+        {
+        }
+
+        public void DeleteDatabase() => File.Delete(DatabasePath);
+    }
+
+    public class LinuxNotificationManager : INotificationManager
+    {
+        /// <summary>Notifications shown so far: title, message and serial.</summary>
+        public static List<(string Title, string Message, int Serial)> Shown { get; } = new List<(string, string, int)>();
+
+        public event EventHandler NotificationReceived;
+
+        public void Initialize()
+        {
+        }
+
+        public void SendNotification(string title, string message, int serial, DateTime? notifyTime = null)
+        {
+            lock (Shown) Shown.Add((title, message, serial));
+            Console.WriteLine($"[notification] {title}: {message} ({serial})");
+        }
+
+        public void ReceiveNotification(string title, string message, int serial) => NotificationReceived?.Invoke(this, new NotificationEventArgs { Title = title, Message = message });
+    }
+
+    public class LinuxNotifications : INotifications
+    {
+        private static readonly string _Token = Guid.NewGuid().ToString("N");
+
+        public void RequestNotificationsPermission()
+        {
+        }
+
+        public void ResetNotifications(int num)
+        {
+        }
+
+        public string GetToken() => _Token;
+
+        public Task<bool> TokenIsChangedAsync(string loginToken) => Task.FromResult(true);
+    }
+
+    public class LinuxPhotoPicker : IPhotoPickerService
+    {
+        /// <summary>The image file the user "picks"; none means the picker is cancelled.</summary>
+        public static string PickedFile { get; set; }
+
+        public Task<Stream> GetImageStreamAsync() => Task.FromResult<Stream>(PickedFile == null ? null : File.OpenRead(PickedFile));
+    }
+
+    public class LinuxStatusBar : IStatusBar
+    {
+        public int GetHeight() => 0;
+    }
+}

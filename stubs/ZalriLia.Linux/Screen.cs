@@ -1,0 +1,91 @@
+// Plain stand-in for the phone's renderer: it shows the page on top as text (its type, then the
+// texts of its labels, entries and buttons) whenever that changes.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+
+namespace ZalriLia.Linux
+{
+    public static class Screen
+    {
+        private static string _Shown;
+
+        /// <summary>The page the user sees: popups over modals over the navigation's current page.</summary>
+        public static Page Top
+        {
+            get
+            {
+                var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+                if (popup != null)
+                    return popup;
+                Page page = Application.Current?.MainPage;
+                if (page?.Navigation.ModalStack.Count > 0)
+                    page = page.Navigation.ModalStack.Last();
+                while (true)
+                {
+                    switch (page)
+                    {
+                        case FlyoutPage flyout:
+                            page = flyout.IsPresented ? flyout.Flyout : flyout.Detail;
+                            break;
+                        case NavigationPage navigation:
+                            page = navigation.CurrentPage;
+                            break;
+                        case TabbedPage tabbed:
+                            page = tabbed.CurrentPage;
+                            break;
+                        default:
+                            return page;
+                    }
+                }
+            }
+        }
+
+        /// <summary>Every element under a page, in the order of its layout.</summary>
+        public static IEnumerable<Element> Elements(Element root)
+        {
+            yield return root;
+            foreach (var child in ((IElementController)root).LogicalChildren.ToList())
+                foreach (var element in Elements(child))
+                    yield return element;
+        }
+
+        public static string Describe(Page page)
+        {
+            var text = new StringBuilder($"== {page.GetType().Name}");
+            foreach (var element in Elements(page))
+            {
+                if (element is VisualElement visual && !visual.IsVisible)
+                    continue;
+                switch (element)
+                {
+                    case Label label when !string.IsNullOrWhiteSpace(label.Text):
+                        text.Append($"\n  {label.Text}");
+                        break;
+                    case Entry entry:
+                        text.Append($"\n  [{entry.Text ?? entry.Placeholder}]");
+                        break;
+                    case Button button:
+                        text.Append($"\n  <{button.Text}>");
+                        break;
+                }
+            }
+            return text.ToString();
+        }
+
+        /// <summary>Prints the top page when what it shows has changed since the last print.</summary>
+        public static void Refresh()
+        {
+            var page = Top;
+            var shown = page == null ? null : Describe(page);
+            if (shown != null && shown != _Shown)
+            {
+                _Shown = shown;
+                Console.WriteLine(shown);
+            }
+        }
+    }
+}
