@@ -30,6 +30,10 @@ namespace ZalriLia.Linux
             var app = new App.App();
             Application.Current = app;
             app.SendStart();
+            // As a phone's renderer does, the page shown gets its appearing and disappearing.
+            app.PropertyChanging += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) app.MainPage?.SendDisappearing(); };
+            app.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) app.MainPage?.SendAppearing(); };
+            app.MainPage?.SendAppearing();
             return Task.FromResult(app);
         });
     }
@@ -41,6 +45,21 @@ namespace ZalriLia.Linux
             string Option(string name) => args.SkipWhile(a => a != name).Skip(1).FirstOrDefault();
             LinuxSQLite.DataFolder = Option("--data") ?? LinuxSQLite.DataFolder;
             LinuxPhotoPicker.PickedFile = Option("--photo");
+            if (Option("--service") == null)
+            {
+                // No addresses given: the cloud stand-in runs in this process, on 127.0.0.1.
+                var cloud = Cloud.CloudService.StartAsync().Result;
+                ConstantHelper.ServiceBaseUrl = cloud.BaseUrl;
+                ConstantHelper.MqttUrl = "127.0.0.1";
+                ConstantHelper.MqttPort = cloud.MqttPort;
+            }
+            else
+            {
+                ConstantHelper.ServiceBaseUrl = Option("--service");
+                var mqtt = Option("--mqtt")?.Split(':');
+                ConstantHelper.MqttUrl = mqtt?[0] ?? ConstantHelper.MqttUrl;
+                ConstantHelper.MqttPort = mqtt?.Length > 1 ? int.Parse(mqtt[1]) : ConstantHelper.MqttPort;
+            }
 
             Head.Init();
             Head.StartAsync().Wait();
@@ -51,22 +70,27 @@ namespace ZalriLia.Linux
             while ((line = Console.ReadLine()) != null && line != "quit")
             {
                 var parts = line.Split(' ', 3);
-                LinuxPlatform.Main.InvokeAsync(() => Act(parts)).Wait();
+                try
+                {
+                    LinuxPlatform.Main.InvokeAsync(() => Act(parts)).Wait();
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine($"? {ex.InnerException?.Message}");
+                }
             }
             LinuxPlatform.Main.InvokeAsync(() => Application.Current.SendSleep()).Wait();
         }
 
         private static void Act(string[] parts)
         {
-            var elements = Screen.Elements(Screen.Top).OfType<VisualElement>().Where(e => e.IsVisible).ToList();
             switch (parts[0])
             {
                 case "enter" when parts.Length == 3:
-                    elements.OfType<Entry>().ElementAt(int.Parse(parts[1]) - 1).Text = parts[2];
+                    Screen.Enter(int.Parse(parts[1]), parts[2]);
                     break;
                 case "click" when parts.Length > 1:
-                    var text = string.Join(" ", parts.Skip(1));
-                    ((IButtonController)elements.OfType<Button>().First(b => b.Text == text)).SendClicked();
+                    Screen.Click(string.Join(" ", parts.Skip(1)));
                     break;
                 case "alert" when parts.Length > 1:
                     LinuxPlatform.AnswerAlert(parts[1] == "yes");

@@ -76,6 +76,14 @@ namespace ZalriLia.Linux
             return text.ToString();
         }
 
+        private static List<VisualElement> Visible() => Elements(Top).OfType<VisualElement>().Where(e => e.IsVisible).ToList();
+
+        /// <summary>Types into the n-th (from 1) visible entry of the top page.</summary>
+        public static void Enter(int n, string text) => Visible().OfType<Entry>().ElementAt(n - 1).Text = text;
+
+        /// <summary>Presses the visible button with that text.</summary>
+        public static void Click(string text) => ((IButtonController)Visible().OfType<Button>().First(b => b.Text == text)).SendClicked();
+
         /// <summary>Prints the top page when what it shows has changed since the last print.</summary>
         public static void Refresh()
         {
