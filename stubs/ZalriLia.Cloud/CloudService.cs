@@ -48,6 +48,8 @@ namespace ZalriLia.Cloud
             public List<Controller> Controllers { get; set; }
             /// <summary>Payload structures (JSON of LibMqttDataFromDevice), each with the "Families" it serves.</summary>
             public JArray Structures { get; set; }
+            /// <summary>The VAT register the VIES lookup answers from: country, VAT number, company name.</summary>
+            public List<string[]> Companies { get; set; }
         }
 
         private readonly Seed _Seed = JsonConvert.DeserializeObject<Seed>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "CloudSeed.json")));
@@ -103,6 +105,8 @@ namespace ZalriLia.Cloud
                 }
                 return Results.Text(JsonConvert.SerializeObject(res), "application/json");
             });
+            cloud._App.MapGet("/api/vies/{country}/{vat}", (string country, string vat) =>
+                cloud._Seed.Companies.Find(c => c[0] == country && c[1] == vat)?[2] ?? "");
             await cloud._App.StartAsync();
             cloud.BaseUrl = cloud._App.Urls.First() + "/api";
             return cloud;

@@ -2,9 +2,12 @@
 // file, notifications, the photo picker, the status bar and the VAT lookup.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Net.Http;
 using System.Threading.Tasks;
 using SQLite;
+using ZalriLia.App.Helpers;
 using ZalriLia.App.Interfaces;
 using ZalriLia.App.LocalNotifications;
 
@@ -79,6 +82,18 @@ namespace ZalriLia.Linux
         public static string PickedFile { get; set; }
 
         public Task<Stream> GetImageStreamAsync() => Task.FromResult<Stream>(PickedFile == null ? null : File.OpenRead(PickedFile));
+    }
+
+    /// <summary>
+    /// The EU's VAT lookup (VIES), asked of the cloud stand-in's VAT register; an unknown number gives "".
+    /// </summary>
+    public class LinuxVies : IViesService
+    {
+        private static readonly HttpClient _Client = new HttpClient();
+
+        public Task<string> CheckVat(string countryCode, string Vat) => _Client.GetStringAsync($"{ConstantHelper.ServiceBaseUrl}/vies/{countryCode}/{Uri.EscapeDataString(Vat)}");
+
+        public string GetCountry() => RegionInfo.CurrentRegion.TwoLetterISORegionName;
     }
 
     public class LinuxStatusBar : IStatusBar

@@ -22,6 +22,7 @@ namespace ZalriLia.Linux
             DependencyService.Register<INotifications, LinuxNotifications>();
             DependencyService.Register<IPhotoPickerService, LinuxPhotoPicker>();
             DependencyService.Register<IStatusBar, LinuxStatusBar>();
+            DependencyService.Register<IViesService, LinuxVies>();
         }
 
         /// <summary>Creates the app on the main thread and starts it.</summary>
