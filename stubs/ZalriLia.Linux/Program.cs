@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Acr.UserDialogs;
 using Xamarin.Forms;
 using ZalriLia.App.Helpers;
 using ZalriLia.App.Interfaces;
@@ -66,7 +67,7 @@ namespace ZalriLia.Linux
             Head.StartAsync().Wait();
             Device.StartTimer(TimeSpan.FromMilliseconds(300), () => { Screen.Refresh(); return true; });
 
-            Console.WriteLine("Commands: enter N TEXT | click TEXT | alert yes|no | quit");
+            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | quit");
             string line;
             while ((line = Console.ReadLine()) != null && line != "quit")
             {
@@ -92,6 +93,18 @@ namespace ZalriLia.Linux
                     break;
                 case "click" when parts.Length > 1:
                     Screen.Click(string.Join(" ", parts.Skip(1)));
+                    break;
+                case "menu":
+                    ((FlyoutPage)Application.Current.MainPage).IsPresented = true;
+                    break;
+                case "tap" when parts.Length > 1:
+                    Screen.Tap(string.Join(" ", parts.Skip(1)));
+                    break;
+                case "prompt" when parts.Length > 1:
+                    UserDialogs.Instance.Answer(parts[1] != "cancel", string.Join(" ", parts.Skip(1)));
+                    break;
+                case "confirm" when parts.Length > 1:
+                    UserDialogs.Instance.Answer(parts[1] == "yes");
                     break;
                 case "alert" when parts.Length > 1:
                     LinuxPlatform.AnswerAlert(parts[1] == "yes");

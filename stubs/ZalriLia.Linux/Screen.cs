@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Acr.UserDialogs;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
@@ -84,11 +85,39 @@ namespace ZalriLia.Linux
         /// <summary>Presses the visible button with that text.</summary>
         public static void Click(string text) => ((IButtonController)Visible().OfType<Button>().First(b => b.Text == text)).SendClicked();
 
+        /// <summary>
+        /// Taps what shows that text (a label, a button, or an icon whose source contains it), on the
+        /// nearest element up its tree that takes a tap.
+        /// </summary>
+        public static void Tap(string text)
+        {
+            Element target = Visible().First(e => e is Label label && label.Text == text || e is Button button && button.Text == text
+                || e is App.Svg.SvgImage icon && icon.Source?.Contains(text) == true);
+            for (; target != null; target = target.Parent)
+            {
+                if (target is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
+                {
+                    tap.SendTapped(view);
+                    return;
+                }
+            }
+            throw new InvalidOperationException($"Nothing showing \"{text}\" takes a tap.");
+        }
+
         /// <summary>Prints the top page when what it shows has changed since the last print.</summary>
         public static void Refresh()
         {
             var page = Top;
             var shown = page == null ? null : Describe(page);
+            switch (UserDialogs.Instance.Current)
+            {
+                case PromptConfig prompt:
+                    shown += $"\n  [prompt] {prompt.Title}: {prompt.Message} [{prompt.Text ?? prompt.Placeholder}] <{prompt.OkText}> <{prompt.CancelText}>";
+                    break;
+                case ConfirmConfig confirm:
+                    shown += $"\n  [confirm] {confirm.Title}: {confirm.Message} <{confirm.OkText}> <{confirm.CancelText}>";
+                    break;
+            }
             if (shown != null && shown != _Shown)
             {
                 _Shown = shown;
