@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using SQLite;
 using ZalriLia.App.Helpers;
@@ -27,10 +28,15 @@ namespace ZalriLia.Linux
             }
         }
 
+        private static int _Connections;
+
         // The app's helpers close every connection they get, so each call opens a new one.
         public SQLiteConnection GetConnection() => new SQLiteConnection(DatabasePath);
 
-        public SQLiteAsyncConnection GetAsyncConnection() => new SQLiteAsyncConnection(DatabasePath);
+        // sqlite-net shares one async connection per path, and a helper's CloseAsync would close it
+        // under the others' feet (the process then crashes); a URI numbered per call keeps it its own.
+        public SQLiteAsyncConnection GetAsyncConnection() => new SQLiteAsyncConnection(new SQLiteConnectionString(
+            $"file:{DatabasePath}?n={Interlocked.Increment(ref _Connections)}", SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex | SQLiteOpenFlags.Uri, true));
 
         public void CloseConnection()
         {
