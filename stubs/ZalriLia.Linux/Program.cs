@@ -32,12 +32,40 @@ namespace ZalriLia.Linux
             var app = new App.App();
             Application.Current = app;
             app.SendStart();
+            // As its renderers do, every page the app puts up is enabled on the platform, so its alerts are shown.
+            app.DescendantAdded += (s, e) => { if (e.Element is Page page) page.IsPlatformEnabled = true; };
+            foreach (var page in Screen.Elements(app).OfType<Page>())
+                page.IsPlatformEnabled = true;
             // As a phone's renderer does, the page shown gets its appearing and disappearing.
-            app.PropertyChanging += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) app.MainPage?.SendDisappearing(); };
-            app.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) app.MainPage?.SendAppearing(); };
-            app.MainPage?.SendAppearing();
+            app.PropertyChanging += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Shown(app.MainPage, false); };
+            app.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Shown(app.MainPage, true); };
+            Shown(app.MainPage, true);
             return Task.FromResult(app);
         });
+
+        /// <summary>A flyout's renderer also sends them to the detail it shows, and again when the detail changes.</summary>
+        private static void Shown(Page page, bool appearing)
+        {
+            if (appearing) page?.SendAppearing(); else page?.SendDisappearing();
+            if (page is FlyoutPage flyout)
+            {
+                Shown(flyout.Detail, appearing);
+                flyout.PropertyChanging -= DetailChanging;
+                flyout.PropertyChanged -= DetailChanged;
+                flyout.PropertyChanging += DetailChanging;
+                flyout.PropertyChanged += DetailChanged;
+            }
+        }
+
+        private static void DetailChanging(object sender, PropertyChangingEventArgs e) => DetailChanged(sender, e.PropertyName, false);
+
+        private static void DetailChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e) => DetailChanged(sender, e.PropertyName, true);
+
+        private static void DetailChanged(object sender, string property, bool appearing)
+        {
+            if (property == nameof(FlyoutPage.Detail) && sender == Application.Current.MainPage)
+                Shown(((FlyoutPage)sender).Detail, appearing);
+        }
     }
 
     public static class Program

@@ -24,6 +24,7 @@ namespace ZalriLia.Tests
             ConstantHelper.MqttPort = run.Cloud.MqttPort;
             LinuxSQLite.DataFolder = Path.Combine(Path.GetTempPath(), "zalrilia-tests", Guid.NewGuid().ToString("N"));
             lock (LinuxPlatform.OpenAlerts) LinuxPlatform.OpenAlerts.Clear();
+            App.Views.HomePage.IsInitialized = false; // as in a new process: the profile loads again
             await Head.StartAsync();
             return run;
         }

@@ -27,6 +27,7 @@ namespace ZalriLia.Tests
             await using var run = await AppRun.StartAsync();
             await run.SignInAsync();
             await AppRun.PageAsync<HomePage>();
+            await AppRun.WaitFor(() => HomePage.IsInitialized ? "" : null); // the profile's write of the user row is done
 
             await run.RestartAsync();
             var main = await AppRun.OnMain(() => Application.Current.MainPage as MainPage);
