@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using SQLite;
 using ZalriLia.App.Helpers;
@@ -30,7 +31,12 @@ namespace ZalriLia.Linux
         // The app's helpers close every connection they get, so each call opens a new one.
         public SQLiteConnection GetConnection() => new SQLiteConnection(DatabasePath);
 
-        public SQLiteAsyncConnection GetAsyncConnection() => new SQLiteAsyncConnection(DatabasePath);
+        private static int _Opened;
+
+        // sqlite-net pools async connections by path and the app closes each one it is done with, which
+        // would close it under another caller's query: each gets the file under a name (a URI) of its own.
+        public SQLiteAsyncConnection GetAsyncConnection() => new SQLiteAsyncConnection(new SQLiteConnectionString($"file:{DatabasePath}?n={Interlocked.Increment(ref _Opened)}",
+            SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex | (SQLiteOpenFlags)0x40, true));
 
         public void CloseConnection()
         {
