@@ -95,7 +95,7 @@ namespace ZalriLia.Linux
             Head.StartAsync().Wait();
             Device.StartTimer(TimeSpan.FromMilliseconds(300), () => { Screen.Refresh(); return true; });
 
-            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | quit");
+            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | leave N | choose TEXT | quit");
             string line;
             while ((line = Console.ReadLine()) != null && line != "quit")
             {
@@ -136,6 +136,12 @@ namespace ZalriLia.Linux
                     break;
                 case "alert" when parts.Length > 1:
                     LinuxPlatform.AnswerAlert(parts[1] == "yes");
+                    break;
+                case "leave" when parts.Length > 1:
+                    Screen.Leave(int.Parse(parts[1]));
+                    break;
+                case "choose" when parts.Length > 1:
+                    Screen.Choose(string.Join(" ", parts.Skip(1)));
                     break;
                 default:
                     Console.WriteLine("?");

@@ -69,6 +69,12 @@ namespace ZalriLia.Linux
                     case Entry entry:
                         text.Append($"\n  [{entry.Text ?? entry.Placeholder}]");
                         break;
+                    case Syncfusion.XForms.AvatarView.SfAvatarView avatar:
+                        text.Append($"\n  {{{(avatar.ImageSource as FileImageSource)?.File ?? avatar.ImageSource?.GetType().Name}}}");
+                        break;
+                    case Picker picker:
+                        text.Append($"\n  ({picker.SelectedItem})");
+                        break;
                     case Button button:
                         text.Append($"\n  <{button.Text}>");
                         break;
@@ -82,17 +88,33 @@ namespace ZalriLia.Linux
         /// <summary>Types into the n-th (from 1) visible entry of the top page.</summary>
         public static void Enter(int n, string text) => Visible().OfType<Entry>().ElementAt(n - 1).Text = text;
 
+        /// <summary>Focus goes into the n-th (from 1) visible entry of the top page and leaves it, as the user taps in and away.</summary>
+        public static void Leave(int n)
+        {
+            var entry = (IVisualElementController)Visible().OfType<Entry>().ElementAt(n - 1);
+            entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+            entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+        }
+
+        /// <summary>Chooses the item with that text in the visible picker that offers it.</summary>
+        public static void Choose(string text)
+        {
+            var picker = Visible().OfType<Picker>().First(p => p.Items.Contains(text));
+            picker.SelectedIndex = picker.Items.IndexOf(text);
+        }
+
         /// <summary>Presses the visible button with that text.</summary>
         public static void Click(string text) => ((IButtonController)Visible().OfType<Button>().First(b => b.Text == text)).SendClicked();
 
         /// <summary>
-        /// Taps what shows that text (a label, a button, or an icon whose source contains it), on the
+        /// Taps what shows that text (a label, a button, or an icon or avatar whose file contains it), on the
         /// nearest element up its tree that takes a tap.
         /// </summary>
         public static void Tap(string text)
         {
             Element target = Visible().First(e => e is Label label && label.Text == text || e is Button button && button.Text == text
-                || e is App.Svg.SvgImage icon && icon.Source?.Contains(text) == true);
+                || e is App.Svg.SvgImage icon && icon.Source?.Contains(text) == true
+                || e is Syncfusion.XForms.AvatarView.SfAvatarView avatar && (avatar.ImageSource as FileImageSource)?.File.Contains(text) == true);
             for (; target != null; target = target.Parent)
             {
                 if (target is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
