@@ -106,7 +106,7 @@ namespace ZalriLia.App.ViewModels.Logon
                 }
 
                 //update local database
-                await DatabaseHelper.UpdateCustomerDataAsync(Customer);
+                CurrentUser = await DatabaseHelper.UpdateCustomerDataAsync(Customer);
 
                 return string.Empty;
             }
