@@ -64,6 +64,13 @@ namespace ZalriLia.Tests
             });
         }
 
+        /// <summary>Opens the side menu and taps what shows that text there.</summary>
+        public static Task MenuAsync(string text) => OnMain(() =>
+        {
+            ((FlyoutPage)Application.Current.MainPage).IsPresented = true;
+            Screen.Tap(text);
+        });
+
         public async ValueTask DisposeAsync() => await Cloud.StopAsync();
     }
 }
