@@ -24,6 +24,7 @@ namespace ZalriLia.Tests
             ConstantHelper.MqttPort = run.Cloud.MqttPort;
             LinuxSQLite.DataFolder = Path.Combine(Path.GetTempPath(), "zalrilia-tests", Guid.NewGuid().ToString("N"));
             lock (LinuxPlatform.OpenAlerts) LinuxPlatform.OpenAlerts.Clear();
+            App.Views.HomePage.IsInitialized = false; // as in a new process: the profile loads again
             await Head.StartAsync();
             return run;
         }
@@ -62,6 +63,13 @@ namespace ZalriLia.Tests
                 Screen.Click(App.Resx.AppResources.lblLogin);
             });
         }
+
+        /// <summary>Opens the side menu and taps what shows that text there.</summary>
+        public static Task MenuAsync(string text) => OnMain(() =>
+        {
+            ((FlyoutPage)Application.Current.MainPage).IsPresented = true;
+            Screen.Tap(text);
+        });
 
         public async ValueTask DisposeAsync() => await Cloud.StopAsync();
     }
