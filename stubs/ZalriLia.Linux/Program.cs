@@ -32,9 +32,13 @@ namespace ZalriLia.Linux
             var app = new App.App();
             Application.Current = app;
             app.SendStart();
-            // As a phone's renderer does, the page shown gets its appearing and disappearing.
+            // As a phone's renderer does, the page shown gets its appearing and disappearing, and the
+            // pages it shows get the platform enabled, which lets them raise their alerts.
+            void Enable() { foreach (var page in Screen.Elements(app).OfType<Page>()) page.IsPlatformEnabled = true; }
+            app.DescendantAdded += (s, e) => { if (e.Element is Page) Enable(); };
             app.PropertyChanging += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) app.MainPage?.SendDisappearing(); };
-            app.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) app.MainPage?.SendAppearing(); };
+            app.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) { Enable(); app.MainPage?.SendAppearing(); } };
+            Enable();
             app.MainPage?.SendAppearing();
             return Task.FromResult(app);
         });
@@ -67,7 +71,7 @@ namespace ZalriLia.Linux
             Head.StartAsync().Wait();
             Device.StartTimer(TimeSpan.FromMilliseconds(300), () => { Screen.Refresh(); return true; });
 
-            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | quit");
+            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | pick ITEM | quit");
             string line;
             while ((line = Console.ReadLine()) != null && line != "quit")
             {
@@ -91,7 +95,7 @@ namespace ZalriLia.Linux
                 case "enter" when parts.Length == 3:
                     Screen.Enter(int.Parse(parts[1]), parts[2]);
                     break;
-                case "click" when parts.Length > 1:
+                case "click":
                     Screen.Click(string.Join(" ", parts.Skip(1)));
                     break;
                 case "menu":
@@ -105,6 +109,9 @@ namespace ZalriLia.Linux
                     break;
                 case "confirm" when parts.Length > 1:
                     UserDialogs.Instance.Answer(parts[1] == "yes");
+                    break;
+                case "pick" when parts.Length > 1:
+                    Screen.Pick(string.Join(" ", parts.Skip(1)));
                     break;
                 case "alert" when parts.Length > 1:
                     LinuxPlatform.AnswerAlert(parts[1] == "yes");

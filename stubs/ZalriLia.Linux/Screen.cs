@@ -45,9 +45,11 @@ namespace ZalriLia.Linux
             }
         }
 
-        /// <summary>Every element under a page, in the order of its layout.</summary>
+        /// <summary>Every element under a page, in the order of its layout; nothing under a hidden one.</summary>
         public static IEnumerable<Element> Elements(Element root)
         {
+            if (root is VisualElement hidden && !hidden.IsVisible)
+                yield break;
             yield return root;
             foreach (var child in ((IElementController)root).LogicalChildren.ToList())
                 foreach (var element in Elements(child))
@@ -72,6 +74,9 @@ namespace ZalriLia.Linux
                     case Button button:
                         text.Append($"\n  <{button.Text}>");
                         break;
+                    case Picker picker:
+                        text.Append($"\n  {{{picker.SelectedItem}}}");
+                        break;
                 }
             }
             return text.ToString();
@@ -82,8 +87,11 @@ namespace ZalriLia.Linux
         /// <summary>Types into the n-th (from 1) visible entry of the top page.</summary>
         public static void Enter(int n, string text) => Visible().OfType<Entry>().ElementAt(n - 1).Text = text;
 
-        /// <summary>Presses the visible button with that text.</summary>
-        public static void Click(string text) => ((IButtonController)Visible().OfType<Button>().First(b => b.Text == text)).SendClicked();
+        /// <summary>Presses the visible button with that text ("": the first one without a text).</summary>
+        public static void Click(string text) => ((IButtonController)Visible().OfType<Button>().First(b => (b.Text ?? "") == text)).SendClicked();
+
+        /// <summary>Chooses that item in the visible picker that lists it.</summary>
+        public static void Pick(string item) => Visible().OfType<Picker>().First(p => p.Items.Contains(item)).SelectedItem = item;
 
         /// <summary>
         /// Taps what shows that text (a label, a button, or an icon whose source contains it), on the
