@@ -27,10 +27,14 @@ namespace ZalriLia.Linux
             }
         }
 
-        // The app's helpers close every connection they get, so each call opens a new one.
+        private static int _Opened;
+
+        // The app's helpers close every connection they get, so each call opens a new one. sqlite-net
+        // shares one async connection per path, so each gets a path of its own (a URI of the same file).
         public SQLiteConnection GetConnection() => new SQLiteConnection(DatabasePath);
 
-        public SQLiteAsyncConnection GetAsyncConnection() => new SQLiteAsyncConnection(DatabasePath);
+        public SQLiteAsyncConnection GetAsyncConnection() => new SQLiteAsyncConnection($"file:{DatabasePath}?n={System.Threading.Interlocked.Increment(ref _Opened)}",
+            SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex | SQLiteOpenFlags.Uri);
 
         public void CloseConnection()
         {
