@@ -112,6 +112,15 @@ namespace ZalriLia.Cloud
             return cloud;
         }
 
+        /// <summary>
+        /// Ends the life of every token given so far, as a day passing does: calls with them are refused.
+        /// </summary>
+        public void ExpireTokens()
+        {
+            lock (_Tokens)
+                _Tokens.Clear();
+        }
+
         public async Task StopAsync()
         {
             foreach (var controller in _Simulated.Values)
@@ -154,7 +163,11 @@ namespace ZalriLia.Cloud
         /// <summary>
         /// A new temporary password, shorter than 8 characters so that the app forces a change.
         /// </summary>
-        private string _Mail(string email) => Mailbox[email] = Guid.NewGuid().ToString("N").Substring(0, 6);
+        private string _Mail(string email)
+        {
+            Console.WriteLine($"[mail to {email}] Your temporary password: {Mailbox[email] = Guid.NewGuid().ToString("N").Substring(0, 6)}");
+            return Mailbox[email];
+        }
 
         private ResponseObj _Answer(string call, string token, JObject a)
         {
