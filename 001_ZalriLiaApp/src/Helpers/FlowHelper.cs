@@ -462,6 +462,8 @@ namespace ZalriLia.App.Helpers
                 var r = await DatabaseHelper.UpdateTokenAsync(AppViewModel.CurrentUser.USR, token);
                 if (r)
                 {
+                    AppViewModel.CurrentUser.Token = token;
+                    AppViewModel.CurrentUser.TokenExpire = DateTime.Now.AddHours(23);
                     return new ResponseObj(EnumErrorCode.OK);
                 }
                 return new ResponseObj() { Message = "DATABASE ERROR;" };
