@@ -48,7 +48,7 @@ namespace ZalriLia.App.Views.Popup
                     Children =
                     {
                         new Label { Text = AppResources.PasswordChange, FontSize = 18, TextColor = AppViewModel.TextColorStatic },
-                        new Label { Text = AppResources.PasswordLength, TextColor = AppViewModel.SubtitleColorStatic },
+                        new Label { Text = AppResources.PasswordLength, TextColor = AppViewModel.SubtitleColorStatic, IsVisible = currentPassword != null },
                         _OldPassword, _NewPassword, _PasswordConfirm, _Error,
                         new StackLayout { Orientation = StackOrientation.Horizontal, Children = { cancel, save } }
                     }
