@@ -24,6 +24,9 @@ namespace ZalriLia.Tests
             ConstantHelper.MqttPort = run.Cloud.MqttPort;
             LinuxSQLite.DataFolder = Path.Combine(Path.GetTempPath(), "zalrilia-tests", Guid.NewGuid().ToString("N"));
             lock (LinuxPlatform.OpenAlerts) LinuxPlatform.OpenAlerts.Clear();
+            // As in a new process: no popup open, nobody signed in.
+            await OnMain(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false));
+            App.ViewModels.AppViewModel.CurrentUser = null;
             await Head.StartAsync();
             return run;
         }
