@@ -95,7 +95,7 @@ namespace ZalriLia.Linux
             Head.StartAsync().Wait();
             Device.StartTimer(TimeSpan.FromMilliseconds(300), () => { Screen.Refresh(); return true; });
 
-            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | leave N | choose TEXT | quit");
+            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | pick ITEM | leave N | quit");
             string line;
             while ((line = Console.ReadLine()) != null && line != "quit")
             {
@@ -119,7 +119,7 @@ namespace ZalriLia.Linux
                 case "enter" when parts.Length == 3:
                     Screen.Enter(int.Parse(parts[1]), parts[2]);
                     break;
-                case "click" when parts.Length > 1:
+                case "click":
                     Screen.Click(string.Join(" ", parts.Skip(1)));
                     break;
                 case "menu":
@@ -134,14 +134,14 @@ namespace ZalriLia.Linux
                 case "confirm" when parts.Length > 1:
                     UserDialogs.Instance.Answer(parts[1] == "yes");
                     break;
+                case "pick" when parts.Length > 1:
+                    Screen.Pick(string.Join(" ", parts.Skip(1)));
+                    break;
                 case "alert" when parts.Length > 1:
                     LinuxPlatform.AnswerAlert(parts[1] == "yes");
                     break;
                 case "leave" when parts.Length > 1:
                     Screen.Leave(int.Parse(parts[1]));
-                    break;
-                case "choose" when parts.Length > 1:
-                    Screen.Choose(string.Join(" ", parts.Skip(1)));
                     break;
                 default:
                     Console.WriteLine("?");

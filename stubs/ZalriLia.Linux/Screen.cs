@@ -45,9 +45,11 @@ namespace ZalriLia.Linux
             }
         }
 
-        /// <summary>Every element under a page, in the order of its layout.</summary>
+        /// <summary>Every element under a page, in the order of its layout; nothing under a hidden one.</summary>
         public static IEnumerable<Element> Elements(Element root)
         {
+            if (root is VisualElement hidden && !hidden.IsVisible)
+                yield break;
             yield return root;
             foreach (var child in ((IElementController)root).LogicalChildren.ToList())
                 foreach (var element in Elements(child))
@@ -72,11 +74,11 @@ namespace ZalriLia.Linux
                     case Syncfusion.XForms.AvatarView.SfAvatarView avatar:
                         text.Append($"\n  {{{(avatar.ImageSource as FileImageSource)?.File ?? avatar.ImageSource?.GetType().Name}}}");
                         break;
-                    case Picker picker:
-                        text.Append($"\n  ({picker.SelectedItem})");
-                        break;
                     case Button button:
                         text.Append($"\n  <{button.Text}>");
+                        break;
+                    case Picker picker:
+                        text.Append($"\n  {{{picker.SelectedItem}}}");
                         break;
                 }
             }
@@ -96,15 +98,11 @@ namespace ZalriLia.Linux
             entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
         }
 
-        /// <summary>Chooses the item with that text in the visible picker that offers it.</summary>
-        public static void Choose(string text)
-        {
-            var picker = Visible().OfType<Picker>().First(p => p.Items.Contains(text));
-            picker.SelectedIndex = picker.Items.IndexOf(text);
-        }
+        /// <summary>Presses the visible button with that text ("": the first one without a text).</summary>
+        public static void Click(string text) => ((IButtonController)Visible().OfType<Button>().First(b => (b.Text ?? "") == text)).SendClicked();
 
-        /// <summary>Presses the visible button with that text.</summary>
-        public static void Click(string text) => ((IButtonController)Visible().OfType<Button>().First(b => b.Text == text)).SendClicked();
+        /// <summary>Chooses that item in the visible picker that lists it.</summary>
+        public static void Pick(string item) => Visible().OfType<Picker>().First(p => p.Items.Contains(item)).SelectedItem = item;
 
         /// <summary>
         /// Taps what shows that text (a label, a button, or an icon or avatar whose file contains it), on the

@@ -25,6 +25,9 @@ namespace ZalriLia.Tests
             LinuxSQLite.DataFolder = Path.Combine(Path.GetTempPath(), "zalrilia-tests", Guid.NewGuid().ToString("N"));
             lock (LinuxPlatform.OpenAlerts) LinuxPlatform.OpenAlerts.Clear();
             App.Views.HomePage.IsInitialized = false; // as in a new process: the profile loads again
+            // As in a new process: no popup open, nobody signed in.
+            await OnMain(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false));
+            App.ViewModels.AppViewModel.CurrentUser = null;
             await Head.StartAsync();
             return run;
         }
