@@ -33,15 +33,22 @@ namespace ZalriLia.Linux
             Application.Current = app;
             app.SendStart();
             // As its renderers do, every page the app puts up is enabled on the platform, so its alerts are shown.
-            app.DescendantAdded += (s, e) => { if (e.Element is Page page) page.IsPlatformEnabled = true; };
-            foreach (var page in Screen.Elements(app).OfType<Page>())
-                page.IsPlatformEnabled = true;
+            app.DescendantAdded += (s, e) => Enable(e.Element);
+            Enable(app);
             // As a phone's renderer does, the page shown gets its appearing and disappearing.
             app.PropertyChanging += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Shown(app.MainPage, false); };
             app.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Shown(app.MainPage, true); };
             Shown(app.MainPage, true);
             return Task.FromResult(app);
         });
+
+        private static void Enable(Element element)
+        {
+            if (element is Page page)
+                page.IsPlatformEnabled = true;
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+                Enable(child);
+        }
 
         /// <summary>A flyout's renderer also sends them to the detail it shows, and again when the detail changes.</summary>
         private static void Shown(Page page, bool appearing)
