@@ -13,6 +13,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using ZalriLia.Lib;
 using ZalriLia.Lib.API;
@@ -39,6 +40,10 @@ namespace ZalriLia.Cloud
             public LibDevice Device { get; set; }
             public List<SettingsRights> Shares { get; } = new List<SettingsRights>();
             public Dictionary<string, LibNotificationsSettings> Notifications { get; } = new Dictionary<string, LibNotificationsSettings>();
+            /// <summary>For its simulation: run fields that start at another value, no connection, the code on its panel.</summary>
+            public Dictionary<string, int> Run { get; set; }
+            public bool Offline { get; set; }
+            public string JoinCode { get; set; }
         }
 
         private class Seed
@@ -136,9 +141,10 @@ namespace ZalriLia.Cloud
             var factory = new MqttServerFactory();
             _Broker = factory.CreateMqttServer(factory.CreateServerOptionsBuilder().WithDefaultEndpoint().WithDefaultEndpointBoundIPAddress(IPAddress.Loopback).WithDefaultEndpointPort(port).Build());
             await _Broker.StartAsync();
-            foreach (var device in _Seed.Controllers.Select(c => c.Device))
+            foreach (var c in _Seed.Controllers)
             {
-                var controller = _Simulated[device.Serial] = new SimulatedController(_Broker, device, _StructuresOf(device.FamilyId.Value, device.StructVersion));
+                var device = c.Device;
+                var controller = _Simulated[device.Serial] = new SimulatedController(_Broker, device, _StructuresOf(device.FamilyId.Value, device.StructVersion), c.Run, c.Offline, c.JoinCode);
                 await controller.StartAsync();
             }
             SetupReceived += (serial, obj, setup, clientId) => _ = _Simulated[serial].SetupAsync(obj, setup, clientId);
@@ -188,6 +194,8 @@ namespace ZalriLia.Cloud
             var serial = (string)(a["serial"] ?? a.SelectToken("deviceName.Serial"));
             var c = _Seed.Controllers.Find(x => x.Device.Serial == serial);
             bool owner = c?.Owner == me, reached = owner || c?.Shares.Exists(s => s.UserName == me) == true;
+            // A controller nobody owns takes the link steps from anyone; its join code links it to who sent it.
+            bool free = c != null && c.Owner == null && c.JoinCode != null;
             switch (call)
             {
                 case "GetDevices":
@@ -211,10 +219,13 @@ namespace ZalriLia.Cloud
                         return _Fail(EnumErrorCode.BadRequest, "Wrong password");
                     user.Password = (string)a["newPassword"];
                     return _Ok();
-                case "SendSetup" when reached:
-                    SetupReceived?.Invoke(serial, (byte)a["obj"], a["setup"].ToObject<byte[]>(), (byte?)a["clientId"]);
+                case "SendSetup" when reached || free && (byte)a["obj"] == (byte)EnumMqttDefaultTopics.OBJ_JOIN_CODE:
+                    var setup = a["setup"].ToObject<byte[]>();
+                    if (free && Encoding.ASCII.GetString(setup) == c.JoinCode)
+                        c.Owner = me;
+                    SetupReceived?.Invoke(serial, (byte)a["obj"], setup, (byte?)a["clientId"]);
                     return _Ok();
-                case "SendCommand" when reached:
+                case "SendCommand" when reached || free && (byte)a["cmd"]["Command"] == (byte)EnumCMDIndex.INIT_DISTRIBUTOR:
                     CommandReceived?.Invoke(serial, a["cmd"].ToObject<LibMqttDataCommand>());
                     return _Ok();
                 case "SetNotifiationsForDevice" when reached:

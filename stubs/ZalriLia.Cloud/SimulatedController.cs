@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using ZalriLia.Lib;
@@ -17,6 +18,8 @@ namespace ZalriLia.Cloud
     /// <summary>
     /// Publishes, retained, APP/CON/{serial}, APP/{serial}/RUN, APP/{serial}/STP/{obj} and APP/GPS/{serial};
     /// while it runs, each tick is 6 minutes of work; setups and commands are answered on DVC/{serial}/RES.
+    /// One that is offline is shown disconnected with its last run and answers nothing; one with a join code (shown on its
+    /// panel) takes INIT_DISTRIBUTOR and accepts that code in object 254.
     /// </summary>
     public class SimulatedController
     {
@@ -36,19 +39,26 @@ namespace ZalriLia.Cloud
         private readonly LibDevice _Device;
         private readonly Dictionary<byte, LibMqttDataFromDevice> _Structures;
         private readonly LibMqttDataFromDevice _Run;
+        private readonly bool _Offline;
+        private readonly string _JoinCode;
         private readonly SemaphoreSlim _Gate = new SemaphoreSlim(1, 1);
         private readonly CancellationTokenSource _Stop = new CancellationTokenSource();
         private Task _Ticking = Task.CompletedTask;
 
         /// <summary>
-        /// The structures are their JSON (LibMqttDataFromDevice).
+        /// The structures are their JSON (LibMqttDataFromDevice); run: run fields that start at another value (e.g. an alarm).
         /// </summary>
-        public SimulatedController(MqttServer broker, LibDevice device, IEnumerable<JToken> structures)
+        public SimulatedController(MqttServer broker, LibDevice device, IEnumerable<JToken> structures, Dictionary<string, int> run = null, bool offline = false, string joinCode = null)
         {
             _Broker = broker;
             _Device = device;
             _Structures = structures.Select(_Start).ToDictionary(s => s.Obj);
             _Run = _Structures[(byte)EnumMqttDefaultTopics.OBJ_RUN];
+            foreach (var field in run ?? new Dictionary<string, int>())
+                _Run.GetDataType(field.Key).DefaultValue = field.Value;
+            _Run.SetDefaultdata();
+            _Offline = offline;
+            _JoinCode = joinCode;
         }
 
         /// <summary>
@@ -79,7 +89,8 @@ namespace ZalriLia.Cloud
                     await _PublishSetupAsync(obj);
                 await _PublishRunAsync();
             });
-            _Ticking = _TickAsync(_Stop.Token);
+            if (!_Offline)
+                _Ticking = _TickAsync(_Stop.Token);
         }
 
         public Task StopAsync()
@@ -93,8 +104,11 @@ namespace ZalriLia.Cloud
         /// </summary>
         public Task SetupAsync(byte obj, byte[] setup, byte? clientId) => _Locked(async () =>
         {
+            if (_Offline)
+                return;
+            var joined = obj == (byte)EnumMqttDefaultTopics.OBJ_JOIN_CODE && _JoinCode != null && Encoding.ASCII.GetString(setup) == _JoinCode;
             var accepted = _Structures.TryGetValue(obj, out var structure) && setup.Length == structure.Size;
-            await _RespondAsync(obj, 0, accepted, clientId ?? 0);
+            await _RespondAsync(obj, 0, accepted || joined, clientId ?? 0);
             if (!accepted)
                 return;
             structure.SetIncomingBuffer(setup);
@@ -114,6 +128,8 @@ namespace ZalriLia.Cloud
         /// </summary>
         public Task CommandAsync(LibMqttDataCommand cmd) => _Locked(async () =>
         {
+            if (_Offline)
+                return;
             var status = _Status;
             var accepted = true;
             switch ((EnumCMDIndex)cmd.Command)
@@ -131,6 +147,7 @@ namespace ZalriLia.Cloud
                     _Run.SetDataValue("alarm", 0);
                     break;
                 case EnumCMDIndex.CMD_WORK when status == EnumDeviceStatus.Running:
+                case EnumCMDIndex.INIT_DISTRIBUTOR when _JoinCode != null:
                 case EnumCMDIndex.CONNECTION_TEST:
                     break;
                 default:
@@ -184,8 +201,8 @@ namespace ZalriLia.Cloud
         {
             var con = new LibDVCStatus
             {
-                Connected = true,
-                Status = _Status,
+                Connected = !_Offline,
+                Status = _Offline ? EnumDeviceStatus.Disconnected : _Status,
                 Warnings = (byte)((bool[])_Run.GetValue("warningLight")).Count(on => on),
                 AlarmCode = (byte)_Run.GetValue("alarm")
             };

@@ -94,7 +94,7 @@ namespace ZalriLia.Tests
         {
             var run = await Structure(2, EnumMqttDefaultTopics.OBJ_RUN);
             var status = new LibDVCStatus();
-            foreach (var device in await _Rest.GetDevicesAsync(_Token))
+            foreach (var device in (await _Rest.GetDevicesAsync(_Token)).Take(4))
             {
                 status.SetIncomingBuffer(await Next($"APP/CON/{device.Serial}"));
                 Assert.True(status.Connected);

@@ -46,8 +46,8 @@ namespace ZalriLia.Tests
             Assert.Equal(Owner, JObject.Parse(_Rest.GetProfile(token).Detail.ToString()).ToObject<Customer>().Email);
 
             var devices = await _Rest.GetDevicesAsync(token);
-            Assert.Equal(new[] { "20000001", "30000001", "50000001", "20000002" }, devices.Select(d => d.Serial));
-            Assert.Equal(new byte?[] { 2, 3, 5, 2 }, devices.Select(d => d.FamilyId));
+            Assert.Equal(new[] { "20000001", "30000001", "50000001", "20000002", "50000002", "30000002" }, devices.Select(d => d.Serial));
+            Assert.Equal(new byte?[] { 2, 3, 5, 2, 5, 3 }, devices.Select(d => d.FamilyId));
             Assert.Single(devices, d => d.ExpiringDate < DateTime.Today);
             Assert.Equal(2, await _Rest.GetStructuresMobileReleaseAsync(token, 3, 11));
 
