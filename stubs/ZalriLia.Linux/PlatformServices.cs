@@ -27,10 +27,12 @@ namespace ZalriLia.Linux
             }
         }
 
-        // The app's helpers close every connection they get, so each call opens a new one.
+        // The app's helpers close every connection they get, so each call opens a new one. sqlite-net keeps one async
+        // connection per path and flags, which a close ends for every user: each gets a path (a URI) of its own.
         public SQLiteConnection GetConnection() => new SQLiteConnection(DatabasePath);
 
-        public SQLiteAsyncConnection GetAsyncConnection() => new SQLiteAsyncConnection(DatabasePath);
+        public SQLiteAsyncConnection GetAsyncConnection() => new SQLiteAsyncConnection(new SQLiteConnectionString($"file:{DatabasePath}?{Guid.NewGuid():N}",
+            SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex | SQLiteOpenFlags.Uri, true));
 
         public void CloseConnection()
         {
