@@ -31,6 +31,22 @@ namespace ZalriLia.Linux
         {
             var app = new App.App();
             Application.Current = app;
+            // As a renderer does, a page that appears is shown on the platform (its alerts open, its views laid out) at
+            // the screen's size, a flyout page with its detail, a navigation page with the page each push or pop shows.
+            app.PageAppearing += (s, page) =>
+            {
+                foreach (var element in Screen.Elements(page).OfType<VisualElement>())
+                    element.IsPlatformEnabled = true;
+                page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+                (page as FlyoutPage)?.Detail.SendAppearing();
+                if (page is NavigationPage navigation)
+                {
+                    navigation.Pushed -= _Navigated;
+                    navigation.Pushed += _Navigated;
+                    navigation.Popped -= _Navigated;
+                    navigation.Popped += _Navigated;
+                }
+            };
             app.SendStart();
             // As a phone's renderer does, the page shown gets its appearing and disappearing.
             app.PropertyChanging += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) app.MainPage?.SendDisappearing(); };
@@ -38,6 +54,15 @@ namespace ZalriLia.Linux
             app.MainPage?.SendAppearing();
             return Task.FromResult(app);
         });
+
+        /// <summary>After a push or a pop, the page left disappears and the page shown appears.</summary>
+        private static void _Navigated(object sender, NavigationEventArgs e)
+        {
+            var navigation = (NavigationPage)sender;
+            foreach (var page in navigation.Navigation.NavigationStack.Append(e.Page).Where(p => p != navigation.CurrentPage))
+                page.SendDisappearing();
+            navigation.CurrentPage.SendAppearing();
+        }
     }
 
     public static class Program
@@ -67,7 +92,7 @@ namespace ZalriLia.Linux
             Head.StartAsync().Wait();
             Device.StartTimer(TimeSpan.FromMilliseconds(300), () => { Screen.Refresh(); return true; });
 
-            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | quit");
+            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | swipe TEXT | tab TEXT | back | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | quit");
             string line;
             while ((line = Console.ReadLine()) != null && line != "quit")
             {
@@ -99,6 +124,15 @@ namespace ZalriLia.Linux
                     break;
                 case "tap" when parts.Length > 1:
                     Screen.Tap(string.Join(" ", parts.Skip(1)));
+                    break;
+                case "back":
+                    Application.Current.MainPage.SendBackButtonPressed();
+                    break;
+                case "tab" when parts.Length > 1:
+                    Screen.Tab(string.Join(" ", parts.Skip(1)));
+                    break;
+                case "swipe" when parts.Length > 1:
+                    Screen.Swipe(string.Join(" ", parts.Skip(1)));
                     break;
                 case "prompt" when parts.Length > 1:
                     UserDialogs.Instance.Answer(parts[1] != "cancel", string.Join(" ", parts.Skip(1)));

@@ -6,7 +6,9 @@ using System.Linq;
 using System.Text;
 using Acr.UserDialogs;
 using Rg.Plugins.Popup.Services;
+using Syncfusion.XForms.TabView;
 using Xamarin.Forms;
+using Xamarin.Forms.Maps;
 
 namespace ZalriLia.Linux
 {
@@ -45,42 +47,56 @@ namespace ZalriLia.Linux
             }
         }
 
-        /// <summary>Every element under a page, in the order of its layout.</summary>
+        /// <summary>
+        /// Every element under a page, in the order of its layout; with a page's title view (shown in the navigation bar)
+        /// and an open swipe view's items.
+        /// </summary>
         public static IEnumerable<Element> Elements(Element root)
         {
             yield return root;
-            foreach (var child in ((IElementController)root).LogicalChildren.ToList())
+            var children = ((IElementController)root).LogicalChildren.ToList();
+            if (root is Page page && NavigationPage.GetTitleView(page) is View title)
+                children.Insert(0, title);
+            if (root is SwipeView swipe && ((ISwipeViewController)swipe).IsOpen)
+                children.AddRange(swipe.RightItems.OfType<Element>());
+            foreach (var child in children)
                 foreach (var element in Elements(child))
                     yield return element;
         }
+
+        /// <summary>Shown: visible, and so is everything it lies in.</summary>
+        private static bool Shown(Element element) => element == null || (!(element is VisualElement visual) || visual.IsVisible) && Shown(element.Parent);
 
         public static string Describe(Page page)
         {
             var text = new StringBuilder($"== {page.GetType().Name}");
             foreach (var element in Elements(page))
             {
-                if (element is VisualElement visual && !visual.IsVisible)
+                if (!Shown(element))
                     continue;
                 switch (element)
                 {
                     case Label label when !string.IsNullOrWhiteSpace(label.Text):
                         text.Append($"\n  {label.Text}");
                         break;
-                    case Entry entry:
+                    case InputView entry:
                         text.Append($"\n  [{entry.Text ?? entry.Placeholder}]");
                         break;
                     case Button button:
                         text.Append($"\n  <{button.Text}>");
+                        break;
+                    case Map map:
+                        text.Append($"\n  ({map.MapType} map: {string.Join(", ", map.Pins.Select(p => $"{p.Label} {p.Position.Latitude}/{p.Position.Longitude}"))})");
                         break;
                 }
             }
             return text.ToString();
         }
 
-        private static List<VisualElement> Visible() => Elements(Top).OfType<VisualElement>().Where(e => e.IsVisible).ToList();
+        private static List<VisualElement> Visible() => Elements(Top).OfType<VisualElement>().Where(Shown).ToList();
 
-        /// <summary>Types into the n-th (from 1) visible entry of the top page.</summary>
-        public static void Enter(int n, string text) => Visible().OfType<Entry>().ElementAt(n - 1).Text = text;
+        /// <summary>Types into the n-th (from 1) visible entry or search box of the top page.</summary>
+        public static void Enter(int n, string text) => Visible().OfType<InputView>().ElementAt(n - 1).Text = text;
 
         /// <summary>Presses the visible button with that text.</summary>
         public static void Click(string text) => ((IButtonController)Visible().OfType<Button>().First(b => b.Text == text)).SendClicked();
@@ -102,6 +118,23 @@ namespace ZalriLia.Linux
                 }
             }
             throw new InvalidOperationException($"Nothing showing \"{text}\" takes a tap.");
+        }
+
+        /// <summary>Swipes open the row that shows that text, as a finger swiping it to the left.</summary>
+        public static void Swipe(string text)
+        {
+            Element row = Visible().First(e => e is Label label && label.Text == text);
+            while (!(row is SwipeView))
+                row = row.Parent;
+            ((ISwipeViewController)row).SendSwipeStarted(new SwipeStartedEventArgs(SwipeDirection.Left));
+            ((ISwipeViewController)row).IsOpen = true;
+        }
+
+        /// <summary>Selects the tab of that title, as a tap on its header.</summary>
+        public static void Tab(string title)
+        {
+            var item = Elements(Top).OfType<SfTabItem>().First(i => i.Title == title && Shown(i.Parent));
+            ((SfTabView)item.Parent).SelectedIndex = ((SfTabView)item.Parent).Children.IndexOf(item);
         }
 
         /// <summary>Prints the top page when what it shows has changed since the last print.</summary>

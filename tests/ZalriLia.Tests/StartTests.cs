@@ -27,6 +27,7 @@ namespace ZalriLia.Tests
             await using var run = await AppRun.StartAsync();
             await run.SignInAsync();
             await AppRun.PageAsync<HomePage>();
+            await AppRun.WaitFor(() => HomePage.IsInitialized ? "profile loaded" : null);
 
             await run.RestartAsync();
             var main = await AppRun.OnMain(() => Application.Current.MainPage as MainPage);
