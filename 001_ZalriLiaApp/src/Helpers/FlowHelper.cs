@@ -262,9 +262,10 @@ namespace ZalriLia.App.Helpers
                         dialogDescription += ", " + Resx.AppResources.MachineStop;
                         break;
                 }
-                // Apart from the connection test, a command must target the device open on the
-                // detail page, because the start path reads that device's structures.
-                if (command != EnumCMDIndex.CONNECTION_TEST)
+                // Apart from the connection test and linking a new device, a command must target
+                // the device open on the detail page, because the start path reads that device's
+                // structures.
+                if (command != EnumCMDIndex.CONNECTION_TEST && command != EnumCMDIndex.INIT_DISTRIBUTOR)
                 {
                     if(DeviceDetailPage.CurrentDevice == null || DeviceDetailPage.CurrentDevice.Serial != serial)
                     {
