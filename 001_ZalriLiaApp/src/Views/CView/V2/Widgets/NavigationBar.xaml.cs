@@ -90,8 +90,10 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
                         if (res.Success)
                         {
                             // Stores obj.Text, the same value sent to the service, so the label
-                            // bound to DeviceName changes only after the save succeeds.
+                            // bound to DeviceName, and the device list's row, change only after
+                            // the save succeeds.
                             Model.DeviceName = obj.Text;
+                            Helpers.ID4Session.LightDevices[Model.Serial].DeviceName = obj.Text;
                             return;
                         }
 
