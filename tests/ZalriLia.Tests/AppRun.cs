@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
+using Acr.UserDialogs;
 using Xamarin.Forms;
 using ZalriLia.App.Helpers;
 using ZalriLia.Cloud;
@@ -55,12 +57,33 @@ namespace ZalriLia.Tests
             await PageAsync<App.Views.Logon.AskForLoginPage>();
             await OnMain(() => Screen.Click(App.Resx.AppResources.lblLogin));
             await PageAsync<App.Views.Logon.LoginPage>();
+            // The page, on appearing, looks up the stored user and signs in with what its entries hold: a user reads it first.
+            await Task.Delay(500);
             await OnMain(() =>
             {
                 Screen.Enter(1, user);
                 Screen.Enter(2, password);
                 Screen.Click(App.Resx.AppResources.lblLogin);
             });
+        }
+
+        /// <summary>Waits until the screen shows that text.</summary>
+        public static Task<string> ShowsAsync(string text) => WaitFor(() => Screen.Describe(Screen.Top) is var shown && shown.Contains(text) ? shown : null);
+
+        /// <summary>Waits for a prompt and answers it: OK with the text, or Cancel when it is null; gives the prompt's message.</summary>
+        public static async Task<string> PromptAsync(string text)
+        {
+            var prompt = await WaitFor(() => UserDialogs.Instance.Current as PromptConfig);
+            await OnMain(() => UserDialogs.Instance.Answer(text != null, text));
+            return prompt.Message;
+        }
+
+        /// <summary>Waits for an alert and answers it (true: its accept button); gives its message.</summary>
+        public static async Task<string> AlertAsync(bool accept = true)
+        {
+            var alert = await WaitFor(() => { lock (LinuxPlatform.OpenAlerts) return LinuxPlatform.OpenAlerts.FirstOrDefault(); });
+            await OnMain(() => LinuxPlatform.AnswerAlert(accept));
+            return alert.Message;
         }
 
         public async ValueTask DisposeAsync() => await Cloud.StopAsync();
