@@ -31,47 +31,56 @@ namespace ZalriLia.Linux
         {
             var app = new App.App();
             Application.Current = app;
+            // As a renderer does, a page that appears is shown on the platform (its alerts open, its views laid out) at
+            // the screen's size, a flyout page with its detail, a navigation page with the page each push or pop shows.
+            app.PageAppearing += (s, page) =>
+            {
+                foreach (var element in Screen.Elements(page).OfType<VisualElement>())
+                    element.IsPlatformEnabled = true;
+                page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+                if (page is FlyoutPage flyout)
+                {
+                    flyout.Detail.SendAppearing();
+                    flyout.PropertyChanging -= _DetailChanging;
+                    flyout.PropertyChanging += _DetailChanging;
+                    flyout.PropertyChanged -= _DetailChanged;
+                    flyout.PropertyChanged += _DetailChanged;
+                }
+                if (page is NavigationPage navigation)
+                {
+                    navigation.Pushed -= _Navigated;
+                    navigation.Pushed += _Navigated;
+                    navigation.Popped -= _Navigated;
+                    navigation.Popped += _Navigated;
+                }
+            };
             app.SendStart();
-            // As its renderers do, every page the app puts up is enabled on the platform, so its alerts are shown.
-            app.DescendantAdded += (s, e) => Enable(e.Element);
-            Enable(app);
-            // As a phone's renderer does, the page shown gets its appearing and disappearing.
-            app.PropertyChanging += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Shown(app.MainPage, false); };
-            app.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Shown(app.MainPage, true); };
-            Shown(app.MainPage, true);
+            app.PropertyChanging += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) app.MainPage?.SendDisappearing(); };
+            app.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) app.MainPage?.SendAppearing(); };
+            app.MainPage?.SendAppearing();
             return Task.FromResult(app);
         });
 
-        private static void Enable(Element element)
+        /// <summary>A flyout's detail replaced (a menu choice): the old one disappears, the new one appears.</summary>
+        private static void _DetailChanging(object sender, PropertyChangingEventArgs e)
         {
-            if (element is Page page)
-                page.IsPlatformEnabled = true;
-            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
-                Enable(child);
+            if (e.PropertyName == nameof(FlyoutPage.Detail))
+                ((FlyoutPage)sender).Detail.SendDisappearing();
         }
 
-        /// <summary>A flyout's renderer also sends them to the detail it shows, and again when the detail changes.</summary>
-        private static void Shown(Page page, bool appearing)
+        private static void _DetailChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (appearing) page?.SendAppearing(); else page?.SendDisappearing();
-            if (page is FlyoutPage flyout)
-            {
-                Shown(flyout.Detail, appearing);
-                flyout.PropertyChanging -= DetailChanging;
-                flyout.PropertyChanged -= DetailChanged;
-                flyout.PropertyChanging += DetailChanging;
-                flyout.PropertyChanged += DetailChanged;
-            }
+            if (e.PropertyName == nameof(FlyoutPage.Detail))
+                ((FlyoutPage)sender).Detail.SendAppearing();
         }
 
-        private static void DetailChanging(object sender, PropertyChangingEventArgs e) => DetailChanged(sender, e.PropertyName, false);
-
-        private static void DetailChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e) => DetailChanged(sender, e.PropertyName, true);
-
-        private static void DetailChanged(object sender, string property, bool appearing)
+        /// <summary>After a push or a pop, the page left disappears and the page shown appears.</summary>
+        private static void _Navigated(object sender, NavigationEventArgs e)
         {
-            if (property == nameof(FlyoutPage.Detail) && sender == Application.Current.MainPage)
-                Shown(((FlyoutPage)sender).Detail, appearing);
+            var navigation = (NavigationPage)sender;
+            foreach (var page in navigation.Navigation.NavigationStack.Append(e.Page).Where(p => p != navigation.CurrentPage))
+                page.SendDisappearing();
+            navigation.CurrentPage.SendAppearing();
         }
     }
 
@@ -102,7 +111,7 @@ namespace ZalriLia.Linux
             Head.StartAsync().Wait();
             Device.StartTimer(TimeSpan.FromMilliseconds(300), () => { Screen.Refresh(); return true; });
 
-            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | pick ITEM | leave N | quit");
+            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | swipe TEXT | tab TEXT | back | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | pick ITEM | leave N | quit");
             string line;
             while ((line = Console.ReadLine()) != null && line != "quit")
             {
@@ -134,6 +143,15 @@ namespace ZalriLia.Linux
                     break;
                 case "tap" when parts.Length > 1:
                     Screen.Tap(string.Join(" ", parts.Skip(1)));
+                    break;
+                case "back":
+                    Application.Current.MainPage.SendBackButtonPressed();
+                    break;
+                case "tab" when parts.Length > 1:
+                    Screen.Tab(string.Join(" ", parts.Skip(1)));
+                    break;
+                case "swipe" when parts.Length > 1:
+                    Screen.Swipe(string.Join(" ", parts.Skip(1)));
                     break;
                 case "prompt" when parts.Length > 1:
                     UserDialogs.Instance.Answer(parts[1] != "cancel", string.Join(" ", parts.Skip(1)));
