@@ -27,8 +27,9 @@ namespace ZalriLia.Tests
             LinuxSQLite.DataFolder = Path.Combine(Path.GetTempPath(), "zalrilia-tests", Guid.NewGuid().ToString("N"));
             lock (LinuxPlatform.OpenAlerts) LinuxPlatform.OpenAlerts.Clear();
             App.Views.HomePage.IsInitialized = false; // as in a new process: the profile loads again
-            // As in a new process: no popup open, nobody signed in.
+            // As in a new process: no popup open, nobody signed in, no language chosen.
             await OnMain(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false));
+            await OnMain(() => { App.Resx.AppResources.Culture = App.Resx.EDCLabels.Culture = null; System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture; });
             App.ViewModels.AppViewModel.CurrentUser = null;
             await Head.StartAsync();
             return run;

@@ -104,7 +104,6 @@ namespace ZalriLia.Tests
             await AppRun.WaitFor(() => LinuxPlatform.AnswerAlert(true) ? "" : null);
             await AppRun.WaitFor(() => Application.Current.MainPage != main ? Screen.Top as HomePage : null);
             Assert.Equal(0, DatabaseHelper.GetEtcValue<byte>("Language", 255));
-            await AppRun.OnMain(() => AppResources.Culture = EDCLabels.Culture = System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }
