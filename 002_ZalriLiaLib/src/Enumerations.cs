@@ -483,10 +483,10 @@ namespace ZalriLia.Lib
     /// </summary>
     public enum EnumQoS { AtMostOnce, AtLeastOnce, ExactlyOnce }
     /// <summary>
-    /// Compared with a picker's object number: 0 is no object (OBJ_NONE), so no device object gets
-    /// the empty picker.
+    /// Compared with a picker's object number: -1 is the picker's default object
+    /// (EnumMqttDefaultTopics.Unknown), so a picker whose object is not set yet gets the empty model.
     /// </summary>
-    public enum EnumStructureType { ST_RECIPE_NEEBO = 0 }
+    public enum EnumStructureType { ST_RECIPE_NEEBO = -1 }
     public enum EnumSystemResponse { Nothing, Accepted, Refused }
     /// <summary>
     /// The numeric values 0 to 4 are explicit, so reordering the members does not change them.

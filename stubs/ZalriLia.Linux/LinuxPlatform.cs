@@ -36,6 +36,20 @@ namespace ZalriLia.Linux
             Device.Info = new LinuxDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
+            // As renderers do, the elements of the page shown are put on the platform and the page is laid out at the phone's size.
+            Device.StartTimer(TimeSpan.FromMilliseconds(100), () =>
+            {
+                if (Screen.Top is Page page)
+                {
+                    var fresh = Screen.Elements(page).OfType<VisualElement>().Where(e => !e.IsPlatformEnabled).ToList();
+                    fresh.ForEach(e => e.IsPlatformEnabled = true);
+                    if (page.Width <= 0)
+                        page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+                    else if (fresh.Count > 0)
+                        page.ForceLayout();
+                }
+                return true;
+            });
             MessagingCenter.Subscribe<Page, AlertArguments>(Main, Page.AlertSignalName, (page, args) =>
             {
                 lock (OpenAlerts) OpenAlerts.Add(args);

@@ -67,7 +67,7 @@ namespace ZalriLia.Linux
             Head.StartAsync().Wait();
             Device.StartTimer(TimeSpan.FromMilliseconds(300), () => { Screen.Refresh(); return true; });
 
-            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | quit");
+            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | tab TITLE | quit");
             string line;
             while ((line = Console.ReadLine()) != null && line != "quit")
             {
@@ -108,6 +108,9 @@ namespace ZalriLia.Linux
                     break;
                 case "alert" when parts.Length > 1:
                     LinuxPlatform.AnswerAlert(parts[1] == "yes");
+                    break;
+                case "tab" when parts.Length > 1:
+                    Screen.Tab(string.Join(" ", parts.Skip(1)));
                     break;
                 default:
                     Console.WriteLine("?");

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using Acr.UserDialogs;
 using Rg.Plugins.Popup.Services;
+using Syncfusion.XForms.TabView;
 using Xamarin.Forms;
 
 namespace ZalriLia.Linux
@@ -45,9 +46,11 @@ namespace ZalriLia.Linux
             }
         }
 
-        /// <summary>Every element under a page, in the order of its layout.</summary>
+        /// <summary>Every element under a page, in the order of its layout; nothing under a hidden one.</summary>
         public static IEnumerable<Element> Elements(Element root)
         {
+            if (root is VisualElement hidden && !hidden.IsVisible)
+                yield break;
             yield return root;
             foreach (var child in ((IElementController)root).LogicalChildren.ToList())
                 foreach (var element in Elements(child))
@@ -72,6 +75,9 @@ namespace ZalriLia.Linux
                     case Button button:
                         text.Append($"\n  <{button.Text}>");
                         break;
+                    case SfTabView tabs:
+                        text.Append($"\n  | {string.Join(" | ", tabs.Children.OfType<SfTabItem>().Select(i => i.Title))} |");
+                        break;
                 }
             }
             return text.ToString();
@@ -84,6 +90,13 @@ namespace ZalriLia.Linux
 
         /// <summary>Presses the visible button with that text.</summary>
         public static void Click(string text) => ((IButtonController)Visible().OfType<Button>().First(b => b.Text == text)).SendClicked();
+
+        /// <summary>Selects the tab with that title, as a tap on it in the tab strip does.</summary>
+        public static void Tab(string title)
+        {
+            var tabs = Visible().OfType<SfTabView>().First(t => t.Children.OfType<SfTabItem>().Any(i => i.Title == title));
+            tabs.SelectedIndex = tabs.Children.IndexOf(tabs.Children.OfType<SfTabItem>().First(i => i.Title == title));
+        }
 
         /// <summary>
         /// Taps what shows that text (a label, a button, or an icon whose source contains it), on the

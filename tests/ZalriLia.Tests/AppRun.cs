@@ -24,6 +24,9 @@ namespace ZalriLia.Tests
             ConstantHelper.MqttPort = run.Cloud.MqttPort;
             LinuxSQLite.DataFolder = Path.Combine(Path.GetTempPath(), "zalrilia-tests", Guid.NewGuid().ToString("N"));
             lock (LinuxPlatform.OpenAlerts) LinuxPlatform.OpenAlerts.Clear();
+            // As in a new process, no device's detail page is open.
+            App.Views.Devices.V2.DeviceDetailPage.CurrentDevice = null;
+            UIHelper.CurrentDeviceView = null;
             await Head.StartAsync();
             return run;
         }

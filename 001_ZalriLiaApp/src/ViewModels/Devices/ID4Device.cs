@@ -70,6 +70,7 @@ namespace ZalriLia.App.ViewModels.Devices
             UserSettings = other.UserSettings;
             StructVersion = other.StructVersion;
             ExpiringDate = other.ExpiringDate;
+            StartDate = other.StartDate;
             Networking = other.Networking;
             TimeZone = other.TimeZone;
             DeviceName = other.DeviceName;

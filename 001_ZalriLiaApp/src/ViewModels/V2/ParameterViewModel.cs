@@ -453,10 +453,10 @@ namespace ZalriLia.App.ViewModels.V2
             foreach (var value in hideValues)
             {
                 var type = value.GetType();
-                // BitConverter.GetBytes has no single-byte overload, so a byte or sbyte would be
-                // widened to a multi-byte array. The branch below replaces it with a one-element
-                // array so the CRC matches a one-byte device value.
-                var bytes = BitConverter.GetBytes(value);
+                // BitConverter.GetBytes has no single-byte overload (for a byte its call is ambiguous
+                // at run time), so a byte or sbyte skips it and the branch below makes it a
+                // one-element array so the CRC matches a one-byte device value.
+                var bytes = type == typeof(byte) || type == typeof(sbyte) ? null : BitConverter.GetBytes(value);
                 if (type == typeof(byte) || type == typeof(sbyte))
                 {
                     bytes = Array.CreateInstance(type, 1);
@@ -493,7 +493,7 @@ namespace ZalriLia.App.ViewModels.V2
             foreach (var value in hideValues)
             {
                 var type = value.GetType();
-                var bytes = BitConverter.GetBytes(value);
+                var bytes = type == typeof(byte) || type == typeof(sbyte) ? null : BitConverter.GetBytes(value);
                 if (type == typeof(byte) || type == typeof(sbyte))
                 {
                     bytes = Array.CreateInstance(type, 1);

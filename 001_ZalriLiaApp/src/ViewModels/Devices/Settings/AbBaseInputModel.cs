@@ -533,11 +533,11 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
             foreach (var hideValue in (dynamic)hideValues)
             {
                 var hideValueType = ((dynamic)hideValue).GetType();
-                var hideValueBytes = (dynamic)BitConverter.GetBytes(hideValue);
+                var hideValueBytes = hideValueType == typeof(byte) || hideValueType == typeof(sbyte) ? null : (dynamic)BitConverter.GetBytes(hideValue);
 
-                // No byte overload of GetBytes is chosen for a byte or sbyte, which would give
-                // more than one byte. A one-element array keeps the checksum equal to that of the
-                // one-byte stored value.
+                // GetBytes has no byte overload (for a byte or sbyte its call is ambiguous at run
+                // time), so these skip it. A one-element array keeps the checksum equal to that of
+                // the one-byte stored value.
                 if ((hideValueType == typeof(byte)) || (hideValueType == typeof(sbyte)))
                 {
                     hideValueBytes = Array.CreateInstance(hideValueType, 1);
@@ -571,7 +571,7 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
             foreach (var hideValue in (dynamic)hideValues)
             {
                 var hideValueType = ((dynamic)hideValue).GetType();
-                var hideValueBytes = (dynamic)BitConverter.GetBytes(hideValue);
+                var hideValueBytes = hideValueType == typeof(byte) || hideValueType == typeof(sbyte) ? null : (dynamic)BitConverter.GetBytes(hideValue);
 
                 if ((hideValueType == typeof(byte)) || (hideValueType == typeof(sbyte)))
                 {

@@ -1,0 +1,51 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+using ZalriLia.App.Helpers;
+using ZalriLia.App.Views.Devices.V2;
+using ZalriLia.Linux;
+
+namespace ZalriLia.Tests
+{
+    /// <summary>
+    /// A device's detail page, opened from the list as the user does, against the simulated controllers.
+    /// </summary>
+    [Collection("ServiceBaseUrl")]
+    public class DeviceDetailTests
+    {
+        /// <summary>Signs in, waits for the device's row to show its live state and taps it.</summary>
+        private static async Task<DeviceDetailPage> OpenAsync(AppRun run, string name)
+        {
+            await run.SignInAsync();
+            await AppRun.WaitFor(() => Shown(name) is string status && status != App.Resx.AppResources.lblDisconnected ? status : null);
+            await AppRun.OnMain(() => Screen.Tap(name));
+            return await AppRun.PageAsync<DeviceDetailPage>();
+        }
+
+        /// <summary>The text the screen shows after the label, if it shows the label.</summary>
+        private static string Shown(string label)
+        {
+            var lines = Screen.Describe(Screen.Top).Split('\n').Select(l => l.Trim()).ToList();
+            var at = lines.IndexOf(label);
+            return at < 0 || at + 1 == lines.Count ? null : lines[at + 1];
+        }
+
+        private static Task<string> ShownAsync(string label) => AppRun.WaitFor(() => Shown(label));
+
+        [Theory]
+        [InlineData("Well pump", "Engine temperature", "82")]
+        [InlineData("Hose reel", "Sprinkler (m)", "120")]
+        [InlineData("Booster pump", "Inverter voltage", "400")]
+        public async Task DashboardCountersAndServiceShowTheControllersValuesAndFollowThem(string device, string label, string value)
+        {
+            await using var run = await AppRun.StartAsync();
+            await OpenAsync(run, device);
+            Assert.Equal(value, await ShownAsync(label));
+            Assert.Equal((new DateTime(2099, 12, 31) - DateTime.Today).Days.ToString(), await ShownAsync(App.Resx.AppResources.DaysRemain));
+            var total = double.Parse(await ShownAsync("Total hours"), CultureInfo.InvariantCulture);
+            await AppRun.WaitFor(() => double.Parse(Shown("Total hours"), CultureInfo.InvariantCulture) > total ? "" : null);
+        }
+    }
+}
