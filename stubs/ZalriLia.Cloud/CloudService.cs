@@ -78,6 +78,11 @@ namespace ZalriLia.Cloud
         public event Action<string, LibMqttDataCommand> CommandReceived;
 
         /// <summary>
+        /// The simulated controller of that serial.
+        /// </summary>
+        public SimulatedController Simulated(string serial) => _Simulated[serial];
+
+        /// <summary>
         /// Starts the broker on 127.0.0.1:mqttPort and the controllers, then HTTP on 127.0.0.1:port (0 = a free port, for either);
         /// BaseUrl is then the value for ServiceBaseUrl.
         /// </summary>

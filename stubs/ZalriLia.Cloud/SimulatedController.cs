@@ -142,6 +142,15 @@ namespace ZalriLia.Cloud
                 await _PublishRunAsync();
         });
 
+        /// <summary>
+        /// A fault in the field: the controller raises that alarm (a code of the run's alarm values).
+        /// </summary>
+        public Task FaultAsync(byte alarm) => _Locked(async () =>
+        {
+            _Run.SetDataValue("alarm", alarm);
+            await _PublishRunAsync();
+        });
+
         private async Task _TickAsync(CancellationToken stop)
         {
             using var timer = new PeriodicTimer(_Tick);

@@ -36,13 +36,16 @@ namespace ZalriLia.Linux
             Device.Info = new LinuxDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
-            // As renderers do, the elements of the page shown are put on the platform and the page is laid out at the phone's size.
+            // As renderers do, the page shown, its elements and the pages holding it are put on the platform, and the page is
+            // laid out at the phone's size.
             Device.StartTimer(TimeSpan.FromMilliseconds(100), () =>
             {
                 if (Screen.Top is Page page)
                 {
                     var fresh = Screen.Elements(page).OfType<VisualElement>().Where(e => !e.IsPlatformEnabled).ToList();
                     fresh.ForEach(e => e.IsPlatformEnabled = true);
+                    for (var up = page.Parent as VisualElement; up != null; up = up.Parent as VisualElement)
+                        up.IsPlatformEnabled = true;
                     if (page.Width <= 0)
                         page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
                     else if (fresh.Count > 0)

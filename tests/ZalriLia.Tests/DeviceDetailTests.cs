@@ -34,6 +34,11 @@ namespace ZalriLia.Tests
 
         private static Task<string> ShownAsync(string label) => AppRun.WaitFor(() => Shown(label));
 
+        private static Task<string> ShowsAsync(string text) => AppRun.WaitFor(() => Screen.Describe(Screen.Top).Contains(text) ? text : null);
+
+        /// <summary>The oldest alert open, once there is one.</summary>
+        private static Task<Xamarin.Forms.Internals.AlertArguments> AlertAsync() => AppRun.WaitFor(() => LinuxPlatform.OpenAlerts.FirstOrDefault());
+
         [Theory]
         [InlineData("Well pump", "Engine temperature", "82")]
         [InlineData("Hose reel", "Sprinkler (m)", "120")]
@@ -46,6 +51,30 @@ namespace ZalriLia.Tests
             Assert.Equal((new DateTime(2099, 12, 31) - DateTime.Today).Days.ToString(), await ShownAsync(App.Resx.AppResources.DaysRemain));
             var total = double.Parse(await ShownAsync("Total hours"), CultureInfo.InvariantCulture);
             await AppRun.WaitFor(() => double.Parse(Shown("Total hours"), CultureInfo.InvariantCulture) > total ? "" : null);
+        }
+    
+        [Fact]
+        public async Task WorkButtonSendsTheCommandTheStateOffersConfirmedAndAcknowledgedOrShowsItsRefusal()
+        {
+            await using var run = await AppRun.StartAsync();
+            await OpenAsync(run, "Well pump");
+
+            // running, it offers work; the controller faults before the user confirms, and refuses it
+            await AppRun.OnMain(() => Screen.Tap("play_button"));
+            await AlertAsync();
+            await run.Cloud.Simulated("20000001").FaultAsync(1);
+            await ShowsAsync("Low pressure");
+            LinuxPlatform.AnswerAlert(true);
+            Assert.Equal("Request not accepted", (await AlertAsync()).Message);
+            LinuxPlatform.AnswerAlert(true);
+
+            // alarmed, it offers the reset, which is acknowledged: the controller irrigates again
+            await AppRun.OnMain(() => Screen.Tap("reset_button"));
+            await AlertAsync();
+            LinuxPlatform.AnswerAlert(true);
+            await ShowsAsync("Irrigating");
+            await AppRun.WaitFor(() => MqttHelper.IsBusy ? null : "");
+            Assert.Empty(LinuxPlatform.OpenAlerts);
         }
     }
 }
