@@ -67,7 +67,7 @@ namespace ZalriLia.Linux
             Head.StartAsync().Wait();
             Device.StartTimer(TimeSpan.FromMilliseconds(300), () => { Screen.Refresh(); return true; });
 
-            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | tab TITLE | quit");
+            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | tab TITLE | switch N | wheels A|B.. | quit");
             string line;
             while ((line = Console.ReadLine()) != null && line != "quit")
             {
@@ -111,6 +111,12 @@ namespace ZalriLia.Linux
                     break;
                 case "tab" when parts.Length > 1:
                     Screen.Tab(string.Join(" ", parts.Skip(1)));
+                    break;
+                case "switch" when parts.Length > 1:
+                    Screen.Toggle(int.Parse(parts[1]));
+                    break;
+                case "wheels" when parts.Length > 1:
+                    Screen.Wheels(string.Join(" ", parts.Skip(1)));
                     break;
                 default:
                     Console.WriteLine("?");

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Text;
 using Acr.UserDialogs;
 using Rg.Plugins.Popup.Services;
+using Syncfusion.SfPicker.XForms;
+using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.TabView;
 using Xamarin.Forms;
 
@@ -75,6 +77,12 @@ namespace ZalriLia.Linux
                     case Button button:
                         text.Append($"\n  <{button.Text}>");
                         break;
+                    case SfSwitch toggle:
+                        text.Append($"\n  ({(toggle.IsOn == true ? "on" : "off")}{(toggle.IsEnabled ? "" : ", disabled")})");
+                        break;
+                    case SfPicker wheels when wheels.IsOpen:
+                        text.Append($"\n  [wheels] {wheels.HeaderText}: {string.Join("|", (IEnumerable<object>)wheels.SelectedItem ?? new object[0])}");
+                        break;
                     case SfTabView tabs:
                         text.Append($"\n  | {string.Join(" | ", tabs.Children.OfType<SfTabItem>().Select(i => i.Title))} |");
                         break;
@@ -91,6 +99,22 @@ namespace ZalriLia.Linux
         /// <summary>Presses the visible button with that text.</summary>
         public static void Click(string text) => ((IButtonController)Visible().OfType<Button>().First(b => b.Text == text)).SendClicked();
 
+        /// <summary>Flips the n-th (from 1) visible switch of the top page, unless it is disabled.</summary>
+        public static void Toggle(int n)
+        {
+            var toggle = Visible().OfType<SfSwitch>().ElementAt(n - 1);
+            if (toggle.IsEnabled)
+                toggle.IsOn = toggle.IsOn != true;
+        }
+
+        /// <summary>Turns the open picker's wheels to these items (one per column, split by |) and presses OK.</summary>
+        public static void Wheels(string items)
+        {
+            var wheels = Visible().OfType<SfPicker>().First(p => p.IsOpen);
+            wheels.SelectedItem = new System.Collections.ObjectModel.Collection<object>(items.Split('|'));
+            wheels.ClickOk();
+        }
+
         /// <summary>Selects the tab with that title, as a tap on it in the tab strip does.</summary>
         public static void Tab(string title)
         {
@@ -104,9 +128,9 @@ namespace ZalriLia.Linux
         /// </summary>
         public static void Tap(string text)
         {
-            Element target = Visible().First(e => e is Label label && label.Text == text || e is Button button && button.Text == text
+            Element shown = Visible().First(e => e is Label label && label.Text == text || e is Button button && button.Text == text
                 || e is App.Svg.SvgImage icon && icon.Source?.Contains(text) == true);
-            for (; target != null; target = target.Parent)
+            for (var target = shown; target != null; target = target.Parent)
             {
                 if (target is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
                 {
@@ -114,7 +138,23 @@ namespace ZalriLia.Linux
                     return;
                 }
             }
+            // Else the view drawn over it there that takes a tap, as a phone's hit test finds it.
+            var at = OnPage((VisualElement)shown).Center;
+            if (Visible().OfType<View>().LastOrDefault(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && OnPage(v).Contains(at)) is View over)
+            {
+                over.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(over);
+                return;
+            }
             throw new InvalidOperationException($"Nothing showing \"{text}\" takes a tap.");
+        }
+
+        /// <summary>An element's bounds on its page.</summary>
+        private static Rectangle OnPage(VisualElement element)
+        {
+            var bounds = element.Bounds;
+            for (var parent = element.Parent as VisualElement; parent != null && !(parent is Page); parent = parent.Parent as VisualElement)
+                bounds = bounds.Offset(parent.X, parent.Y);
+            return bounds;
         }
 
         /// <summary>Prints the top page when what it shows has changed since the last print.</summary>

@@ -39,6 +39,16 @@ namespace ZalriLia.Tests
         /// <summary>The oldest alert open, once there is one.</summary>
         private static Task<Xamarin.Forms.Internals.AlertArguments> AlertAsync() => AppRun.WaitFor(() => LinuxPlatform.OpenAlerts.FirstOrDefault());
 
+        /// <summary>Does what changes a value, confirms the sending and waits until it is acknowledged, with no error shown.</summary>
+        private static async Task SendAsync(Action change)
+        {
+            await AppRun.OnMain(change);
+            await AlertAsync();
+            LinuxPlatform.AnswerAlert(true);
+            await AppRun.WaitFor(() => MqttHelper.IsBusy ? null : "");
+            Assert.Empty(LinuxPlatform.OpenAlerts);
+        }
+
         [Theory]
         [InlineData("Well pump", "Engine temperature", "82")]
         [InlineData("Hose reel", "Sprinkler (m)", "120")]
@@ -75,6 +85,37 @@ namespace ZalriLia.Tests
             await ShowsAsync("Irrigating");
             await AppRun.WaitFor(() => MqttHelper.IsBusy ? null : "");
             Assert.Empty(LinuxPlatform.OpenAlerts);
+        }
+    
+        [Theory]
+        [InlineData("Well pump")]
+        [InlineData("Booster pump")]
+        public async Task PumpParametersFromTheDashboardAreSentAcknowledgedAndShown(string name)
+        {
+            await using var run = await AppRun.StartAsync();
+            await OpenAsync(run, name);
+
+            // the irrigation time is 1 to 1440 min: 0 is refused with the limits, and nothing is sent
+            await AppRun.OnMain(() => { Screen.Tap("Working time (min)"); Screen.Wheels("0|0|0|0|0"); });
+            Assert.Contains("Min: 1", (await AlertAsync()).Message);
+            LinuxPlatform.AnswerAlert(true);
+
+            await SendAsync(() => { Screen.Tap("Working time (min)"); Screen.Wheels("0|0|0|9|0"); });
+            await SendAsync(() => Screen.Toggle(1));
+            await SendAsync(() => { Screen.Tap("A1"); Screen.Wheels("2, "); });
+            var device = DeviceDetailPage.CurrentDevice;
+            await AppRun.WaitFor(() => device.GetValue<ushort>("workingTime") == 90 && device.GetValue<bool>("stopCycles") && Shown("Working time (min)") == "90" ? Shown("A2") : null);
+            Assert.Equal("(on)", Shown("Stop cycles"));
+        }
+
+        [Fact]
+        public async Task IrrigationMachineModeFromTheDashboardIsSentAcknowledgedAndShown()
+        {
+            await using var run = await AppRun.StartAsync();
+            await OpenAsync(run, "Hose reel");
+            await SendAsync(() => { Screen.Tap("Automatic"); Screen.Wheels("MANUAL"); });
+            await ShowsAsync("Manual");
+            Assert.Equal(0x55, DeviceDetailPage.CurrentDevice.GetValue<byte>("mode"));
         }
     }
 }
