@@ -102,10 +102,15 @@ namespace Syncfusion.XForms.Accordion
 
         public Color HeaderBackgroundColor { get; set; }
 
+        /// <summary>A tap on the header expands or collapses the item.</summary>
         public View Header
         {
             get => _Header;
-            set => _Header = Replace(_Header, value);
+            set
+            {
+                _Header = Replace(_Header, value);
+                value?.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => IsExpanded = !IsExpanded) });
+            }
         }
 
         public View Content

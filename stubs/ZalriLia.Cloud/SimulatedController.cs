@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using ZalriLia.Lib;
@@ -52,14 +53,17 @@ namespace ZalriLia.Cloud
         }
 
         /// <summary>
-        /// Every field starts at its DefaultValue, which the JSON holds but the Lib does not read from it.
+        /// Every field starts at its DefaultValue, which the JSON holds but the Lib does not read from it; a text one at
+        /// that text.
         /// </summary>
         private static LibMqttDataFromDevice _Start(JToken json)
         {
             var structure = json.ToObject<LibMqttDataFromDevice>();
-            foreach (var field in json["DataTypes"].Where(f => f["DefaultValue"] != null))
+            foreach (var field in json["DataTypes"].Where(f => f["DefaultValue"]?.Type == JTokenType.Integer))
                 structure.GetDataType((string)field["Name"]).DefaultValue = (int)field["DefaultValue"];
             structure.SetDefaultdata();
+            foreach (var field in json["DataTypes"].Where(f => f["DefaultValue"]?.Type == JTokenType.String))
+                structure.SetDataValue((string)field["Name"], Encoding.UTF8.GetBytes(((string)field["DefaultValue"]).PadRight((int)field["ValueSize"], '\0')));
             return structure;
         }
 

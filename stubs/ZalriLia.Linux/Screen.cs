@@ -96,8 +96,14 @@ namespace ZalriLia.Linux
         /// <summary>Types into the n-th (from 1) visible entry of the top page.</summary>
         public static void Enter(int n, string text) => Visible().OfType<Entry>().ElementAt(n - 1).Text = text;
 
-        /// <summary>Presses the visible button with that text.</summary>
-        public static void Click(string text) => ((IButtonController)Visible().OfType<Button>().First(b => b.Text == text)).SendClicked();
+        /// <summary>Presses and releases the visible button with that text.</summary>
+        public static void Click(string text)
+        {
+            var button = (IButtonController)Visible().OfType<Button>().First(b => b.Text == text);
+            button.SendPressed();
+            button.SendReleased();
+            button.SendClicked();
+        }
 
         /// <summary>Flips the n-th (from 1) visible switch of the top page, unless it is disabled.</summary>
         public static void Toggle(int n)

@@ -3,8 +3,11 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
+using Acr.UserDialogs;
 using ZalriLia.App.Helpers;
+using ZalriLia.App.Resx;
 using ZalriLia.App.Views.Devices.V2;
+using ZalriLia.Lib;
 using ZalriLia.Linux;
 
 namespace ZalriLia.Tests
@@ -15,13 +18,13 @@ namespace ZalriLia.Tests
     [Collection("ServiceBaseUrl")]
     public class DeviceDetailTests
     {
-        /// <summary>Signs in, waits for the device's row to show its live state and taps it.</summary>
+        /// <summary>Signs in, waits for the device's row to show its live state, taps it and waits for its page to be drawn.</summary>
         private static async Task<DeviceDetailPage> OpenAsync(AppRun run, string name)
         {
             await run.SignInAsync();
-            await AppRun.WaitFor(() => Shown(name) is string status && status != App.Resx.AppResources.lblDisconnected ? status : null);
+            await AppRun.WaitFor(() => Shown(name) is string status && status != AppResources.lblDisconnected ? status : null);
             await AppRun.OnMain(() => Screen.Tap(name));
-            return await AppRun.PageAsync<DeviceDetailPage>();
+            return await AppRun.WaitFor(() => Screen.Top is DeviceDetailPage page && page.Width > 0 ? page : null);
         }
 
         /// <summary>The text the screen shows after the label, if it shows the label.</summary>
@@ -58,7 +61,7 @@ namespace ZalriLia.Tests
             await using var run = await AppRun.StartAsync();
             await OpenAsync(run, device);
             Assert.Equal(value, await ShownAsync(label));
-            Assert.Equal((new DateTime(2099, 12, 31) - DateTime.Today).Days.ToString(), await ShownAsync(App.Resx.AppResources.DaysRemain));
+            Assert.Equal((new DateTime(2099, 12, 31) - DateTime.Today).Days.ToString(), await ShownAsync(AppResources.DaysRemain));
             var total = double.Parse(await ShownAsync("Total hours"), CultureInfo.InvariantCulture);
             await AppRun.WaitFor(() => double.Parse(Shown("Total hours"), CultureInfo.InvariantCulture) > total ? "" : null);
         }
@@ -102,7 +105,7 @@ namespace ZalriLia.Tests
 
             await SendAsync(() => { Screen.Tap("Working time (min)"); Screen.Wheels("0|0|0|9|0"); });
             await SendAsync(() => Screen.Toggle(1));
-            await SendAsync(() => { Screen.Tap("A1"); Screen.Wheels("2, "); });
+            await SendAsync(() => { Screen.Tap("A1"); Screen.Wheels("2, PROGRAM 2"); });
             var device = DeviceDetailPage.CurrentDevice;
             await AppRun.WaitFor(() => device.GetValue<ushort>("workingTime") == 90 && device.GetValue<bool>("stopCycles") && Shown("Working time (min)") == "90" ? Shown("A2") : null);
             Assert.Equal("(on)", Shown("Stop cycles"));
@@ -116,6 +119,42 @@ namespace ZalriLia.Tests
             await SendAsync(() => { Screen.Tap("Automatic"); Screen.Wheels("MANUAL"); });
             await ShowsAsync("Manual");
             Assert.Equal(0x55, DeviceDetailPage.CurrentDevice.GetValue<byte>("mode"));
+        }
+    
+        [Fact]
+        public async Task ProgramRenamedAndEditedInItsTabIsSentAcknowledgedAndShown()
+        {
+            await using var run = await AppRun.StartAsync();
+            await OpenAsync(run, "Well pump");
+            await AppRun.OnMain(() => Screen.Tab(AppResources.Programs));
+            await ShowsAsync("AUTOMATIC PROGRAM 1");
+            await AppRun.OnMain(() => { Screen.Tap("AUTOMATIC PROGRAM 1"); Screen.Tap("PROGRAM 1"); });
+            await AppRun.WaitFor(() => UserDialogs.Instance.Current);
+            UserDialogs.Instance.Answer(true, "Night");
+
+            // the irrigation time is 1 to 1440 min: 0 is refused with the limits
+            await AppRun.OnMain(() => { Screen.Tap("120"); Screen.Wheels("0|0|0|0"); });
+            Assert.Contains("Max: 1440", (await AlertAsync()).Message);
+            LinuxPlatform.AnswerAlert(true);
+
+            await AppRun.OnMain(() => { Screen.Tap("120"); Screen.Wheels("0|0|9|0"); });
+            await SendAsync(() => Screen.Click(AppResources.Send));
+            var program = DeviceDetailPage.CurrentDevice.GetStructure(EnumMqttDefaultTopics.OBJ_PROGRAM_1);
+            await AppRun.WaitFor(() => program.GetValue("programName") == "NIGHT" && program.GetValue("A03") == 90 ? "" : null);
+            await AppRun.OnMain(() => Screen.Tab(AppResources.lblRunTime));
+            Assert.Equal("NIGHT", await ShownAsync("A1"));
+        }
+
+        [Fact]
+        public async Task IrrigationMachineProgramIsEditedSentAndAcknowledged()
+        {
+            await using var run = await AppRun.StartAsync();
+            await OpenAsync(run, "Hose reel");
+            await AppRun.OnMain(() => Screen.Tab(AppResources.Programs));
+            await ShowsAsync("25.0");
+            await AppRun.OnMain(() => { Screen.Tap("25.0"); Screen.Wheels("3|0|.|0"); });
+            await SendAsync(() => Screen.Click(AppResources.Send));
+            await AppRun.WaitFor(() => DeviceDetailPage.CurrentDevice.GetValue<double>("p_speed_1", EnumMqttDefaultTopics.OBJ_MANUAL) == 30 ? "" : null);
         }
     }
 }
