@@ -147,11 +147,13 @@ namespace ZalriLia.Cloud
         });
 
         /// <summary>
-        /// A fault in the field: the controller raises that alarm (a code of the run's alarm values).
+        /// A fault in the field: the controller raises that alarm (a code of the run's alarm values) and those warning
+        /// lights (bits of warningLight).
         /// </summary>
-        public Task FaultAsync(byte alarm) => _Locked(async () =>
+        public Task FaultAsync(byte alarm, ushort warnings = 0) => _Locked(async () =>
         {
             _Run.SetDataValue("alarm", alarm);
+            _Set("warningLight", warnings);
             await _PublishRunAsync();
         });
 

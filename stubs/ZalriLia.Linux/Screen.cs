@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 using Acr.UserDialogs;
 using Rg.Plugins.Popup.Services;
@@ -54,10 +55,17 @@ namespace ZalriLia.Linux
             if (root is VisualElement hidden && !hidden.IsVisible)
                 yield break;
             yield return root;
-            foreach (var child in ((IElementController)root).LogicalChildren.ToList())
+            foreach (var child in ((IElementController)root).LogicalChildren.Concat(Cells(root)).ToList())
                 foreach (var element in Elements(child))
                     yield return element;
         }
+
+        private static readonly ConditionalWeakTable<object, View> _Cells = new ConditionalWeakTable<object, View>();
+
+        /// <summary>What a renderer draws for a collection view: a cell of its item template for each item.</summary>
+        private static IEnumerable<Element> Cells(Element root) => root is CollectionView list && list.ItemsSource != null
+            ? list.ItemsSource.Cast<object>().Select(item => _Cells.GetValue(item, i => new ContentView { Content = (View)list.ItemTemplate.CreateContent(), BindingContext = i }))
+            : Enumerable.Empty<Element>();
 
         public static string Describe(Page page)
         {

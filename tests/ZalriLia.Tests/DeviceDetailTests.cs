@@ -4,10 +4,16 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 using Acr.UserDialogs;
+using Xamarin.Forms;
 using ZalriLia.App.Helpers;
 using ZalriLia.App.Resx;
+using ZalriLia.App.Services;
+using ZalriLia.App.ViewModels.Devices.Settings;
+using ZalriLia.App.Views.CView.Settings.Controls;
+using ZalriLia.App.Views.Popup;
 using ZalriLia.App.Views.Devices.V2;
 using ZalriLia.Lib;
+using ZalriLia.Lib.API;
 using ZalriLia.Linux;
 
 namespace ZalriLia.Tests
@@ -155,6 +161,32 @@ namespace ZalriLia.Tests
             await AppRun.OnMain(() => { Screen.Tap("25.0"); Screen.Wheels("3|0|.|0"); });
             await SendAsync(() => Screen.Click(AppResources.Send));
             await AppRun.WaitFor(() => DeviceDetailPage.CurrentDevice.GetValue<double>("p_speed_1", EnumMqttDefaultTopics.OBJ_MANUAL) == 30 ? "" : null);
+        }
+    
+        [Fact]
+        public async Task DiagnosticsShowTheWorkingStateAndTheWarningsPopupListsTheActiveWarnings()
+        {
+            await using var run = await AppRun.StartAsync();
+            var page = await OpenAsync(run, "Well pump");
+            await AppRun.OnMain(() => Screen.Tab(AppResources.Diagnostic));
+            await ShowsAsync("Obstacle sensor");
+            // the working state has WiFi, its signal and MQTT on, the WiFi network and Ethernet off
+            var off = Color.FromHex(AppTheme.AlarmColorHex);
+            Assert.Equal(new[] { Color.Green, Color.Green, off, Color.Green, off }, await AppRun.OnMain(() =>
+                page.Descendants().OfType<DiagnosticFieldView>().Take(5).Select(v => ((DiagnostiViewModel)v.BindingContext).IconColor).ToArray()));
+
+            // stopped from another phone, it signals two warnings: the popup lists them and follows them
+            var rest = new RestService();
+            await rest.SendCommandAsync((await rest.LoginAsync("owner@farm.example", "Irrigate25")).Message, "20000001", new LibMqttDataCommand(EnumCMDIndex.OPTION_STOP));
+            await run.Cloud.Simulated("20000001").FaultAsync(0, 0b11);
+            await AppRun.WaitFor(() => Shown("Stand-by") == "2" ? "" : null);
+            await AppRun.OnMain(() => Screen.Tap("Stand-by"));
+            await AppRun.PageAsync<ID4PopUp>();
+            Assert.Equal("Low fuel", await ShownAsync("Low battery"));
+            await run.Cloud.Simulated("20000001").FaultAsync(0, 0b01);
+            await AppRun.WaitFor(() => Shown("Low battery") == "<OK>" ? "" : null);
+            await AppRun.OnMain(() => Screen.Click("OK"));
+            await AppRun.PageAsync<DeviceDetailPage>();
         }
     }
 }

@@ -286,7 +286,7 @@ namespace ZalriLia.App.ViewModels.V2
                             // The device value counts as enabling if it equals any of the enabling
                             // values. valuesEnable=false inverts this, so those values then
                             // disable the icon.
-                            foreach (var item in _EnablingValues)
+                            foreach (dynamic item in _EnablingValues)
                                 if(settingsValue==item)
                                 {
                                     activeSettings = true;
