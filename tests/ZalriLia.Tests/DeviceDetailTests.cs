@@ -28,7 +28,7 @@ namespace ZalriLia.Tests
         private static async Task<DeviceDetailPage> OpenAsync(AppRun run, string name)
         {
             await run.SignInAsync();
-            await AppRun.WaitFor(() => Shown(name) is string status && status != AppResources.lblDisconnected ? status : null);
+            await AppRun.WaitFor(() => Shown(name) != null && ID4Session.LightDevices.Values.Single(d => d.DeviceName == name).Status != EnumDeviceStatus.Unknown ? "" : null);
             await AppRun.OnMain(() => Screen.Tap(name));
             return await AppRun.WaitFor(() => Screen.Top is DeviceDetailPage page && page.Width > 0 ? page : null);
         }
@@ -187,6 +187,22 @@ namespace ZalriLia.Tests
             await AppRun.WaitFor(() => Shown("Low battery") == "<OK>" ? "" : null);
             await AppRun.OnMain(() => Screen.Click("OK"));
             await AppRun.PageAsync<DeviceDetailPage>();
+        }
+    
+        [Fact]
+        public async Task ExpiredDeviceShowsTheExpiredPanelNoTabsAndSendsNothing()
+        {
+            await using var run = await AppRun.StartAsync();
+            var sent = 0;
+            run.Cloud.CommandReceived += (serial, cmd) => sent++;
+            run.Cloud.SetupReceived += (serial, obj, setup, clientId) => sent++;
+            await OpenAsync(run, "Old pump");
+            await ShowsAsync(AppResources.DeviceExpired);
+            await AppRun.OnMain(() => Screen.Tap("play_button"));
+            await Task.Delay(1000);
+            Assert.DoesNotContain(AppResources.lblRunTime, await AppRun.OnMain(() => Screen.Describe(Screen.Top)));
+            Assert.Empty(LinuxPlatform.OpenAlerts);
+            Assert.Equal(0, sent);
         }
     }
 }
