@@ -71,7 +71,7 @@ namespace ZalriLia.Tests
             var total = double.Parse(await ShownAsync("Total hours"), CultureInfo.InvariantCulture);
             await AppRun.WaitFor(() => double.Parse(Shown("Total hours"), CultureInfo.InvariantCulture) > total ? "" : null);
         }
-    
+
         [Fact]
         public async Task WorkButtonSendsTheCommandTheStateOffersConfirmedAndAcknowledgedOrShowsItsRefusal()
         {
@@ -95,7 +95,7 @@ namespace ZalriLia.Tests
             await AppRun.WaitFor(() => MqttHelper.IsBusy ? null : "");
             Assert.Empty(LinuxPlatform.OpenAlerts);
         }
-    
+
         [Theory]
         [InlineData("Well pump")]
         [InlineData("Booster pump")]
@@ -126,7 +126,7 @@ namespace ZalriLia.Tests
             await ShowsAsync("Manual");
             Assert.Equal(0x55, DeviceDetailPage.CurrentDevice.GetValue<byte>("mode"));
         }
-    
+
         [Fact]
         public async Task ProgramRenamedAndEditedInItsTabIsSentAcknowledgedAndShown()
         {
@@ -162,7 +162,7 @@ namespace ZalriLia.Tests
             await SendAsync(() => Screen.Click(AppResources.Send));
             await AppRun.WaitFor(() => DeviceDetailPage.CurrentDevice.GetValue<double>("p_speed_1", EnumMqttDefaultTopics.OBJ_MANUAL) == 30 ? "" : null);
         }
-    
+
         [Fact]
         public async Task DiagnosticsShowTheWorkingStateAndTheWarningsPopupListsTheActiveWarnings()
         {
@@ -188,7 +188,7 @@ namespace ZalriLia.Tests
             await AppRun.OnMain(() => Screen.Click("OK"));
             await AppRun.PageAsync<DeviceDetailPage>();
         }
-    
+
         [Fact]
         public async Task ExpiredDeviceShowsTheExpiredPanelNoTabsAndSendsNothing()
         {
