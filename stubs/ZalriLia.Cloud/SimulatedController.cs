@@ -62,14 +62,17 @@ namespace ZalriLia.Cloud
         }
 
         /// <summary>
-        /// Every field starts at its DefaultValue, which the JSON holds but the Lib does not read from it.
+        /// Every field starts at its DefaultValue, which the JSON holds but the Lib does not read from it; a text one at
+        /// that text.
         /// </summary>
         private static LibMqttDataFromDevice _Start(JToken json)
         {
             var structure = json.ToObject<LibMqttDataFromDevice>();
-            foreach (var field in json["DataTypes"].Where(f => f["DefaultValue"] != null))
+            foreach (var field in json["DataTypes"].Where(f => f["DefaultValue"]?.Type == JTokenType.Integer))
                 structure.GetDataType((string)field["Name"]).DefaultValue = (int)field["DefaultValue"];
             structure.SetDefaultdata();
+            foreach (var field in json["DataTypes"].Where(f => f["DefaultValue"]?.Type == JTokenType.String))
+                structure.SetDataValue((string)field["Name"], Encoding.UTF8.GetBytes(((string)field["DefaultValue"]).PadRight((int)field["ValueSize"], '\0')));
             return structure;
         }
 
@@ -157,6 +160,17 @@ namespace ZalriLia.Cloud
             await _RespondAsync(0, cmd.Command, accepted, cmd.ClientId);
             if (accepted)
                 await _PublishRunAsync();
+        });
+
+        /// <summary>
+        /// A fault in the field: the controller raises that alarm (a code of the run's alarm values) and those warning
+        /// lights (bits of warningLight).
+        /// </summary>
+        public Task FaultAsync(byte alarm, ushort warnings = 0) => _Locked(async () =>
+        {
+            _Run.SetDataValue("alarm", alarm);
+            _Set("warningLight", warnings);
+            await _PublishRunAsync();
         });
 
         private async Task _TickAsync(CancellationToken stop)

@@ -31,13 +31,10 @@ namespace ZalriLia.Linux
         {
             var app = new App.App();
             Application.Current = app;
-            // As a renderer does, a page that appears is shown on the platform (its alerts open, its views laid out) at
-            // the screen's size, a flyout page with its detail, a navigation page with the page each push or pop shows.
+            // As a renderer does, a flyout page that appears shows its detail, a navigation page the page each push or
+            // pop shows (LinuxPlatform puts the page shown on the platform and lays it out).
             app.PageAppearing += (s, page) =>
             {
-                foreach (var element in Screen.Elements(page).OfType<VisualElement>())
-                    element.IsPlatformEnabled = true;
-                page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
                 if (page is FlyoutPage flyout)
                 {
                     flyout.Detail.SendAppearing();
@@ -111,7 +108,7 @@ namespace ZalriLia.Linux
             Head.StartAsync().Wait();
             Device.StartTimer(TimeSpan.FromMilliseconds(300), () => { Screen.Refresh(); return true; });
 
-            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | swipe TEXT | tab TEXT | back | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | pick ITEM | leave N | quit");
+            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | swipe TEXT | tab TITLE | switch N | wheels A|B.. | back | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | pick ITEM | leave N | quit");
             string line;
             while ((line = Console.ReadLine()) != null && line != "quit")
             {
@@ -167,6 +164,12 @@ namespace ZalriLia.Linux
                     break;
                 case "leave" when parts.Length > 1:
                     Screen.Leave(int.Parse(parts[1]));
+                    break;
+                case "switch" when parts.Length > 1:
+                    Screen.Toggle(int.Parse(parts[1]));
+                    break;
+                case "wheels" when parts.Length > 1:
+                    Screen.Wheels(string.Join(" ", parts.Skip(1)));
                     break;
                 default:
                     Console.WriteLine("?");

@@ -3,9 +3,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 using Acr.UserDialogs;
 using Rg.Plugins.Popup.Services;
+using Syncfusion.SfPicker.XForms;
+using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.TabView;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
@@ -49,12 +52,12 @@ namespace ZalriLia.Linux
 
         /// <summary>
         /// Every element under a page, in the order of its layout; with a page's title view (shown in the navigation bar)
-        /// and an open swipe view's items.
+        /// and an open swipe view's items, and a collection view's cells.
         /// </summary>
         public static IEnumerable<Element> Elements(Element root)
         {
             yield return root;
-            var children = ((IElementController)root).LogicalChildren.ToList();
+            var children = ((IElementController)root).LogicalChildren.Concat(Cells(root)).ToList();
             if (root is Page page && NavigationPage.GetTitleView(page) is View title)
                 children.Insert(0, title);
             if (root is SwipeView swipe && ((ISwipeViewController)swipe).IsOpen)
@@ -63,6 +66,13 @@ namespace ZalriLia.Linux
                 foreach (var element in Elements(child))
                     yield return element;
         }
+
+        private static readonly ConditionalWeakTable<object, View> _Cells = new ConditionalWeakTable<object, View>();
+
+        /// <summary>What a renderer draws for a collection view: a cell of its item template for each item.</summary>
+        private static IEnumerable<Element> Cells(Element root) => root is CollectionView list && list.ItemsSource != null
+            ? list.ItemsSource.Cast<object>().Select(item => _Cells.GetValue(item, i => new ContentView { Content = (View)list.ItemTemplate.CreateContent(), BindingContext = i }))
+            : Enumerable.Empty<Element>();
 
         /// <summary>Shown: visible, and so is everything it lies in.</summary>
         private static bool Shown(Element element) => element == null || (!(element is VisualElement visual) || visual.IsVisible) && Shown(element.Parent);
@@ -94,6 +104,15 @@ namespace ZalriLia.Linux
                     case Map map:
                         text.Append($"\n  ({map.MapType} map: {string.Join(", ", map.Pins.Select(p => $"{p.Label} {p.Position.Latitude}/{p.Position.Longitude}"))})");
                         break;
+                    case SfSwitch toggle:
+                        text.Append($"\n  ({(toggle.IsOn == true ? "on" : "off")}{(toggle.IsEnabled ? "" : ", disabled")})");
+                        break;
+                    case SfPicker wheels when wheels.IsOpen:
+                        text.Append($"\n  [wheels] {wheels.HeaderText}: {string.Join("|", (IEnumerable<object>)wheels.SelectedItem ?? new object[0])}");
+                        break;
+                    case SfTabView tabs:
+                        text.Append($"\n  | {string.Join(" | ", tabs.Children.OfType<SfTabItem>().Select(i => i.Title))} |");
+                        break;
                 }
             }
             return text.ToString();
@@ -112,8 +131,30 @@ namespace ZalriLia.Linux
             entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
         }
 
-        /// <summary>Presses the visible button with that text ("": the first one without a text).</summary>
-        public static void Click(string text) => ((IButtonController)Visible().OfType<Button>().First(b => (b.Text ?? "") == text)).SendClicked();
+        /// <summary>Presses and releases the visible button with that text ("": the first one without a text).</summary>
+        public static void Click(string text)
+        {
+            var button = (IButtonController)Visible().OfType<Button>().First(b => (b.Text ?? "") == text);
+            button.SendPressed();
+            button.SendReleased();
+            button.SendClicked();
+        }
+
+        /// <summary>Flips the n-th (from 1) visible switch of the top page, unless it is disabled.</summary>
+        public static void Toggle(int n)
+        {
+            var toggle = Visible().OfType<SfSwitch>().ElementAt(n - 1);
+            if (toggle.IsEnabled)
+                toggle.IsOn = toggle.IsOn != true;
+        }
+
+        /// <summary>Turns the open picker's wheels to these items (one per column, split by |) and presses OK.</summary>
+        public static void Wheels(string items)
+        {
+            var wheels = Visible().OfType<SfPicker>().First(p => p.IsOpen);
+            wheels.SelectedItem = new System.Collections.ObjectModel.Collection<object>(items.Split('|'));
+            wheels.ClickOk();
+        }
 
         /// <summary>Chooses that item in the visible picker that lists it.</summary>
         public static void Pick(string item) => Visible().OfType<Picker>().First(p => p.Items.Contains(item)).SelectedItem = item;
@@ -124,10 +165,10 @@ namespace ZalriLia.Linux
         /// </summary>
         public static void Tap(string text)
         {
-            Element target = Visible().First(e => e is Label label && label.Text == text || e is Button button && button.Text == text
+            Element shown = Visible().First(e => e is Label label && label.Text == text || e is Button button && button.Text == text
                 || e is App.Svg.SvgImage icon && icon.Source?.Contains(text) == true
                 || e is Syncfusion.XForms.AvatarView.SfAvatarView avatar && (avatar.ImageSource as FileImageSource)?.File.Contains(text) == true);
-            for (; target != null; target = target.Parent)
+            for (var target = shown; target != null; target = target.Parent)
             {
                 if (target is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
                 {
@@ -135,7 +176,23 @@ namespace ZalriLia.Linux
                     return;
                 }
             }
+            // Else the view drawn over it there that takes a tap, as a phone's hit test finds it.
+            var at = OnPage((VisualElement)shown).Center;
+            if (Visible().OfType<View>().LastOrDefault(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && OnPage(v).Contains(at)) is View over)
+            {
+                over.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(over);
+                return;
+            }
             throw new InvalidOperationException($"Nothing showing \"{text}\" takes a tap.");
+        }
+
+        /// <summary>An element's bounds on its page.</summary>
+        private static Rectangle OnPage(VisualElement element)
+        {
+            var bounds = element.Bounds;
+            for (var parent = element.Parent as VisualElement; parent != null && !(parent is Page); parent = parent.Parent as VisualElement)
+                bounds = bounds.Offset(parent.X, parent.Y);
+            return bounds;
         }
 
         /// <summary>Swipes open the row that shows that text, as a finger swiping it to the left.</summary>

@@ -31,6 +31,9 @@ namespace ZalriLia.Tests
             await OnMain(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false));
             await OnMain(() => { App.Resx.AppResources.Culture = App.Resx.EDCLabels.Culture = null; System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture; });
             App.ViewModels.AppViewModel.CurrentUser = null;
+            // As in a new process, no device's detail page is open.
+            App.Views.Devices.V2.DeviceDetailPage.CurrentDevice = null;
+            UIHelper.CurrentDeviceView = null;
             await Head.StartAsync();
             return run;
         }

@@ -1,0 +1,208 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+using Acr.UserDialogs;
+using Xamarin.Forms;
+using ZalriLia.App.Helpers;
+using ZalriLia.App.Resx;
+using ZalriLia.App.Services;
+using ZalriLia.App.ViewModels.Devices.Settings;
+using ZalriLia.App.Views.CView.Settings.Controls;
+using ZalriLia.App.Views.Popup;
+using ZalriLia.App.Views.Devices.V2;
+using ZalriLia.Lib;
+using ZalriLia.Lib.API;
+using ZalriLia.Linux;
+
+namespace ZalriLia.Tests
+{
+    /// <summary>
+    /// A device's detail page, opened from the list as the user does, against the simulated controllers.
+    /// </summary>
+    [Collection("ServiceBaseUrl")]
+    public class DeviceDetailTests
+    {
+        /// <summary>Signs in, waits for the device's row to show its live state, taps it and waits for its page to be drawn.</summary>
+        private static async Task<DeviceDetailPage> OpenAsync(AppRun run, string name)
+        {
+            await run.SignInAsync();
+            await AppRun.WaitFor(() => Shown(name) != null && ID4Session.LightDevices.Values.Single(d => d.DeviceName == name).Status != EnumDeviceStatus.Unknown ? "" : null);
+            await AppRun.OnMain(() => Screen.Tap(name));
+            return await AppRun.WaitFor(() => Screen.Top is DeviceDetailPage page && page.Width > 0 ? page : null);
+        }
+
+        /// <summary>The text the screen shows after the label, if it shows the label.</summary>
+        private static string Shown(string label)
+        {
+            var lines = Screen.Describe(Screen.Top).Split('\n').Select(l => l.Trim()).ToList();
+            var at = lines.IndexOf(label);
+            return at < 0 || at + 1 == lines.Count ? null : lines[at + 1];
+        }
+
+        private static Task<string> ShownAsync(string label) => AppRun.WaitFor(() => Shown(label));
+
+        private static Task<string> ShowsAsync(string text) => AppRun.WaitFor(() => Screen.Describe(Screen.Top).Contains(text) ? text : null);
+
+        /// <summary>The oldest alert open, once there is one.</summary>
+        private static Task<Xamarin.Forms.Internals.AlertArguments> AlertAsync() => AppRun.WaitFor(() => LinuxPlatform.OpenAlerts.FirstOrDefault());
+
+        /// <summary>Does what changes a value, confirms the sending and waits until it is acknowledged, with no error shown.</summary>
+        private static async Task SendAsync(Action change)
+        {
+            await AppRun.OnMain(change);
+            await AlertAsync();
+            LinuxPlatform.AnswerAlert(true);
+            await AppRun.WaitFor(() => MqttHelper.IsBusy ? null : "");
+            Assert.Empty(LinuxPlatform.OpenAlerts);
+        }
+
+        [Theory]
+        [InlineData("Well pump", "Engine temperature", "82")]
+        [InlineData("Hose reel", "Sprinkler (m)", "120")]
+        [InlineData("Booster pump", "Inverter voltage", "400")]
+        public async Task DashboardCountersAndServiceShowTheControllersValuesAndFollowThem(string device, string label, string value)
+        {
+            await using var run = await AppRun.StartAsync();
+            await OpenAsync(run, device);
+            Assert.Equal(value, await ShownAsync(label));
+            Assert.Equal((new DateTime(2099, 12, 31) - DateTime.Today).Days.ToString(), await ShownAsync(AppResources.DaysRemain));
+            var total = double.Parse(await ShownAsync("Total hours"), CultureInfo.InvariantCulture);
+            await AppRun.WaitFor(() => double.Parse(Shown("Total hours"), CultureInfo.InvariantCulture) > total ? "" : null);
+        }
+
+        [Fact]
+        public async Task WorkButtonSendsTheCommandTheStateOffersConfirmedAndAcknowledgedOrShowsItsRefusal()
+        {
+            await using var run = await AppRun.StartAsync();
+            await OpenAsync(run, "Well pump");
+
+            // running, it offers work; the controller faults before the user confirms, and refuses it
+            await AppRun.OnMain(() => Screen.Tap("play_button"));
+            await AlertAsync();
+            await run.Cloud.Simulated("20000001").FaultAsync(1);
+            await ShowsAsync("Low pressure");
+            LinuxPlatform.AnswerAlert(true);
+            Assert.Equal("Request not accepted", (await AlertAsync()).Message);
+            LinuxPlatform.AnswerAlert(true);
+
+            // alarmed, it offers the reset, which is acknowledged: the controller irrigates again
+            await AppRun.OnMain(() => Screen.Tap("reset_button"));
+            await AlertAsync();
+            LinuxPlatform.AnswerAlert(true);
+            await ShowsAsync("Irrigating");
+            await AppRun.WaitFor(() => MqttHelper.IsBusy ? null : "");
+            Assert.Empty(LinuxPlatform.OpenAlerts);
+        }
+
+        [Theory]
+        [InlineData("Well pump")]
+        [InlineData("Booster pump")]
+        public async Task PumpParametersFromTheDashboardAreSentAcknowledgedAndShown(string name)
+        {
+            await using var run = await AppRun.StartAsync();
+            await OpenAsync(run, name);
+
+            // the irrigation time is 1 to 1440 min: 0 is refused with the limits, and nothing is sent
+            await AppRun.OnMain(() => { Screen.Tap("Working time (min)"); Screen.Wheels("0|0|0|0|0"); });
+            Assert.Contains("Min: 1", (await AlertAsync()).Message);
+            LinuxPlatform.AnswerAlert(true);
+
+            await SendAsync(() => { Screen.Tap("Working time (min)"); Screen.Wheels("0|0|0|9|0"); });
+            await SendAsync(() => Screen.Toggle(1));
+            await SendAsync(() => { Screen.Tap("A1"); Screen.Wheels("2, PROGRAM 2"); });
+            var device = DeviceDetailPage.CurrentDevice;
+            await AppRun.WaitFor(() => device.GetValue<ushort>("workingTime") == 90 && device.GetValue<bool>("stopCycles") && Shown("Working time (min)") == "90" ? Shown("A2") : null);
+            Assert.Equal("(on)", Shown("Stop cycles"));
+        }
+
+        [Fact]
+        public async Task IrrigationMachineModeFromTheDashboardIsSentAcknowledgedAndShown()
+        {
+            await using var run = await AppRun.StartAsync();
+            await OpenAsync(run, "Hose reel");
+            await SendAsync(() => { Screen.Tap("Automatic"); Screen.Wheels("MANUAL"); });
+            await ShowsAsync("Manual");
+            Assert.Equal(0x55, DeviceDetailPage.CurrentDevice.GetValue<byte>("mode"));
+        }
+
+        [Fact]
+        public async Task ProgramRenamedAndEditedInItsTabIsSentAcknowledgedAndShown()
+        {
+            await using var run = await AppRun.StartAsync();
+            await OpenAsync(run, "Well pump");
+            await AppRun.OnMain(() => Screen.Tab(AppResources.Programs));
+            await ShowsAsync("AUTOMATIC PROGRAM 1");
+            await AppRun.OnMain(() => { Screen.Tap("AUTOMATIC PROGRAM 1"); Screen.Tap("PROGRAM 1"); });
+            await AppRun.WaitFor(() => UserDialogs.Instance.Current);
+            UserDialogs.Instance.Answer(true, "Night");
+
+            // the irrigation time is 1 to 1440 min: 0 is refused with the limits
+            await AppRun.OnMain(() => { Screen.Tap("120"); Screen.Wheels("0|0|0|0"); });
+            Assert.Contains("Max: 1440", (await AlertAsync()).Message);
+            LinuxPlatform.AnswerAlert(true);
+
+            await AppRun.OnMain(() => { Screen.Tap("120"); Screen.Wheels("0|0|9|0"); });
+            await SendAsync(() => Screen.Click(AppResources.Send));
+            var program = DeviceDetailPage.CurrentDevice.GetStructure(EnumMqttDefaultTopics.OBJ_PROGRAM_1);
+            await AppRun.WaitFor(() => program.GetValue("programName") == "NIGHT" && program.GetValue("A03") == 90 ? "" : null);
+            await AppRun.OnMain(() => Screen.Tab(AppResources.lblRunTime));
+            Assert.Equal("NIGHT", await ShownAsync("A1"));
+        }
+
+        [Fact]
+        public async Task IrrigationMachineProgramIsEditedSentAndAcknowledged()
+        {
+            await using var run = await AppRun.StartAsync();
+            await OpenAsync(run, "Hose reel");
+            await AppRun.OnMain(() => Screen.Tab(AppResources.Programs));
+            await ShowsAsync("25.0");
+            await AppRun.OnMain(() => { Screen.Tap("25.0"); Screen.Wheels("3|0|.|0"); });
+            await SendAsync(() => Screen.Click(AppResources.Send));
+            await AppRun.WaitFor(() => DeviceDetailPage.CurrentDevice.GetValue<double>("p_speed_1", EnumMqttDefaultTopics.OBJ_MANUAL) == 30 ? "" : null);
+        }
+
+        [Fact]
+        public async Task DiagnosticsShowTheWorkingStateAndTheWarningsPopupListsTheActiveWarnings()
+        {
+            await using var run = await AppRun.StartAsync();
+            var page = await OpenAsync(run, "Well pump");
+            await AppRun.OnMain(() => Screen.Tab(AppResources.Diagnostic));
+            await ShowsAsync("Obstacle sensor");
+            // the working state has WiFi, its signal and MQTT on, the WiFi network and Ethernet off
+            var off = Color.FromHex(AppTheme.AlarmColorHex);
+            Assert.Equal(new[] { Color.Green, Color.Green, off, Color.Green, off }, await AppRun.OnMain(() =>
+                page.Descendants().OfType<DiagnosticFieldView>().Take(5).Select(v => ((DiagnostiViewModel)v.BindingContext).IconColor).ToArray()));
+
+            // stopped from another phone, it signals two warnings: the popup lists them and follows them
+            var rest = new RestService();
+            await rest.SendCommandAsync((await rest.LoginAsync("owner@farm.example", "Irrigate25")).Message, "20000001", new LibMqttDataCommand(EnumCMDIndex.OPTION_STOP));
+            await run.Cloud.Simulated("20000001").FaultAsync(0, 0b11);
+            await AppRun.WaitFor(() => Shown("Stand-by") == "2" ? "" : null);
+            await AppRun.OnMain(() => Screen.Tap("Stand-by"));
+            await AppRun.PageAsync<ID4PopUp>();
+            Assert.Equal("Low fuel", await ShownAsync("Low battery"));
+            await run.Cloud.Simulated("20000001").FaultAsync(0, 0b01);
+            await AppRun.WaitFor(() => Shown("Low battery") == "<OK>" ? "" : null);
+            await AppRun.OnMain(() => Screen.Click("OK"));
+            await AppRun.PageAsync<DeviceDetailPage>();
+        }
+
+        [Fact]
+        public async Task ExpiredDeviceShowsTheExpiredPanelNoTabsAndSendsNothing()
+        {
+            await using var run = await AppRun.StartAsync();
+            var sent = 0;
+            run.Cloud.CommandReceived += (serial, cmd) => sent++;
+            run.Cloud.SetupReceived += (serial, obj, setup, clientId) => sent++;
+            await OpenAsync(run, "Old pump");
+            await ShowsAsync(AppResources.DeviceExpired);
+            await AppRun.OnMain(() => Screen.Tap("play_button"));
+            await Task.Delay(1000);
+            Assert.DoesNotContain(AppResources.lblRunTime, await AppRun.OnMain(() => Screen.Describe(Screen.Top)));
+            Assert.Empty(LinuxPlatform.OpenAlerts);
+            Assert.Equal(0, sent);
+        }
+    }
+}
