@@ -105,7 +105,7 @@ namespace ZalriLia.Tests
             Assert.Null(Acr.UserDialogs.UserDialogs.Instance.Current);
         }
 
-        [Fact(Skip = "Blocked: the detail page does not open yet, its dashboards throw while they are built (#21)")]
+        [Fact]
         public async Task RenamedDeviceShowsItsNewNameInTheList()
         {
             await using var run = await ListAsync();
