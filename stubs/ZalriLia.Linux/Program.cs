@@ -29,8 +29,33 @@ namespace ZalriLia.Linux
         /// <summary>Creates the app on the main thread and starts it.</summary>
         public static Task<App.App> StartAsync() => LinuxPlatform.Main.InvokeAsync(() =>
         {
+            // As on a phone, an app started before has been closed: its popups and pages are gone.
+            Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync();
+            if (Application.Current?.MainPage != null)
+                foreach (var page in Screen.Elements(Application.Current.MainPage).OfType<Page>().ToList())
+                    page.SendDisappearing();
             var app = new App.App();
             Application.Current = app;
+            // As a phone's platform does for what it renders, each view is platform-enabled (so that
+            // a page's alerts are shown, not kept pending) and each page is laid out on the screen.
+            void Enable(Element root)
+            {
+                foreach (var view in Screen.Elements(root).OfType<VisualElement>().ToList())
+                    ((IVisualElementController)view).IsPlatformEnabled = true;
+                foreach (var page in Screen.Elements(root).OfType<Page>().ToList())
+                {
+                    page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+                    // The page a navigation leaves gets its disappearing, the page it shows its appearing.
+                    if (page is NavigationPage navigation)
+                    {
+                        navigation.Pushed += (s, e) => { navigation.Navigation.NavigationStack.Reverse().ElementAt(1).SendDisappearing(); e.Page.SendAppearing(); };
+                        navigation.Popped += (s, e) => { e.Page.SendDisappearing(); navigation.CurrentPage.SendAppearing(); };
+                    }
+                }
+            }
+            Enable(app);
+            app.DescendantAdded += (s, e) => { if (e.Element is Page) Enable(e.Element); };
+            app.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Enable(app); };
             app.SendStart();
             // As a phone's renderer does, the page shown gets its appearing and disappearing.
             app.PropertyChanging += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) app.MainPage?.SendDisappearing(); };
