@@ -92,7 +92,7 @@ namespace ZalriLia.Linux
             Head.StartAsync().Wait();
             Device.StartTimer(TimeSpan.FromMilliseconds(300), () => { Screen.Refresh(); return true; });
 
-            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | quit");
+            Console.WriteLine("Commands: enter N TEXT | click TEXT | tap TEXT | menu | prompt TEXT|cancel | confirm yes|no | alert yes|no | swipe TEXT | switch N | back | quit");
             string line;
             while ((line = Console.ReadLine()) != null && line != "quit")
             {
@@ -133,6 +133,15 @@ namespace ZalriLia.Linux
                     break;
                 case "alert" when parts.Length > 1:
                     LinuxPlatform.AnswerAlert(parts[1] == "yes");
+                    break;
+                case "swipe" when parts.Length > 1:
+                    Screen.Swipe(string.Join(" ", parts.Skip(1)));
+                    break;
+                case "back":
+                    Application.Current.MainPage.SendBackButtonPressed();
+                    break;
+                case "switch" when parts.Length > 1:
+                    Screen.Toggle(int.Parse(parts[1]));
                     break;
                 default:
                     Console.WriteLine("?");

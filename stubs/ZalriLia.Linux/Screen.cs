@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using Acr.UserDialogs;
 using Rg.Plugins.Popup.Services;
+using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
 
 namespace ZalriLia.Linux
@@ -49,7 +50,7 @@ namespace ZalriLia.Linux
         public static IEnumerable<Element> Elements(Element root)
         {
             yield return root;
-            foreach (var child in ((IElementController)root).LogicalChildren.ToList())
+            foreach (var child in ((IElementController)root).LogicalChildren.Concat(Shown(root)).ToList())
                 foreach (var element in Elements(child))
                     yield return element;
         }
@@ -72,6 +73,9 @@ namespace ZalriLia.Linux
                     case Button button:
                         text.Append($"\n  <{button.Text}>");
                         break;
+                    case SfSwitch toggle:
+                        text.Append($"\n  ({(toggle.IsOn == true ? "on" : "off")}{(toggle.IsEnabled ? "" : ", disabled")})");
+                        break;
                 }
             }
             return text.ToString();
@@ -91,17 +95,51 @@ namespace ZalriLia.Linux
         /// </summary>
         public static void Tap(string text)
         {
-            Element target = Visible().First(e => e is Label label && label.Text == text || e is Button button && button.Text == text
-                || e is App.Svg.SvgImage icon && icon.Source?.Contains(text) == true);
+            Element target = Showing(text);
             for (; target != null; target = target.Parent)
             {
                 if (target is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
                 {
-                    tap.SendTapped(view);
+                    // A disabled view takes no tap.
+                    if (view.IsEnabled)
+                        tap.SendTapped(view);
                     return;
                 }
             }
             throw new InvalidOperationException($"Nothing showing \"{text}\" takes a tap.");
+        }
+
+        private static Element Showing(string text) => Visible().First(e => e is Label label && label.Text == text || e is Button button && button.Text == text
+            || e is App.Svg.SvgImage icon && icon.Source?.Contains(text) == true);
+
+        /// <summary>
+        /// What a renderer shows besides the logical children: a page's title view, a list's cells and
+        /// the right items of a row swiped open.
+        /// </summary>
+        private static IEnumerable<Element> Shown(Element root) => root switch
+        {
+            Page page when NavigationPage.GetTitleView(page) is View title => new[] { title },
+            ListView list => list.TemplatedItems,
+            SwipeView swipe when ((ISwipeViewController)swipe).IsOpen => swipe.RightItems.OfType<Element>(),
+            _ => Enumerable.Empty<Element>()
+        };
+
+        /// <summary>Swipes open the row that shows that text, revealing its right items.</summary>
+        public static void Swipe(string text)
+        {
+            var target = Showing(text);
+            while (!(target is SwipeView))
+                target = target.Parent;
+            ((ISwipeViewController)target).SendSwipeStarted(new SwipeStartedEventArgs(SwipeDirection.Left));
+            ((ISwipeViewController)target).IsOpen = true;
+        }
+
+        /// <summary>Flips the n-th (from 1) visible switch of the top page, unless it is disabled.</summary>
+        public static void Toggle(int n)
+        {
+            var toggle = Visible().OfType<SfSwitch>().ElementAt(n - 1);
+            if (toggle.IsEnabled)
+                toggle.IsOn = toggle.IsOn != true;
         }
 
         /// <summary>Prints the top page when what it shows has changed since the last print.</summary>
