@@ -68,6 +68,7 @@ namespace ZalriLia.App.ViewModels.Devices
             AdvancedSettings = other.AdvancedSettings;
             ManufacturerSettings = other.ManufacturerSettings;
             UserSettings = other.UserSettings;
+            RunSettings = other.RunSettings;
             StructVersion = other.StructVersion;
             ExpiringDate = other.ExpiringDate;
             Networking = other.Networking;
