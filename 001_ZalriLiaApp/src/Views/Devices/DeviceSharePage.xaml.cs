@@ -46,6 +46,14 @@ namespace ZalriLia.App.Views.Devices
             CurrentSharePage = this;
         }
 
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            // The device was made current only for this page's rows; left set, it would make every
+            // later device list load fail (see ID4Device.Warnings).
+            DeviceDetailPage.CurrentDevice = null;
+        }
+
         private void btnSetup_Tap(object sender, EventArgs e)
         {
             var config = new Acr.UserDialogs.PromptConfig();
