@@ -55,6 +55,9 @@ namespace ZalriLia.Tests
             await PageAsync<App.Views.Logon.AskForLoginPage>();
             await OnMain(() => Screen.Click(App.Resx.AppResources.lblLogin));
             await PageAsync<App.Views.Logon.LoginPage>();
+            // A user takes a moment to type: the page's own start (stored credentials read, and a sign-in
+            // with them if there are any) is over before he signs in, or both sign in at once.
+            await Task.Delay(300);
             await OnMain(() =>
             {
                 Screen.Enter(1, user);
