@@ -29,6 +29,11 @@ namespace ZalriLia.Linux
         /// <summary>Creates the app on the main thread and starts it.</summary>
         public static Task<App.App> StartAsync() => LinuxPlatform.Main.InvokeAsync(() =>
         {
+            // As on a phone, an app started before has been closed: its popups and pages are gone.
+            Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync();
+            if (Application.Current?.MainPage != null)
+                foreach (var page in Screen.Elements(Application.Current.MainPage).OfType<Page>().ToList())
+                    page.SendDisappearing();
             var app = new App.App();
             Application.Current = app;
             // As a renderer does, a flyout page that appears shows its detail, a navigation page the page each push or

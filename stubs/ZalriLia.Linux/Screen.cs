@@ -69,10 +69,13 @@ namespace ZalriLia.Linux
 
         private static readonly ConditionalWeakTable<object, View> _Cells = new ConditionalWeakTable<object, View>();
 
-        /// <summary>What a renderer draws for a collection view: a cell of its item template for each item.</summary>
-        private static IEnumerable<Element> Cells(Element root) => root is CollectionView list && list.ItemsSource != null
-            ? list.ItemsSource.Cast<object>().Select(item => _Cells.GetValue(item, i => new ContentView { Content = (View)list.ItemTemplate.CreateContent(), BindingContext = i }))
-            : Enumerable.Empty<Element>();
+        /// <summary>What a renderer draws for a collection or list view: a cell of its item template for each item.</summary>
+        private static IEnumerable<Element> Cells(Element root) => root switch
+        {
+            CollectionView list when list.ItemsSource != null => list.ItemsSource.Cast<object>().Select(item => _Cells.GetValue(item, i => new ContentView { Content = (View)list.ItemTemplate.CreateContent(), BindingContext = i })),
+            ListView list => list.TemplatedItems,
+            _ => Enumerable.Empty<Element>()
+        };
 
         /// <summary>Shown: visible, and so is everything it lies in.</summary>
         private static bool Shown(Element element) => element == null || (!(element is VisualElement visual) || visual.IsVisible) && Shown(element.Parent);
@@ -172,7 +175,9 @@ namespace ZalriLia.Linux
             {
                 if (target is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
                 {
-                    tap.SendTapped(view);
+                    // A disabled view takes no tap.
+                    if (view.IsEnabled)
+                        tap.SendTapped(view);
                     return;
                 }
             }
