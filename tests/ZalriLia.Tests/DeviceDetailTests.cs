@@ -54,6 +54,8 @@ namespace ZalriLia.Tests
             await AppRun.OnMain(change);
             await AlertAsync();
             LinuxPlatform.AnswerAlert(true);
+            // the sending begins (it waits at least a second for the answer), then ends
+            await AppRun.WaitFor(() => MqttHelper.IsBusy ? "" : null);
             await AppRun.WaitFor(() => MqttHelper.IsBusy ? null : "");
             Assert.Empty(LinuxPlatform.OpenAlerts);
         }
