@@ -105,6 +105,8 @@ namespace ZalriLia.Tests
         {
             await using var run = await AppRun.StartAsync();
             await OpenAsync(run, name);
+            // what is sent is the whole setting object: it has to have come from the controller first
+            await AppRun.WaitFor(() => DeviceDetailPage.CurrentDevice.GetValue<byte>("mode", EnumMqttDefaultTopics.D07) == 0xAA ? "" : null);
 
             // the irrigation time is 1 to 1440 min: 0 is refused with the limits, and nothing is sent
             await AppRun.OnMain(() => { Screen.Tap("Working time (min)"); Screen.Wheels("0|0|0|0|0"); });
