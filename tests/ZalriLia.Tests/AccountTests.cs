@@ -36,12 +36,6 @@ namespace ZalriLia.Tests
             await AppRun.WaitFor(() => Screen.Top is HomePage home && Screen.Describe(home).Contains("20000001") ? home : null);
         }
 
-        private static Task MenuAsync(string item) => AppRun.OnMain(() =>
-        {
-            ((FlyoutPage)Application.Current.MainPage).IsPresented = true;
-            Screen.Tap(item);
-        });
-
         /// <summary>Fills the visible entries in order with all but the last, then clicks the button named last.</summary>
         private static Task Act(params string[] entries) => AppRun.OnMain(() =>
         {
@@ -140,7 +134,7 @@ namespace ZalriLia.Tests
         {
             await using var run = await AppRun.StartAsync();
             await SignedInAsync(run);
-            await MenuAsync(AppResources.PasswordChange);
+            await AppRun.MenuAsync(AppResources.PasswordChange);
             var popup = await AppRun.PageAsync<PasswordChange>();
             await Act("Irrigate2", "Harvest2025", "Harvest2025", AppResources.lblSave);
             await AppRun.WaitFor(() => Screen.Describe(popup).Contains(AppResources.OldPasswordWrong) ? "" : null);
@@ -157,7 +151,7 @@ namespace ZalriLia.Tests
         {
             await using var run = await AppRun.StartAsync();
             await SignedInAsync(run);
-            await MenuAsync(AppResources.lblLogout);
+            await AppRun.MenuAsync(AppResources.lblLogout);
             await AnswerAlertAsync(AppResources.LogOut);
             await AppRun.PageAsync<LoginPage>();
             Assert.Empty(DatabaseHelper.GetEtcValue<string>("LastUser", null));
@@ -176,7 +170,7 @@ namespace ZalriLia.Tests
             run.Cloud.ExpireTokens();
             AppViewModel.CurrentUser.TokenExpire = DateTime.Now.AddHours(-1);
 
-            await MenuAsync(AppResources.lblProfile);
+            await AppRun.MenuAsync(AppResources.lblProfile);
             await AppRun.PageAsync<ProfilePage>();
             await Act(AppResources.lblSave);
             await AppRun.PageAsync<HomePage>();

@@ -27,8 +27,7 @@ namespace ZalriLia.Tests
             LinuxSQLite.DataFolder = Path.Combine(Path.GetTempPath(), "zalrilia-tests", Guid.NewGuid().ToString("N"));
             lock (LinuxPlatform.OpenAlerts) LinuxPlatform.OpenAlerts.Clear();
             App.Views.HomePage.IsInitialized = false; // as in a new process: the profile loads again
-            // As in a new process: no popup open, nobody signed in, no language chosen.
-            await OnMain(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false));
+            // As in a new process (the head closes the earlier app's popups): nobody signed in, no language chosen.
             await OnMain(() => { App.Resx.AppResources.Culture = App.Resx.EDCLabels.Culture = null; System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture; });
             App.ViewModels.AppViewModel.CurrentUser = null;
             // As in a new process, no device's detail page is open.

@@ -43,8 +43,6 @@ namespace ZalriLia.Tests
 
         private static Task<string> ShownAsync(string label) => AppRun.WaitFor(() => Shown(label));
 
-        private static Task<string> ShowsAsync(string text) => AppRun.WaitFor(() => Screen.Describe(Screen.Top).Contains(text) ? text : null);
-
         /// <summary>The oldest alert open, once there is one.</summary>
         private static Task<Xamarin.Forms.Internals.AlertArguments> AlertAsync() => AppRun.WaitFor(() => LinuxPlatform.OpenAlerts.FirstOrDefault());
 
@@ -84,7 +82,7 @@ namespace ZalriLia.Tests
             await AppRun.OnMain(() => Screen.Tap("play_button"));
             await AlertAsync();
             await run.Cloud.Simulated("20000001").FaultAsync(1);
-            await ShowsAsync("Low pressure");
+            await AppRun.ShowsAsync("Low pressure");
             LinuxPlatform.AnswerAlert(true);
             Assert.Equal("Request not accepted", (await AlertAsync()).Message);
             LinuxPlatform.AnswerAlert(true);
@@ -93,7 +91,7 @@ namespace ZalriLia.Tests
             await AppRun.OnMain(() => Screen.Tap("reset_button"));
             await AlertAsync();
             LinuxPlatform.AnswerAlert(true);
-            await ShowsAsync("Irrigating");
+            await AppRun.ShowsAsync("Irrigating");
             await AppRun.WaitFor(() => MqttHelper.IsBusy ? null : "");
             Assert.Empty(LinuxPlatform.OpenAlerts);
         }
@@ -127,7 +125,7 @@ namespace ZalriLia.Tests
             await using var run = await AppRun.StartAsync();
             await OpenAsync(run, "Hose reel");
             await SendAsync(() => { Screen.Tap("Automatic"); Screen.Wheels("MANUAL"); });
-            await ShowsAsync("Manual");
+            await AppRun.ShowsAsync("Manual");
             Assert.Equal(0x55, DeviceDetailPage.CurrentDevice.GetValue<byte>("mode"));
         }
 
@@ -137,7 +135,7 @@ namespace ZalriLia.Tests
             await using var run = await AppRun.StartAsync();
             await OpenAsync(run, "Well pump");
             await AppRun.OnMain(() => Screen.Tab(AppResources.Programs));
-            await ShowsAsync("AUTOMATIC PROGRAM 1");
+            await AppRun.ShowsAsync("AUTOMATIC PROGRAM 1");
             await AppRun.OnMain(() => { Screen.Tap("AUTOMATIC PROGRAM 1"); Screen.Tap("PROGRAM 1"); });
             await AppRun.WaitFor(() => UserDialogs.Instance.Current);
             UserDialogs.Instance.Answer(true, "Night");
@@ -161,7 +159,7 @@ namespace ZalriLia.Tests
             await using var run = await AppRun.StartAsync();
             await OpenAsync(run, "Hose reel");
             await AppRun.OnMain(() => Screen.Tab(AppResources.Programs));
-            await ShowsAsync("25.0");
+            await AppRun.ShowsAsync("25.0");
             await AppRun.OnMain(() => { Screen.Tap("25.0"); Screen.Wheels("3|0|.|0"); });
             await SendAsync(() => Screen.Click(AppResources.Send));
             await AppRun.WaitFor(() => DeviceDetailPage.CurrentDevice.GetValue<double>("p_speed_1", EnumMqttDefaultTopics.OBJ_MANUAL) == 30 ? "" : null);
@@ -173,7 +171,7 @@ namespace ZalriLia.Tests
             await using var run = await AppRun.StartAsync();
             var page = await OpenAsync(run, "Well pump");
             await AppRun.OnMain(() => Screen.Tab(AppResources.Diagnostic));
-            await ShowsAsync("Obstacle sensor");
+            await AppRun.ShowsAsync("Obstacle sensor");
             // the working state has WiFi, its signal and MQTT on, the WiFi network and Ethernet off
             var off = Color.FromHex(AppTheme.AlarmColorHex);
             Assert.Equal(new[] { Color.Green, Color.Green, off, Color.Green, off }, await AppRun.OnMain(() =>
@@ -201,7 +199,7 @@ namespace ZalriLia.Tests
             run.Cloud.CommandReceived += (serial, cmd) => sent++;
             run.Cloud.SetupReceived += (serial, obj, setup, clientId) => sent++;
             await OpenAsync(run, "Old pump");
-            await ShowsAsync(AppResources.DeviceExpired);
+            await AppRun.ShowsAsync(AppResources.DeviceExpired);
             await AppRun.OnMain(() => Screen.Tap("play_button"));
             await Task.Delay(1000);
             Assert.DoesNotContain(AppResources.lblRunTime, await AppRun.OnMain(() => Screen.Describe(Screen.Top)));

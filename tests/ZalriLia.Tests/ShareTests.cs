@@ -66,8 +66,7 @@ namespace ZalriLia.Tests
         private static async Task PromptAsync(string text)
         {
             await AppRun.OnMain(() => Screen.Tap("add.svg"));
-            await AppRun.WaitFor(() => UserDialogs.Instance.Current);
-            await AppRun.OnMain(() => UserDialogs.Instance.Answer(text != null, text));
+            await AppRun.PromptAsync(text);
         }
 
         [Fact]
