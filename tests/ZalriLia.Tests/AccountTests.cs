@@ -59,10 +59,12 @@ namespace ZalriLia.Tests
             await AppRun.OnMain(() => Screen.Pick("Deutsch"));
             await AppRun.WaitFor(() => DatabaseHelper.GetEtcValue<byte>("Language", 255) == 4 ? AppResources.LanguageId : null);
             Assert.Equal("4", await AppRun.OnMain(() => AppResources.LanguageId));
+            await AppRun.ShowsAsync("Anmelden");
 
             await run.RestartAsync();
             var page = await AppRun.PageAsync<AskForLoginPage>();
             Assert.Equal("Deutsch", page.FindByName<Picker>("Language").SelectedItem);
+            Assert.Equal("Anmelden", page.FindByName<Button>("btnLogin").Text);
             Assert.Equal(4, AppViewModel.CurrentLanguage);
         }
 
