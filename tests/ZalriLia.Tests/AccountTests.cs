@@ -85,6 +85,17 @@ namespace ZalriLia.Tests
         }
 
         [Fact]
+        public async Task SignInWithNoServiceReachedShowsTheConnectionError()
+        {
+            await using var run = await AppRun.StartAsync();
+            ConstantHelper.ServiceBaseUrl = "http://127.0.0.1:1"; // the head started with an address where nothing listens
+            await run.RestartAsync();
+            await run.SignInAsync();
+            await AnswerAlertAsync(AppResources.ConnectionError);
+            await AppRun.PageAsync<LoginPage>();
+        }
+
+        [Fact]
         public async Task ResetPasswordMailsATemporaryOneThatMustBeChangedAtSignIn()
         {
             await using var run = await AppRun.StartAsync();
