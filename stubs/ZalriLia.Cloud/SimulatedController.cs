@@ -142,7 +142,7 @@ namespace ZalriLia.Cloud
                     _SetState(EnumDeviceStatus.Running);
                     break;
                 case EnumCMDIndex.OPTION_STOP when status == EnumDeviceStatus.Running:
-                case EnumCMDIndex.CMD_EMERGENCY when status == EnumDeviceStatus.Running:
+                case EnumCMDIndex.CMD_EMERGENCY when status == EnumDeviceStatus.Alarming || status == EnumDeviceStatus.Restoring:
                     _SetState(EnumDeviceStatus.StandBy);
                     break;
                 case EnumCMDIndex.ALARM_RESET when status == EnumDeviceStatus.Alarm:

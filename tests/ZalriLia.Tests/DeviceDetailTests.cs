@@ -94,6 +94,13 @@ namespace ZalriLia.Tests
             await AppRun.ShowsAsync("Irrigating");
             await AppRun.WaitFor(() => MqttHelper.IsBusy ? null : "");
             Assert.Empty(LinuxPlatform.OpenAlerts);
+
+            // stopping on an alarm, it offers the emergency stop, which is acknowledged: the controller stands by
+            await AppRun.OnMain(() => Application.Current.MainPage.SendBackButtonPressed());
+            await AppRun.OnMain(() => Screen.Tap("Ditch pump"));
+            await AppRun.WaitFor(() => Screen.Top is DeviceDetailPage && DeviceDetailPage.CurrentDevice?.Serial == "20000004" ? "" : null);
+            await SendAsync(() => Screen.Tap("stop_button"));
+            await AppRun.ShowsAsync("Stand-by");
         }
 
         [Theory]
