@@ -15,8 +15,8 @@ namespace Syncfusion.XForms.ComboBox
 
     /// <summary>
     /// SelectedItem binds two-way; a change raises SelectionChanged and shows the item's
-    /// DisplayMemberPath value as Text. Closing the drop-down (IsDropDownOpen) raises
-    /// DropDownClosed.
+    /// DisplayMemberPath value as Text, and so does the first drawing for the item bound before.
+    /// Closing the drop-down (IsDropDownOpen) raises DropDownClosed.
     /// </summary>
     public class SfComboBox : View
     {
@@ -99,6 +99,19 @@ namespace Syncfusion.XForms.ComboBox
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
 
         public event EventHandler DropDownClosed;
+
+        private bool _Drawn;
+
+        /// <summary>
+        /// As the native control does when it is first drawn, the item bound before then is raised as a selection.
+        /// </summary>
+        protected override void OnSizeAllocated(double width, double height)
+        {
+            base.OnSizeAllocated(width, height);
+            if (!_Drawn && SelectedItem != null)
+                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(SelectedItem));
+            _Drawn = true;
+        }
 
         private void OnSelectedItemChanged(object item)
         {

@@ -1,5 +1,5 @@
 // Plain stand-in for the phone's renderer: it shows the page on top as text (its type, then the
-// texts of its labels, entries and buttons) whenever that changes.
+// texts of its labels, entries and buttons, and the icons that take a tap) whenever that changes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,6 +9,8 @@ using Acr.UserDialogs;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.SfPicker.XForms;
 using Syncfusion.XForms.Buttons;
+using Syncfusion.XForms.ComboBox;
+using Syncfusion.XForms.MaskedEdit;
 using Syncfusion.XForms.TabView;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
@@ -95,6 +97,15 @@ namespace ZalriLia.Linux
                     case InputView entry:
                         text.Append($"\n  [{entry.Text ?? entry.Placeholder}]");
                         break;
+                    case SfMaskedEdit masked:
+                        text.Append($"\n  [{masked.Value ?? (masked.Parent as Syncfusion.XForms.TextInputLayout.SfTextInputLayout)?.Hint}]");
+                        break;
+                    case SfComboBox combo:
+                        text.Append($"\n  {{{combo.Text ?? combo.SelectedItem}}}");
+                        break;
+                    case App.Svg.SvgImage icon when icon.Source != null && Tappable(icon) != null:
+                        text.Append($"\n  (icon {icon.Source.Split('.').Reverse().ElementAt(1)})");
+                        break;
                     case Syncfusion.XForms.AvatarView.SfAvatarView avatar:
                         text.Append($"\n  {{{(avatar.ImageSource as FileImageSource)?.File ?? avatar.ImageSource?.GetType().Name}}}");
                         break;
@@ -123,13 +134,23 @@ namespace ZalriLia.Linux
 
         private static List<VisualElement> Visible() => Elements(Top).OfType<VisualElement>().Where(Shown).ToList();
 
-        /// <summary>Types into the n-th (from 1) visible entry or search box of the top page.</summary>
-        public static void Enter(int n, string text) => Visible().OfType<InputView>().ElementAt(n - 1).Text = text;
+        /// <summary>The n-th (from 1) of the top page's visible entries, search boxes and masked edits, in their on-screen order.</summary>
+        private static VisualElement Input(int n) => Visible().Where(v => v is InputView || v is SfMaskedEdit).ElementAt(n - 1);
 
-        /// <summary>Focus goes into the n-th (from 1) visible entry of the top page and leaves it, as the user taps in and away.</summary>
+        /// <summary>Types into the n-th (from 1) entry, search box or masked edit.</summary>
+        public static void Enter(int n, string text)
+        {
+            var input = Input(n);
+            if (input is SfMaskedEdit masked)
+                masked.Value = text;
+            else
+                ((InputView)input).Text = text;
+        }
+
+        /// <summary>Focus goes into the n-th (from 1) entry and leaves it, as the user taps in and away.</summary>
         public static void Leave(int n)
         {
-            var entry = (IVisualElementController)Visible().OfType<Entry>().ElementAt(n - 1);
+            var entry = (IVisualElementController)Input(n);
             entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
             entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
         }
@@ -159,8 +180,27 @@ namespace ZalriLia.Linux
             wheels.ClickOk();
         }
 
-        /// <summary>Chooses that item in the visible picker that lists it.</summary>
-        public static void Pick(string item) => Visible().OfType<Picker>().First(p => p.Items.Contains(item)).SelectedItem = item;
+        /// <summary>Chooses that item in the visible picker or combo box (by the text it shows of its items) that lists it.</summary>
+        public static void Pick(string item)
+        {
+            if (Visible().OfType<Picker>().FirstOrDefault(p => p.Items.Contains(item)) is Picker picker)
+            {
+                picker.SelectedItem = item;
+                return;
+            }
+            string Shows(SfComboBox combo, object i) => (combo.DisplayMemberPath == null ? i : i.GetType().GetProperty(combo.DisplayMemberPath).GetValue(i))?.ToString();
+            var box = Visible().OfType<SfComboBox>().First(c => c.DataSource?.Cast<object>().Any(i => Shows(c, i) == item) == true);
+            box.SelectedItem = box.DataSource.Cast<object>().First(i => Shows(box, i) == item);
+        }
+
+        /// <summary>The nearest element up its tree that takes a tap, if any.</summary>
+        private static View Tappable(Element shown)
+        {
+            for (var target = shown; target != null; target = target.Parent)
+                if (target is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+                    return view;
+            return null;
+        }
 
         /// <summary>
         /// Taps what shows that text (a label, a button, or an icon or avatar whose file contains it), on the
@@ -171,15 +211,12 @@ namespace ZalriLia.Linux
             Element shown = Visible().First(e => e is Label label && label.Text == text || e is Button button && button.Text == text
                 || e is App.Svg.SvgImage icon && icon.Source?.Contains(text) == true
                 || e is Syncfusion.XForms.AvatarView.SfAvatarView avatar && (avatar.ImageSource as FileImageSource)?.File.Contains(text) == true);
-            for (var target = shown; target != null; target = target.Parent)
+            if (Tappable(shown) is View view)
             {
-                if (target is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
-                {
-                    // A disabled view takes no tap.
-                    if (view.IsEnabled)
-                        tap.SendTapped(view);
-                    return;
-                }
+                // A disabled view takes no tap.
+                if (view.IsEnabled)
+                    view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
+                return;
             }
             // Else the view drawn over it there that takes a tap, as a phone's hit test finds it.
             var at = OnPage((VisualElement)shown).Center;

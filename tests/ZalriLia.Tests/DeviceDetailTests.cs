@@ -188,7 +188,7 @@ namespace ZalriLia.Tests
             var rest = new RestService();
             await rest.SendCommandAsync((await rest.LoginAsync("owner@farm.example", "Irrigate25")).Message, "20000001", new LibMqttDataCommand(EnumCMDIndex.OPTION_STOP));
             await run.Cloud.Simulated("20000001").FaultAsync(0, 0b11);
-            await AppRun.WaitFor(() => Shown("Stand-by") == "2" ? "" : null);
+            await AppRun.ShowsAsync("Stand-by\n  (icon warning)\n  2");
             await AppRun.OnMain(() => Screen.Tap("Stand-by"));
             await AppRun.PageAsync<ID4PopUp>();
             Assert.Equal("Low fuel", await ShownAsync("Low battery"));

@@ -125,11 +125,9 @@ namespace ZalriLia.Tests
         {
             await using var run = await ListAsync();
 
-            await AppRun.OnMain(() =>
-            {
-                Screen.Swipe("Canal pump");
-                Screen.Tap("trash");
-            });
+            await AppRun.OnMain(() => Screen.Swipe("Canal pump"));
+            await AppRun.ShowsAsync("(icon bell_outline)\n  (icon Share_filled)\n  (icon linking)\n  (icon trash)");
+            await AppRun.OnMain(() => Screen.Tap("trash"));
             Assert.Equal(AppResources.UnlinkWarning, await AppRun.AlertAsync());
             await AppRun.WaitFor(() => Screen.Describe(Screen.Top) is var s && s.Contains("Well pump") && !s.Contains("Canal pump") ? s : null);
         }

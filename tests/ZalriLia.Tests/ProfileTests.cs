@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Newtonsoft.Json.Linq;
@@ -38,16 +39,19 @@ namespace ZalriLia.Tests
             await using var run = await SignedInAsync();
             await AppRun.MenuAsync(AppResources.lblProfile);
             await AppRun.PageAsync<ProfilePage>();
-            await AppRun.OnMain(() => { Screen.Enter(2, "Mario"); Screen.Enter(5, "Via Roma 1"); Screen.Click(AppResources.lblSave); });
+            await AppRun.OnMain(() => { Screen.Enter(2, "Mario"); Screen.Pick("Germany"); });
+            await AppRun.ShowsAsync("[+49]");
+            await AppRun.OnMain(() => { Screen.Enter(5, "151 234 567 8__"); Screen.Enter(7, "Via Roma 1"); Screen.Click(AppResources.lblSave); });
             var home = await AppRun.PageAsync<HomePage>();
 
             var cloud = JObject.Parse(new RestService().GetProfile(AppViewModel.CurrentUser.Token).Detail.ToString());
-            Assert.Equal("Mario", (string)cloud["FirstName"]);
+            Assert.Equal(new[] { "Mario", "DE", "+49", "151 234 567 8" }, new[] { "FirstName", "CountryId", "CountryPrefix", "Telephone" }.Select(f => (string)cloud[f]));
             using (var db = new LinuxSQLite().GetConnection())
                 Assert.Equal("Via Roma 1", db.ExecuteScalar<string>("SELECT Address FROM User"));
             await AppRun.MenuAsync(AppResources.lblProfile);
             await AppRun.PageAsync<ProfilePage>();
             Assert.Equal("Mario", await Shown(2));
+            await AppRun.ShowsAsync("{Germany}\n  [+49]\n  [151 234 567 8]");
             await AppRun.OnMain(() => Screen.Click(AppResources.lblDiscard));
             Assert.Same(home, await AppRun.PageAsync<HomePage>());
         }
@@ -67,12 +71,12 @@ namespace ZalriLia.Tests
             await using var run = await SignedInAsync();
             await AppRun.MenuAsync(AppResources.lblProfile);
             await AppRun.PageAsync<ProfilePage>();
-            await AppRun.OnMain(() => { Screen.Enter(7, "01234567890"); Screen.Leave(7); });
+            await AppRun.OnMain(() => { Screen.Enter(9, "01234567890"); Screen.Leave(9); });
             await AppRun.WaitFor(() => Screen.Describe(Screen.Top).Contains("[Ferri Agricola]") ? "" : null);
 
-            await AppRun.OnMain(() => { Screen.Enter(7, "999"); Screen.Leave(7); });
+            await AppRun.OnMain(() => { Screen.Enter(9, "999"); Screen.Leave(9); });
             await AppRun.WaitFor(() => UserDialogs.Instance.Loading == null ? "" : null);
-            Assert.Equal("Ferri Agricola", await Shown(8));
+            Assert.Equal("Ferri Agricola", await Shown(11));
         }
 
         [Fact]
