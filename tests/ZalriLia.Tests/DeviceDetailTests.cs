@@ -4,6 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 using Acr.UserDialogs;
+using MQTTnet;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using ZalriLia.App.Helpers;
 using ZalriLia.App.Resx;
@@ -49,12 +51,28 @@ namespace ZalriLia.Tests
         /// <summary>Does what changes a value, confirms the sending and waits until it is acknowledged, with no error shown.</summary>
         private static async Task SendAsync(Action change)
         {
-            await AppRun.OnMain(change);
-            await AlertAsync();
-            LinuxPlatform.AnswerAlert(true);
-            // the sending begins (it waits at least a second for the answer), then ends
-            await AppRun.WaitFor(() => MqttHelper.IsBusy ? "" : null);
-            await AppRun.WaitFor(() => MqttHelper.IsBusy ? null : "");
+            // the controller's answer can end the sending within milliseconds: it is caught as it comes
+            var answered = new TaskCompletionSource();
+            Func<MqttApplicationMessageReceivedEventArgs, Task> answer = e =>
+            {
+                if (e.ApplicationMessage.Topic.EndsWith("/RES"))
+                    answered.TrySetResult();
+                return Task.CompletedTask;
+            };
+            MqttHelper.MqttClient.ApplicationMessageReceivedAsync += answer;
+            try
+            {
+                await AppRun.OnMain(change);
+                await AlertAsync();
+                LinuxPlatform.AnswerAlert(true);
+                await answered.Task.WaitAsync(TimeSpan.FromSeconds(20));
+            }
+            finally
+            {
+                MqttHelper.MqttClient.ApplicationMessageReceivedAsync -= answer;
+            }
+            // then the sending ends and takes its popup down
+            await AppRun.WaitFor(() => MqttHelper.IsBusy || PopupNavigation.Instance.PopupStack.Count > 0 ? null : "");
             Assert.Empty(LinuxPlatform.OpenAlerts);
         }
 
@@ -118,10 +136,12 @@ namespace ZalriLia.Tests
             Assert.Contains("Min: 1", (await AlertAsync()).Message);
             LinuxPlatform.AnswerAlert(true);
 
-            await SendAsync(() => { Screen.Tap("Working time (min)"); Screen.Wheels("0|0|0|9|0"); });
-            await SendAsync(() => Screen.Toggle(1));
-            await SendAsync(() => { Screen.Tap("A1"); Screen.Wheels("2, PROGRAM 2"); });
             var device = DeviceDetailPage.CurrentDevice;
+            await SendAsync(() => { Screen.Tap("Working time (min)"); Screen.Wheels("0|0|0|9|0"); });
+            await AppRun.WaitFor(() => device.GetValue<ushort>("irrigationTime", EnumMqttDefaultTopics.D07) == 90 ? "" : null);
+            await SendAsync(() => Screen.Toggle(1));
+            await AppRun.WaitFor(() => device.GetValue<bool>("stopCycles", EnumMqttDefaultTopics.D07) ? "" : null);
+            await SendAsync(() => { Screen.Tap("A1"); Screen.Wheels("2, PROGRAM 2"); });
             await AppRun.WaitFor(() => device.GetValue<ushort>("workingTime") == 90 && device.GetValue<bool>("stopCycles") && Shown("Working time (min)") == "90" ? Shown("A2") : null);
             Assert.Equal("(on)", Shown("Stop cycles"));
         }
