@@ -39,6 +39,8 @@ namespace ZalriLia.Tests
             var login = await AppRun.OnMain(() => ((NavigationPage)Application.Current.MainPage).CurrentPage as LoginPage);
             Assert.NotNull(login);
             await AppRun.WaitFor(() => login.FindByName<Entry>("txtEmail").Text == "owner@farm.example" ? login : null);
+            // the page signs that user in by itself; the test ends once it has, or its sign-in would land in the next test's app
+            await AppRun.PageAsync<HomePage>();
         }
     }
 }
