@@ -131,10 +131,15 @@ namespace ZalriLia.Cloud
                 _Tokens.Clear();
         }
 
+        /// <summary>
+        /// The controllers stop first; the broker goes once the apps have handled what reached them (a message for a device
+        /// the app no longer lists makes it unsubscribe, and a broker closing under that request ends the app's process).
+        /// </summary>
         public async Task StopAsync()
         {
             foreach (var controller in _Simulated.Values)
                 await controller.StopAsync();
+            await Task.Delay(200);
             await _Broker.StopAsync();
             await _App.StopAsync();
         }

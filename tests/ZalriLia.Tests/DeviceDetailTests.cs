@@ -140,7 +140,7 @@ namespace ZalriLia.Tests
             await SendAsync(() => { Screen.Tap("Working time (min)"); Screen.Wheels("0|0|0|9|0"); });
             await AppRun.WaitFor(() => device.GetValue<ushort>("irrigationTime", EnumMqttDefaultTopics.D07) == 90 ? "" : null);
             await SendAsync(() => Screen.Toggle(1));
-            await AppRun.WaitFor(() => device.GetValue<bool>("stopCycles", EnumMqttDefaultTopics.D07) ? "" : null);
+            await AppRun.WaitFor(() => device.GetValue<bool>("stopCycles", EnumMqttDefaultTopics.D07) && Shown("A1") != null ? "" : null);
             await SendAsync(() => { Screen.Tap("A1"); Screen.Wheels("2, PROGRAM 2"); });
             await AppRun.WaitFor(() => device.GetValue<ushort>("workingTime") == 90 && device.GetValue<bool>("stopCycles") && Shown("Working time (min)") == "90" ? Shown("A2") : null);
             Assert.Equal("(on)", Shown("Stop cycles"));
