@@ -133,7 +133,8 @@ namespace ZalriLia.Cloud
 
         /// <summary>
         /// The controllers stop first; the broker goes once the apps have handled what reached them (a message for a device
-        /// the app no longer lists makes it unsubscribe, and a broker closing under that request ends the app's process).
+        /// the app no longer lists makes it unsubscribe, and a broker closing under that request throws in the app's async
+        /// void UnsubscribeDevice, which ends the process).
         /// </summary>
         public async Task StopAsync()
         {
