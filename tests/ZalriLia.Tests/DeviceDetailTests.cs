@@ -45,9 +45,6 @@ namespace ZalriLia.Tests
 
         private static Task<string> ShownAsync(string label) => AppRun.WaitFor(() => Shown(label));
 
-        /// <summary>The oldest alert open, once there is one.</summary>
-        private static Task<Xamarin.Forms.Internals.AlertArguments> AlertAsync() => AppRun.WaitFor(() => LinuxPlatform.OpenAlerts.FirstOrDefault());
-
         /// <summary>Does what changes a value, confirms the sending and waits until it is acknowledged, with no error shown.</summary>
         private static async Task SendAsync(Action change)
         {
@@ -63,8 +60,7 @@ namespace ZalriLia.Tests
             try
             {
                 await AppRun.OnMain(change);
-                await AlertAsync();
-                LinuxPlatform.AnswerAlert(true);
+                await AppRun.AlertAsync();
                 await answered.Task.WaitAsync(TimeSpan.FromSeconds(20));
             }
             finally
@@ -98,17 +94,15 @@ namespace ZalriLia.Tests
 
             // running, it offers work; the controller faults before the user confirms, and refuses it
             await AppRun.OnMain(() => Screen.Tap("play_button"));
-            await AlertAsync();
+            await AppRun.WaitFor(() => LinuxPlatform.OpenAlerts.FirstOrDefault());
             await run.Cloud.Simulated("20000001").FaultAsync(1);
             await AppRun.ShowsAsync("Low pressure");
             LinuxPlatform.AnswerAlert(true);
-            Assert.Equal("Request not accepted", (await AlertAsync()).Message);
-            LinuxPlatform.AnswerAlert(true);
+            Assert.Equal("Request not accepted", await AppRun.AlertAsync());
 
             // alarmed, it offers the reset, which is acknowledged: the controller irrigates again
             await AppRun.OnMain(() => Screen.Tap("reset_button"));
-            await AlertAsync();
-            LinuxPlatform.AnswerAlert(true);
+            await AppRun.AlertAsync();
             await AppRun.ShowsAsync("Irrigating");
             await AppRun.WaitFor(() => MqttHelper.IsBusy ? null : "");
             Assert.Empty(LinuxPlatform.OpenAlerts);
@@ -133,8 +127,7 @@ namespace ZalriLia.Tests
 
             // the irrigation time is 1 to 1440 min: 0 is refused with the limits, and nothing is sent
             await AppRun.OnMain(() => { Screen.Tap("Working time (min)"); Screen.Wheels("0|0|0|0|0"); });
-            Assert.Contains("Min: 1", (await AlertAsync()).Message);
-            LinuxPlatform.AnswerAlert(true);
+            Assert.Contains("Min: 1", await AppRun.AlertAsync());
 
             var device = DeviceDetailPage.CurrentDevice;
             await SendAsync(() => { Screen.Tap("Working time (min)"); Screen.Wheels("0|0|0|9|0"); });
@@ -169,8 +162,7 @@ namespace ZalriLia.Tests
 
             // the irrigation time is 1 to 1440 min: 0 is refused with the limits
             await AppRun.OnMain(() => { Screen.Tap("120"); Screen.Wheels("0|0|0|0"); });
-            Assert.Contains("Max: 1440", (await AlertAsync()).Message);
-            LinuxPlatform.AnswerAlert(true);
+            Assert.Contains("Max: 1440", await AppRun.AlertAsync());
 
             await AppRun.OnMain(() => { Screen.Tap("120"); Screen.Wheels("0|0|9|0"); });
             await SendAsync(() => Screen.Click(AppResources.Send));

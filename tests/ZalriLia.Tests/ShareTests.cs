@@ -78,9 +78,7 @@ namespace ZalriLia.Tests
             Assert.Empty(page._Model.Shares);
 
             await PromptAsync("nobody@farm.example");
-            var alert = await AppRun.WaitFor(() => LinuxPlatform.OpenAlerts.FirstOrDefault());
-            Assert.Equal(AppResources.UserNotFound, alert.Message);
-            LinuxPlatform.AnswerAlert(true);
+            Assert.Equal(AppResources.UserNotFound, await AppRun.AlertAsync());
 
             await PromptAsync(Friend);
             await AppRun.WaitFor(() => page._Model.Shares.FirstOrDefault(s => s.UserName == Friend));
@@ -106,8 +104,7 @@ namespace ZalriLia.Tests
             Assert.False((await SharesAsync()).Single().Program);
 
             await AppRun.OnMain(() => Screen.Tap("trash"));
-            await AppRun.WaitFor(() => LinuxPlatform.OpenAlerts.FirstOrDefault());
-            LinuxPlatform.AnswerAlert(true);
+            await AppRun.AlertAsync();
             await AppRun.WaitFor(() => page._Model.Shares.Count == 0 ? page : null);
         }
 
