@@ -34,6 +34,7 @@ namespace ZalriLia.App
 
             // Find the net culture for first time login
             AppViewModel.SetCurrentDefaultDeviceLanguage();
+            ((AppViewModel)BindingContext).SetLanguage();
 
             // Nope
             if (string.IsNullOrEmpty(lastUser))

@@ -28,8 +28,7 @@ namespace ZalriLia.Tests
             lock (LinuxPlatform.OpenAlerts) LinuxPlatform.OpenAlerts.Clear();
             App.Views.HomePage.IsInitialized = false; // as in a new process: the profile loads again
             // As in a new process (the head closes the earlier app's popups): nobody signed in, no language chosen.
-            await OnMain(() => { App.Resx.AppResources.Culture = App.Resx.EDCLabels.Culture = null; System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture; });
-            App.ViewModels.AppViewModel.CurrentUser = null;
+            await ForgetUserAndLanguageAsync();
             // As in a new process, no device's detail page is open.
             App.Views.Devices.V2.DeviceDetailPage.CurrentDevice = null;
             UIHelper.CurrentDeviceView = null;
@@ -37,8 +36,18 @@ namespace ZalriLia.Tests
             return run;
         }
 
-        /// <summary>Starts the app again on the same data, as after closing it.</summary>
-        public Task RestartAsync() => Head.StartAsync();
+        /// <summary>Starts the app again on the same data, as after closing it: as in a new process, nobody is signed in and no language applied yet.</summary>
+        public async Task RestartAsync()
+        {
+            await ForgetUserAndLanguageAsync();
+            await Head.StartAsync();
+        }
+
+        static async Task ForgetUserAndLanguageAsync()
+        {
+            await OnMain(() => { App.Resx.AppResources.Culture = App.Resx.EDCLabels.Culture = null; System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture; });
+            App.ViewModels.AppViewModel.CurrentUser = null;
+        }
 
         public static Task<T> OnMain<T>(Func<T> work) => LinuxPlatform.Main.InvokeAsync(() => Task.FromResult(work()));
 

@@ -108,6 +108,12 @@ namespace ZalriLia.Tests
             await AppRun.WaitFor(() => LinuxPlatform.AnswerAlert(true) ? "" : null);
             await AppRun.WaitFor(() => Application.Current.MainPage != main ? Screen.Top as HomePage : null);
             Assert.Equal(0, DatabaseHelper.GetEtcValue<byte>("Language", 255));
+
+            // The next start shows the chosen language throughout, the side menu included.
+            await run.RestartAsync();
+            await AppRun.PageAsync<HomePage>();
+            await AppRun.OnMain(() => ((FlyoutPage)Application.Current.MainPage).IsPresented = true);
+            await AppRun.ShowsAsync("Profilo");
         }
     }
 }
