@@ -105,7 +105,7 @@ namespace ZalriLia.Tests
             await AppRun.MenuAsync(AppResources.lblSettings);
             await AppRun.PageAsync<AppConfig>();
             await AppRun.OnMain(() => { Screen.Pick("Italiano"); Screen.Click(AppResources.lblSave); });
-            await AppRun.WaitFor(() => LinuxPlatform.AnswerAlert(true) ? "" : null);
+            await AppRun.AlertAsync();
             await AppRun.WaitFor(() => Application.Current.MainPage != main ? Screen.Top as HomePage : null);
             Assert.Equal(0, DatabaseHelper.GetEtcValue<byte>("Language", 255));
 
