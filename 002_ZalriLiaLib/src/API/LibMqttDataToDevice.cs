@@ -84,11 +84,12 @@ namespace ZalriLia.Lib.API
                             if (type.ConvertionRate != 0)
                             {
                                 // Scales the value to its raw form, e.g. 12.5 with offset 0.5 and
-                                // rate 0.1 gives 120. Truncation happens toward zero.
-                                var calc_value = (int)((dval - type.OffSet) / type.ConvertionRate);
+                                // rate 0.1 gives 120. It is rounded to the nearest raw step, so 8.2
+                                // with rate 0.1 gives 82, not the 81 that 81.99999... truncates to.
+                                var calc_value = (int)Math.Round((dval - type.OffSet) / type.ConvertionRate);
 
                                 // for all * 100 times values
-                                if (type.ConvertionRate > 1) { calc_value = (int)(dval * type.ConvertionRate); }
+                                if (type.ConvertionRate > 1) { calc_value = (int)Math.Round(dval * type.ConvertionRate); }
 
                                 switch (type.ValueDataType)
                                 {
@@ -109,8 +110,8 @@ namespace ZalriLia.Lib.API
                                           break;
                                         }
                                     default:
-                                        // Other field types get the 4 bytes of the int.
-                                        byteval = System.BitConverter.GetBytes(calc_value);
+                                        // Other two-byte fields get an Int16, the rest the 4 bytes of the int.
+                                        byteval = type.ValueSize == 2 ? System.BitConverter.GetBytes((Int16)calc_value) : System.BitConverter.GetBytes(calc_value);
                                         valueset = true;
                                         break;
 
@@ -136,13 +137,14 @@ namespace ZalriLia.Lib.API
                         else if (res == typeof(UInt16) || res == typeof(Int16))
                         {
                             // Int16 goes through ToUInt16, so a negative value throws
-                            // OverflowException. That is wrapped by the outer catch.
-                            byteval = System.BitConverter.GetBytes(Convert.ToUInt16(value));
+                            // OverflowException. That is wrapped by the outer catch. A one-byte
+                            // field takes one byte, and a value above it throws the same way.
+                            byteval = type.ValueSize == 1 ? new byte[] { Convert.ToByte(value) } : System.BitConverter.GetBytes(Convert.ToUInt16(value));
                             valueset = true;
                         }
                         else if (res == typeof(UInt32) || res == typeof(int))
                         {
-                            byteval = System.BitConverter.GetBytes(Convert.ToUInt32(value));
+                            byteval = type.ValueSize == 1 ? new byte[] { Convert.ToByte(value) } : type.ValueSize == 2 ? System.BitConverter.GetBytes(Convert.ToUInt16(value)) : System.BitConverter.GetBytes(Convert.ToUInt32(value));
                             valueset = true;
                         }
                         else if (res == typeof(byte))
