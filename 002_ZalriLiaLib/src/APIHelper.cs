@@ -617,11 +617,11 @@ namespace ZalriLia.Lib
             return default(T);
         }
 
-        public static void InitDeviceRun(IDynamicStructure[] structures, ref byte[] deviceData, out byte[] idxs)
+        public static void InitDeviceRun(IDynamicStructure[] structures, ref byte[] deviceData, out int[] idxs)
         {
-            byte idxCounter = 0;
+            int idxCounter = 0;
             // idxs[i] is the offset in deviceData where structure i begins, header included.
-            idxs = new byte[structures.Length];
+            idxs = new int[structures.Length];
             try
             {
                 List<byte> deviceRunExpl = new List<byte>();
@@ -632,9 +632,7 @@ namespace ZalriLia.Lib
                     var structureBytes = GetTransmissionBuffer(structures[i]);
                     idxs[i] = idxCounter;
                     deviceRunExpl.AddRange(structureBytes);
-                    // The running offset is a byte, so once the total size passes 255 it wraps and
-                    // the later offsets are wrong.
-                    idxCounter += (byte)structureBytes.Length;
+                    idxCounter += structureBytes.Length;
                 }
                 deviceData = deviceRunExpl.ToArray();
             }
@@ -706,7 +704,7 @@ namespace ZalriLia.Lib
             }
         }
 
-        public static bool SetDeviceRun(byte[] structBuffer, byte[] idxs, ref byte[] deviceData)
+        public static bool SetDeviceRun(byte[] structBuffer, int[] idxs, ref byte[] deviceData)
         {
             try
             {
@@ -717,7 +715,7 @@ namespace ZalriLia.Lib
                     var order = structBuffer[0];
                     if (order > 0 && idxs.Length >= order && structBuffer.Length > 0 && deviceData.Length > 0)
                     {
-                        byte start = idxs[order - 1];
+                        int start = idxs[order - 1];
                         // This overwrites the stored copy in place. A buffer that would run past
                         // the end of deviceData throws and returns false.
                         Array.Copy(structBuffer, 0, deviceData, start, structBuffer.Length);
