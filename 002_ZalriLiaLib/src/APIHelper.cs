@@ -505,10 +505,10 @@ namespace ZalriLia.Lib
 
             var datoBytes = data.Value;
 
-            // Intel order reverses data.Value in place, so the caller's buffer stays reversed
-            // afterwards. Calling this twice on the same data undoes the reversal.
+            // Intel order is read from a reversed copy, so data.Value stays as it is.
             if (data.OrderType == EnumByteOrderType.Intel)
             {
+                datoBytes = (byte[])datoBytes.Clone();
                 Array.Reverse(datoBytes);
             }
 
@@ -769,9 +769,10 @@ namespace ZalriLia.Lib
             var bytes = data.Value;
             if (bytes != null)
             {
-                // This reverses the caller's Value array in place, just as GetStructureValue does.
+                // This reverses a copy of the caller's Value array, just as GetStructureValue does.
                 if (data.OrderType == EnumByteOrderType.Intel)
                 {
+                    bytes = (byte[])bytes.Clone();
                     Array.Reverse(bytes);
                 }
                 if (bytes.Length == 0)
