@@ -219,11 +219,22 @@ namespace ZalriLia.Lib
 
             // The enum name must match a System type name, so Int16 resolves to System.Int16 and
             // Marshal.SizeOf gives 2.
-            var t = Type.GetType(string.Format("System.{0}", type));
+            var t = GetSystemType(type);
 
             if (t == null) { return 0; }
 
             return Marshal.SizeOf(t);
+        }
+
+        /// <summary>
+        /// The System type a member names. Members share values with aliases (UInt16 with Ushort,
+        /// UINT16 and Uint16Palette), and the name a value formats to may be any of them, so each
+        /// of its names is tried.
+        /// </summary>
+        private static Type GetSystemType(EnumDataTypes type)
+        {
+            return Enum.GetNames(typeof(EnumDataTypes)).Where(name => type.Equals(Enum.Parse(typeof(EnumDataTypes), name)))
+                .Select(name => Type.GetType($"System.{name}")).FirstOrDefault(t => t != null);
         }
 
         public static long CurrentTimestamp(this DateTime date)
@@ -1173,9 +1184,7 @@ namespace ZalriLia.Lib
                 case EnumDataTypes.ArrayOfBytes: return typeof(byte[]);
                 case EnumDataTypes.PayloadToString: return typeof(string);
                 default:
-                    // This interpolates the object itself, so the type name comes from its
-                    // ToString; if that is not a System type name, the result is null.
-                    return Type.GetType($"System.{data}");
+                    return GetSystemType(data.ParameterType);
             }
         }
         public static Type GetMqttType(this IConvertData data)
@@ -1187,7 +1196,7 @@ namespace ZalriLia.Lib
                 case EnumDataTypes.PayloadToString: return typeof(string);
                 case EnumDataTypes.Switches: return typeof(short);
                 default:
-                    return Type.GetType($"System.{data}");
+                    return GetSystemType(data.ValueDataType);
             }
         }
 
