@@ -62,9 +62,9 @@ namespace ZalriLia.Lib.API
                 dynamic Hour = GetValue("Hour");
                 dynamic Minute = GetValue("Minute");
                 dynamic Second = GetValue("Second");
-                // The year is used as decoded, without adding the century back, and bad values
-                // return MinValue.
-                DateTime dt = new DateTime(Year, Month, Day, Hour, Minute, Second);
+                // The year byte counts from 2000, as the constructor sends 2024 as 24, and bad
+                // values return MinValue.
+                DateTime dt = new DateTime(Year + 2000, Month, Day, Hour, Minute, Second);
                 return dt;
             }
             catch { return DateTime.MinValue; }
