@@ -356,7 +356,7 @@ namespace ZalriLia.Lib.Models.MasterData
         public virtual int AddDataType(IDataType[] dataTypes)
         {
             // Replaces the whole layout; the items keep their own Index values as keys, and a
-            // duplicate Index throws from SortedList.Add.
+            // duplicate Index throws from SortedList.Add. Named items are found by name.
             Buffer = new byte[0];
             Size = 0;
             CurrentIndex = 0;
@@ -366,9 +366,9 @@ namespace ZalriLia.Lib.Models.MasterData
             {
                 LibDataType newDataType = new LibDataType();
                 APIHelper.CloneFrom(newDataType, item);
-                // Fields is not filled here, so name lookups such as GetValue and GetDataType find
-                // nothing after this overload.
                 _DataTypes.Add(item.Index, newDataType);
+                if (newDataType.Name != null)
+                    Fields[newDataType.Name] = newDataType;
                 Size += item.ValueSize;
             }
 
@@ -597,9 +597,9 @@ namespace ZalriLia.Lib.Models.MasterData
             var buffer = new List<byte>();
             foreach (LibDataType dataType in DataTypes)
             {
-                // The stored values are concatenated as they are, with no padding; a field with no
-                // value stops the loop with an exception.
-                buffer.AddRange(dataType.Value);
+                // The stored values are concatenated as they are; a field with no value yet is
+                // padded with ValueSize zero bytes, as in CreatePayloadFromValues.
+                buffer.AddRange(dataType.Value ?? new byte[dataType.ValueSize]);
             }
             this.Buffer = buffer.ToArray();
         }
