@@ -243,8 +243,8 @@ namespace ZalriLia.Lib.Models.MasterData
         }
 
         /// <summary>
-        /// Remove and Clear handle the lookup differently: Clear resets it, while Remove leaves a
-        /// removed item reachable through GetDataByValue.
+        /// Like Clear, Remove rebuilds the lookup, so a removed item is no longer reached through
+        /// GetDataByValue, and each value left takes its position as Index, as Add gives it.
         /// </summary>
         public bool Remove(LibDataValue item)
         {
@@ -252,7 +252,17 @@ namespace ZalriLia.Lib.Models.MasterData
             {
                 data = new List<LibDataValue>();
             }
-            return data.Remove(item);
+            if (!data.Remove(item))
+            {
+                return false;
+            }
+            _keyValuePairs = new Dictionary<double, IDataValue>();
+            for (int i = 0; i < data.Count; i++)
+            {
+                data[i].Index = i;
+                AddToKeyValue(data[i]);
+            }
+            return true;
         }
 
         /// <summary>
