@@ -359,9 +359,9 @@ namespace ZalriLia.Lib.Models.MasterData
                 {
                     return ((IConvertData)DataType).OffSet;
                 }
-                // When DataType is null the offset defaults to 1, while the conversion rate
-                // defaults to 1 and the types to Unknown.
-                return 1;
+                // When DataType is null the offset defaults to 0 and the conversion rate to 1,
+                // which leave a value as it is, and the types to Unknown.
+                return 0;
             }
         }
     }

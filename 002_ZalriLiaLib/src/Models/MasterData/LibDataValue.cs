@@ -139,9 +139,10 @@ namespace ZalriLia.Lib.Models.MasterData
         }
         double IConvertData.ConvertionRate => ValuesCollection != null ? ((IConvertData)ValuesCollection).ConvertionRate : 1;
         /// <summary>
-        /// With no collection the offset is 1, whereas the rate falls back to 1 as a factor.
+        /// With no collection the offset falls back to 0, as the rate falls back to 1: neither
+        /// changes the value.
         /// </summary>
-        short IConvertData.OffSet => ValuesCollection != null ? ((IConvertData)ValuesCollection).OffSet : (short)1;
+        short IConvertData.OffSet => ValuesCollection != null ? ((IConvertData)ValuesCollection).OffSet : (short)0;
         /// <summary>
         /// The byte order here is always Motorola and never comes from the collection.
         /// </summary>
