@@ -41,6 +41,7 @@ namespace ZalriLia.Lib.API
                 this.Payload[0] = idx;
                 // A length over 255 wraps, because the byte cast keeps only the low 8 bits.
                 this.Payload[1] = (byte)payload.Length;
+                this.Length = this.Payload[1];
                 Crc16Ccitt crc = new Crc16Ccitt(Crc16Mode.CcittKermit);
                 // The Kermit CRC covers only the data, not the header bytes.
                 Array.Copy(crc.ComputeChecksumBytes(payload), 0, this.Payload, 2, 2);
