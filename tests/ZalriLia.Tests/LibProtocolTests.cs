@@ -3,11 +3,13 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 using ZalriLia.Lib;
 using ZalriLia.Lib.API;
+using ZalriLia.Lib.Models.MasterData;
 
 namespace ZalriLia.Tests
 {
     /// <summary>
-    /// The Lib's wire rules: response header, CRC, typed values out of a structure buffer, APP/CON status.
+    /// The Lib's wire rules: response header, CRC, typed values out of a structure buffer, APP/CON status, settings
+    /// written into a structure, device time and run offsets.
     /// </summary>
     public class LibProtocolTests
     {
@@ -94,6 +96,100 @@ namespace ZalriLia.Tests
             status.SetIncomingBuffer(new byte[] { 0, (byte)EnumDeviceStatus.Disconnected, 0, 1, 0, 0, 0, 0 });
             Assert.False(status.Connected);
             Assert.True(status.Expired);
+        }
+
+        [Fact]
+        public void SettingsAreWrittenIntoTheirOwnFieldsAsTheNearestRawValue()
+        {
+            var structure = Structure(@"[
+                { ""Name"": ""mode"", ""ValueDataType"": ""Byte"", ""ParameterType"": ""Byte"", ""ValueSize"": 1 },
+                { ""Name"": ""setPBar"", ""ValueDataType"": ""UInt16"", ""ParameterType"": ""Double"", ""ValueSize"": 2, ""ConvertionRate"": 0.1 },
+                { ""Name"": ""flowRate"", ""ValueDataType"": ""UInt16"", ""ParameterType"": ""Double"", ""ValueSize"": 2, ""ConvertionRate"": 100 },
+                { ""Name"": ""tempOffset"", ""ValueDataType"": ""Int16"", ""ParameterType"": ""Double"", ""ValueSize"": 2, ""ConvertionRate"": 0.1 },
+                { ""Name"": ""idxProgram"", ""ValueDataType"": ""Byte"", ""ParameterType"": ""Byte"", ""ValueSize"": 1 } ]");
+            var setting = new LibMqttDataToDevice(structure);
+
+            Assert.True(setting.SetValue("setPBar", 8.2));
+            Assert.True(setting.SetValue("flowRate", 0.29));
+            Assert.True(setting.SetValue("tempOffset", -1.5));
+            Assert.True(setting.SetValue("mode", 0x55));
+            Assert.True(setting.SetValue("idxProgram", (ushort)2));
+            Assert.Equal(new byte[] { 0x55, 82, 0, 29, 0, 0xF1, 0xFF, 2 }, setting.Buffer);
+        }
+
+        [Fact]
+        public void ServerTimeIsReadInItsCenturyAndItsLayoutIsRebuiltAndFlushedWhole()
+        {
+            // a device time in its 8 bytes is read back in its century
+            var time = new LibMqttServerTime();
+            time.SetIncomingBuffer(new LibMqttServerTime(new DateTime(2024, 6, 15, 10, 30, 45), 100, "20000001").Buffer);
+            Assert.Equal(new DateTime(2024, 6, 15, 10, 30, 45), time.GetDate());
+
+            // a layout replaced as a whole is found by name
+            time.AddDataType(new IDataType[] { new LibDataType("Hours", EnumDataTypes.UInt16) { Index = 0 }, new LibDataType("Minutes", EnumDataTypes.Byte) { Index = 2 } });
+            time.SetIncomingBuffer(new byte[] { 0x2C, 0x01, 30 });
+            Assert.Equal((byte)30, (byte)time.GetValue("Minutes"));
+
+            // a field not set yet is written as zeros of its size
+            var setup = new LibMqttServerTime();
+            setup.GetDataType("Year").SetValue(new byte[] { 24 });
+            setup.Flush();
+            Assert.Equal(new byte[] { 0, 0, 0, 0, 0, 24, 0, 0 }, setup.Buffer);
+        }
+
+        [Fact]
+        public void IntelOrderedValuesAreReadWithoutTurningTheStoredBytes()
+        {
+            var data = new LibDataType("flow", EnumDataTypes.UInt16) { OrderType = EnumByteOrderType.Intel, Value = new byte[] { 0x01, 0x2C } };
+
+            Assert.Equal((ushort)300, data.GetStructureValue<ushort>());
+            Assert.Equal((ushort)300, data.GetStructureValue<ushort>());
+            Assert.Equal(300u, data.GetNumericValue());
+            Assert.Equal(new byte[] { 0x01, 0x2C }, data.Value);
+        }
+
+        [Fact]
+        public void AllowedValuesLeftAfterARemoveAreFoundByValueAndPosition()
+        {
+            var states = new LibDataType("state", EnumDataTypes.Byte).AllowedValuesList;
+            var standBy = new LibDataValue("standBy", (byte)1, "Stand-by");
+            states.Add(new LibDataValue("off", (byte)0, "Off"));
+            states.Add(standBy);
+            states.Add(new LibDataValue("running", (byte)2, "Running"));
+
+            Assert.True(states.Remove(standBy));
+            Assert.Null(states.GetDataByValue(1));
+            Assert.True(states.TryGetAllowedValueByIdx(1, out var running));
+            Assert.Equal(1, running.Index);
+        }
+
+        [Fact]
+        public void ParameterAndTransportTypesAreResolvedFromTheDataTypes()
+        {
+            var data = new LibDataType("barPipe", EnumDataTypes.UInt16, null, "Pipe pressure", 0, null, EnumDataTypes.Double);
+
+            Assert.Equal(typeof(double), data.GetParameterType());
+            Assert.Equal(typeof(ushort), data.GetMqttType());
+        }
+
+        [Fact]
+        public void RunStructuresPastTheFirst255BytesKeepTheirOffsets()
+        {
+            var structures = new IDynamicStructure[3];
+            for (int i = 0; i < 3; i++)
+            {
+                structures[i] = new LibMqttDataFromDevice { Idx = (byte)(i + 1), Buffer = new byte[200] };
+            }
+            byte[] deviceData = null;
+            APIHelper.InitDeviceRun(structures, ref deviceData, out var idxs);
+
+            // the third structure's block is written over the third structure
+            var block = new byte[204];
+            block[0] = 3;
+            block[203] = 9;
+            Assert.True(APIHelper.SetDeviceRun(block, idxs, ref deviceData));
+            Assert.Equal(9, deviceData[611]);
+            Assert.Equal(2, deviceData[204]);
         }
     }
 }
