@@ -120,11 +120,11 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
                 BackgroundColor = Color.Transparent
             };
 
-            // When ScreenWidth is null the else branch still reads .Value and throws; for example,
-            // a 400-wide screen gives a 200 plain value or a 320 combo box.
+            // While ScreenWidth is not known yet the value keeps its own width; for example, a
+            // 400-wide screen gives a 200 plain value or a 320 combo box.
             if (UIHelper.ScreenWidth.HasValue && !_Model.IsComboBox)
                 value.WidthRequest = UIHelper.ScreenWidth.Value / 2;
-            else
+            else if (UIHelper.ScreenWidth.HasValue)
                 value.WidthRequest = UIHelper.ScreenWidth.Value * 0.8;
 
             value.TextColor = AppThemeView.TextColorStatic;
@@ -185,7 +185,8 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
             // The model's Values supply the selectable rows.
             EditControl.ItemsSource = _Model.Values;
 
-            EditControl.PickerWidth = UIHelper.ScreenWidth.Value;
+            if (UIHelper.ScreenWidth.HasValue)
+                EditControl.PickerWidth = UIHelper.ScreenWidth.Value;
 
             EditControl.ShowHeader = true;
             EditControl.ShowFooter = false;

@@ -156,15 +156,14 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
             StackLayout stackLayout = new StackLayout { Padding = 0, Orientation = StackOrientation.Horizontal, Spacing = 3, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.End };
             stackLayout.SetBinding(BackgroundColorProperty, new Binding("BackgroundSettingColor"));
             Label labelWithNoChild = new Label { FontSize = _Model.SettingValueSize, HorizontalTextAlignment = TextAlignment.End, VerticalTextAlignment = TextAlignment.Center, HorizontalOptions = LayoutOptions.EndAndExpand, BackgroundColor = Color.Transparent };
-            // Reads ScreenWidth.Value even when HasValue is false, so both branches need the
-            // screen width to be known.
+            // While ScreenWidth is not known yet the label keeps its own width.
             if (UIHelper.ScreenWidth.HasValue && !_Model.IsComboBox)
             {
                 // Plain numbers take half the screen width; combo-box values take 80%, which
                 // leaves room for longer text.
                 labelWithNoChild.WidthRequest = UIHelper.ScreenWidth.Value / 2;
             }
-            else
+            else if (UIHelper.ScreenWidth.HasValue)
             {
                 labelWithNoChild.WidthRequest = UIHelper.ScreenWidth.Value * 0.8;
             }
@@ -204,7 +203,8 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
 
             EditControl.ItemsSource = _Model.Values;
 
-            EditControl.PickerWidth = UIHelper.ScreenWidth.Value * 0.9;
+            if (UIHelper.ScreenWidth.HasValue)
+                EditControl.PickerWidth = UIHelper.ScreenWidth.Value * 0.9;
             EditControl.ShowHeader = true;
             EditControl.ShowFooter = false;
             EditControl.ShowColumnHeader = false;

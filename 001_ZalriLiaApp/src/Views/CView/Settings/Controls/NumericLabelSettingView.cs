@@ -38,13 +38,12 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
             StackLayout stackLayout = new StackLayout { Padding = 0, Orientation = StackOrientation.Horizontal, Spacing = 3, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.End };
             stackLayout.BackgroundColor = (Color)_Model.MainBackgroundColor;
             Label labelWithNoChild = new Label { FontSize = _Model.TextSmall, TextColor = (Color)_Model.TextColor, HorizontalTextAlignment = TextAlignment.End, VerticalTextAlignment = TextAlignment.Center, HorizontalOptions = LayoutOptions.EndAndExpand, BackgroundColor = Color.Transparent };
-            // Like the entry view, the else branch reads ScreenWidth.Value without checking
-            // HasValue.
+            // Like the entry view, the label keeps its own width while ScreenWidth is not known yet.
             if (UIHelper.ScreenWidth.HasValue && !_Model.IsComboBox)
             {
                 labelWithNoChild.WidthRequest = UIHelper.ScreenWidth.Value / 2;
             }
-            else
+            else if (UIHelper.ScreenWidth.HasValue)
             {
                 labelWithNoChild.WidthRequest = UIHelper.ScreenWidth.Value * 0.8;
             }

@@ -107,7 +107,7 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
             // 320.
             if (UIHelper.ScreenWidth != null && !_Model.IsComboBox)
                 lblvalue.WidthRequest = UIHelper.ScreenWidth.Value / 2;
-            else
+            else if (UIHelper.ScreenWidth != null)
                 lblvalue.WidthRequest = UIHelper.ScreenWidth.Value * 0.8;
             lblvalue.TextColor = AppThemeView.TextColorStatic;
             lblvalue.SetBinding(Label.TextProperty, "Value");

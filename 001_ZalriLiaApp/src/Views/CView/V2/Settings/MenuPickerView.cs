@@ -254,8 +254,9 @@ namespace ZalriLia.App.Views.CView.V2.Settings
                 EditControl.ItemsSource = _Model.Values;
             }
 
-            // Popup spans the full screen width.
-            EditControl.PickerWidth = UIHelper.ScreenWidth.Value;
+            // Popup spans the full screen width, once it is known.
+            if (UIHelper.ScreenWidth.HasValue)
+                EditControl.PickerWidth = UIHelper.ScreenWidth.Value;
 
             EditControl.ShowHeader = true;
             EditControl.ShowFooter = false;
