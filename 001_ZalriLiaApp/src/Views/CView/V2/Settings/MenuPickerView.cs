@@ -143,14 +143,16 @@ namespace ZalriLia.App.Views.CView.V2.Settings
         bool isBusy;
         /// <summary>
         /// The flag blocks a second OK and the Closed refresh until the alert or device send
-        /// completes; isBusy is not reset if the await throws.
+        /// completes, or fails and is reported.
         /// </summary>
         private async void Picker_OkButtonClicked(object sender, SelectionChangedEventArgs e)
         {
             if (isBusy)
                 return;
 
-            isBusy = true;
+            try
+            {
+                isBusy = true;
 
                 var value = _Model.GetPickerValue(e.NewValue, out bool errors);
 
@@ -170,8 +172,12 @@ namespace ZalriLia.App.Views.CView.V2.Settings
                     _Model.SetValueFromPicker(value);
                     await _Model.SendDataToDeviceAsync();
                 }
-
-                isBusy = false;
+            }
+            catch (Exception ee)
+            {
+                LogHelper.ShowReportError(ee);
+            }
+            finally { isBusy = false; }
         }
 
         /// <summary>
