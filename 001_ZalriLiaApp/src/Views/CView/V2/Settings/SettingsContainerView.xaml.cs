@@ -84,8 +84,9 @@ namespace ZalriLia.App.Views.CView.V2.Settings
                         break;
                 }
             }
-            catch
+            catch (Exception ee)
             {
+                LogHelper.ShowReportError(ee);
             }
             finally
             {
