@@ -61,7 +61,8 @@ namespace ZalriLia.App.Views.CView.V2.Settings
         private async void SfSwitch_StateChanged(object sender, SwitchStateChangedEventArgs e)
         {
             // With no SwitchViewModel bound, nothing is sent.
-            await _Model?.SendDataToDeviceAsync();
+            if (_Model != null)
+                await _Model.SendDataToDeviceAsync();
         }
 
         protected override IBaseInputModel GetInputViewModel()
