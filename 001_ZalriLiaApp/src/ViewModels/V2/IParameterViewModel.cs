@@ -58,6 +58,8 @@ namespace ZalriLia.App.ViewModels.V2
 
         void SetAlarmIdx(byte idx);
 
+        Xamarin.Forms.Color EnabledColor { get; set; }
+
         Xamarin.Forms.Color DisabledColor { get; set; }
 
         void SetStatusColor(LibDataType statusList, params Models.Devices.StatusColor[] statusColors);

@@ -122,7 +122,7 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
         public void SetEnabledColor(Color color)
         {
             if (BaseModel is not null)
-                BaseModel.DisabledColor = color;
+                BaseModel.EnabledColor = color;
         }
 
         public void SetDiabledOpacity(double opacity)
