@@ -68,7 +68,7 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
         {
             if (bindable is BaseParameterView view)
                 if (newValue is string || view.BaseModel.DataType is not null)
-                    view.BaseModel.SetParameter(newValue?.ToString(), view.ParameterDataFrom);
+                    view.BaseModel.SetParameter(view.ParameterName, view.ParameterDataFrom);
         }
 
         public string ParameterName
