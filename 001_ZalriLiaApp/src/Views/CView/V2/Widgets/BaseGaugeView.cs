@@ -52,7 +52,7 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
         {
             if (bindable is BaseGaugeView baseGaugeView)
                 if (newValue is string || baseGaugeView._Model.MinType is not null)
-                    baseGaugeView._Model.SetMinParameter(newValue?.ToString(), baseGaugeView.MinDataFrom);
+                    baseGaugeView._Model.SetMinParameter(baseGaugeView.MinParameter, baseGaugeView.MinDataFrom);
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
         {
             if (bindable is BaseGaugeView baseGaugeView)
                 if (newValue is string || baseGaugeView._Model.MaxType is not null)
-                    baseGaugeView._Model.SetMaxParameter(newValue?.ToString(), baseGaugeView.MaxDataFrom);
+                    baseGaugeView._Model.SetMaxParameter(baseGaugeView.MaxParameter, baseGaugeView.MaxDataFrom);
         }
 
         public string MaxParameter
