@@ -90,7 +90,7 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
             EditControl.SelectionChanged -= EditControl_SelectionChanged;
             // Queued on the main thread so the picker is replaced after its own Closed event has
             // finished.
-            Device.BeginInvokeOnMainThread(() => CreateControl());
+            Device.BeginInvokeOnMainThread(() => { container.Children.Remove(EditControl); CreateControl(); });
             _Model.RefreshLabels();
         }
 
