@@ -77,6 +77,7 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
             if (dataType != null && dataType.ParameterType == EnumDataTypes.ParameterStatus)
             {
                 BlinkingParameter = dataType;
+                DeviceDetailPage.CurrentDevice.OnStatusChanged -= CurrentDevice_OnStatusChanged;
                 DeviceDetailPage.CurrentDevice.OnStatusChanged += CurrentDevice_OnStatusChanged;
             }
         }
