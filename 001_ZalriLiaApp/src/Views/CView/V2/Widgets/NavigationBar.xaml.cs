@@ -115,9 +115,8 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
             }
             catch (Exception e)
             {
-                // The original exception is replaced, keeping only its message, and it escapes an
-                // async void handler, so no caller can catch it.
-                throw new Exception(String.Format("Error in '_PromptAction()': {0}", e.Message));
+                // Reported here, as no caller of an async void handler could catch it.
+                Helpers.LogHelper.ShowReportError(e);
             }
         }
 
