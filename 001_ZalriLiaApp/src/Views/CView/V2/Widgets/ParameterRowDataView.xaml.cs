@@ -16,7 +16,7 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
     /// Propiedad para poder mostrar u ocultar el separador superior.
     /// </summary>
     public static readonly BindableProperty SplitterVisibleProperty = BindableProperty.Create(
-      propertyName: "ParameterName", returnType: typeof(bool), declaringType: typeof(ParameterRowDataView),
+      propertyName: nameof(SplitterVisible), returnType: typeof(bool), declaringType: typeof(ParameterRowDataView),
       defaultValue: true,
       propertyChanged: OnParameterChanged);
 
