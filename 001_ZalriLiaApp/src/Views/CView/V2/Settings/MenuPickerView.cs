@@ -143,14 +143,16 @@ namespace ZalriLia.App.Views.CView.V2.Settings
         bool isBusy;
         /// <summary>
         /// The flag blocks a second OK and the Closed refresh until the alert or device send
-        /// completes; isBusy is not reset if the await throws.
+        /// completes, or fails and is reported.
         /// </summary>
         private async void Picker_OkButtonClicked(object sender, SelectionChangedEventArgs e)
         {
             if (isBusy)
                 return;
 
-            isBusy = true;
+            try
+            {
+                isBusy = true;
 
                 var value = _Model.GetPickerValue(e.NewValue, out bool errors);
 
@@ -170,8 +172,12 @@ namespace ZalriLia.App.Views.CView.V2.Settings
                     _Model.SetValueFromPicker(value);
                     await _Model.SendDataToDeviceAsync();
                 }
-
-                isBusy = false;
+            }
+            catch (Exception ee)
+            {
+                LogHelper.ShowReportError(ee);
+            }
+            finally { isBusy = false; }
         }
 
         /// <summary>
@@ -254,8 +260,9 @@ namespace ZalriLia.App.Views.CView.V2.Settings
                 EditControl.ItemsSource = _Model.Values;
             }
 
-            // Popup spans the full screen width.
-            EditControl.PickerWidth = UIHelper.ScreenWidth.Value;
+            // Popup spans the full screen width, once it is known.
+            if (UIHelper.ScreenWidth.HasValue)
+                EditControl.PickerWidth = UIHelper.ScreenWidth.Value;
 
             EditControl.ShowHeader = true;
             EditControl.ShowFooter = false;

@@ -68,7 +68,7 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
         {
             if (bindable is BaseParameterView view)
                 if (newValue is string || view.BaseModel.DataType is not null)
-                    view.BaseModel.SetParameter(newValue?.ToString(), view.ParameterDataFrom);
+                    view.BaseModel.SetParameter(view.ParameterName, view.ParameterDataFrom);
         }
 
         public string ParameterName
@@ -122,7 +122,7 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
         public void SetEnabledColor(Color color)
         {
             if (BaseModel is not null)
-                BaseModel.DisabledColor = color;
+                BaseModel.EnabledColor = color;
         }
 
         public void SetDiabledOpacity(double opacity)
