@@ -809,8 +809,7 @@ namespace ZalriLia.App.Helpers
         }
 
         /// <summary>
-        /// The filter uses only the numeric timestamp derived from historyTime. The serial is not
-        /// part of the query.
+        /// The filter uses the serial and the numeric timestamp derived from historyTime.
         /// </summary>
         internal static async Task<DeviceHistory> GetHistoryData(string serial, DateTime historyTime)
         {
@@ -823,9 +822,9 @@ namespace ZalriLia.App.Helpers
                     return null;
                 }
 
-                string str = $"SELECT * FROM {nameof(DeviceHistory)} WHERE {nameof(DeviceHistory.TimeStamp)} = {APIHelper.CurrentTimestamp(historyTime)}";
+                string str = $"SELECT * FROM {nameof(DeviceHistory)} WHERE {nameof(DeviceHistory.TimeStamp)} = {APIHelper.CurrentTimestamp(historyTime)} AND {nameof(DeviceHistory.Device)} LIKE ?";
 
-                List<DeviceHistory> histories = await db.QueryAsync<DeviceHistory>($"{str}");
+                List<DeviceHistory> histories = await db.QueryAsync<DeviceHistory>($"{str}", serial);
 
                 if (histories != null && histories.Count > 0)
                 {
@@ -847,8 +846,9 @@ namespace ZalriLia.App.Helpers
             }
         }
         /// <summary>
-        /// A null payload returns null without writing anything. When a row with the same timestamp
-        /// already exists, it is returned unchanged and the new payload and status are not stored.
+        /// A null payload returns null without writing anything. When a row of the same device with
+        /// the same timestamp already exists, it is returned unchanged and the new payload and status
+        /// are not stored.
         /// Any error also returns null.
         /// </summary>
         internal static async Task<DeviceHistory> InsertHistoryData(string serial, DateTime historyTime, byte[] payload, EnumDeviceStatus status)
