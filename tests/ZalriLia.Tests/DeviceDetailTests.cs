@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 using Acr.UserDialogs;
@@ -137,6 +138,36 @@ namespace ZalriLia.Tests
             await SendAsync(() => { Screen.Tap("A1"); Screen.Wheels("2, PROGRAM 2"); });
             await AppRun.WaitFor(() => device.GetValue<ushort>("workingTime") == 90 && device.GetValue<bool>("stopCycles") && Shown("Working time (min)") == "90" ? Shown("A2") : null);
             Assert.Equal("(on)", Shown("Stop cycles"));
+        }
+
+        [Fact]
+        public async Task ASendingAskedForWhileAnotherAwaitsItsAcknowledgementIsRefusedAsBusyAndTheOtherIsStillAcknowledged()
+        {
+            await using var run = await AppRun.StartAsync();
+            await OpenAsync(run, "Well pump");
+            await AppRun.WaitFor(() => DeviceDetailPage.CurrentDevice.GetValue<byte>("mode", EnumMqttDefaultTopics.D07) == 0xAA ? "" : null);
+            // the cloud answers the app's request (the controller has already acknowledged it) once the other is asked for
+            var asked = new ManualResetEventSlim();
+            run.Cloud.SetupReceived += (serial, obj, setup, clientId) => asked.Wait(TimeSpan.FromSeconds(20));
+            run.Cloud.CommandReceived += (serial, cmd) => asked.Wait(TimeSpan.FromSeconds(20));
+            async Task OtherAskedForAsync(Action first, Action other)
+            {
+                asked.Reset();
+                await AppRun.OnMain(first);
+                await AppRun.AlertAsync();
+                await AppRun.WaitFor(() => MqttHelper.IsBusy ? "" : null);
+                await AppRun.OnMain(other);
+                await AppRun.AlertAsync();
+                Assert.Equal("Busy", await AppRun.AlertAsync());
+                Assert.True(MqttHelper.IsBusy); // the first still holds the exchange
+                asked.Set();
+                await AppRun.WaitFor(() => MqttHelper.IsBusy || PopupNavigation.Instance.PopupStack.Count > 0 ? null : "");
+                Assert.Empty(LinuxPlatform.OpenAlerts);
+            }
+
+            // a setting awaits its acknowledgement when the work command is asked for, then the other way round
+            await OtherAskedForAsync(() => { Screen.Tap("Working time (min)"); Screen.Wheels("0|0|0|9|0"); }, () => Screen.Tap("play_button"));
+            await OtherAskedForAsync(() => Screen.Tap("play_button"), () => { Screen.Tap("Working time (min)"); Screen.Wheels("0|0|1|0|0"); });
         }
 
         [Fact]

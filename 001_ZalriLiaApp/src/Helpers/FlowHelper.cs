@@ -171,15 +171,14 @@ namespace ZalriLia.App.Helpers
         internal static async Task<ResponseObj> SendSettingsAsync(byte obj, byte[] data, string serial, string groupName)
         {
             SendDataPopUp popup = new SendDataPopUp(groupName);
+            // A busy return comes before try, so the finally block does not clear the state and
+            // the popups of the exchange already in progress.
+            if (MqttHelper.IsBusy)
+            {
+                return new ResponseObj() { Success = false, Message = "Busy" };
+            }
             try
             {
-                // A busy return still runs the finally block, which clears the flag held by the
-                // exchange already in progress.
-                if (MqttHelper.IsBusy)
-                {
-                    return new ResponseObj() { Success = false, Message = "Busy" };
-                }
-
                 // The awaited serial and a cleared DeviceResponse must be set before sending, so
                 // that an acknowledgement arriving early is matched to this request.
                 MqttHelper.IsBusy = true;
@@ -238,6 +237,9 @@ namespace ZalriLia.App.Helpers
         internal static async Task<ResponseObj> SendCommandAsync(EnumCMDIndex command, string serial, bool sendDirectly = false)
         {
             SendDataPopUp dialog = new SendDataPopUp(null);
+            // Set once this call holds MqttHelper.IsBusy: only then does finally clear the shared
+            // state and the popups, which otherwise belong to the exchange in progress.
+            bool sending = false;
 
             try
             {
@@ -342,6 +344,7 @@ namespace ZalriLia.App.Helpers
                 }
 
                 MqttHelper.IsBusy = true;
+                sending = true;
                 MqttHelper.DeviceResponse = null;
                 MqttHelper.AwaitingFromSerial = serial;
                 MqttHelper.SetUserId();
@@ -380,15 +383,18 @@ namespace ZalriLia.App.Helpers
             }
             finally
             {
-                if (PopupNavigation.Instance.PopupStack.Count > 0)
+                if (sending)
                 {
-                    await PopupNavigation.Instance.PopAllAsync(true);
-                }
+                    if (PopupNavigation.Instance.PopupStack.Count > 0)
+                    {
+                        await PopupNavigation.Instance.PopAllAsync(true);
+                    }
 
-                MqttHelper.IsBusy = false;
-                MqttHelper.DeviceResponse = null;
-                MqttHelper.AwaitingFromSerial = null;
-                MqttHelper.UserId = null;
+                    MqttHelper.IsBusy = false;
+                    MqttHelper.DeviceResponse = null;
+                    MqttHelper.AwaitingFromSerial = null;
+                    MqttHelper.UserId = null;
+                }
             }
         }
 
@@ -398,6 +404,12 @@ namespace ZalriLia.App.Helpers
         /// </summary>
         public static async Task<bool> SetSettingsAsync(byte obj, byte[] data, string groupName, ID4Device device)
         {
+            // A busy return comes before try, so the finally block does not clear the flag held by
+            // the send in progress.
+            if (busy)
+            {
+                return false;
+            }
             try
             {
                 // A disconnected device goes to the catch and is reported through LogHelper
@@ -405,10 +417,6 @@ namespace ZalriLia.App.Helpers
                 if (!device.Connected)
                 {
                     throw new DeviceNotConnectedException();
-                }
-                if (busy)
-                {
-                    return false;
                 }
 
                 busy = true;
