@@ -67,7 +67,7 @@ namespace ZalriLia.Tests
         }
 
         [Fact]
-        public async Task ReloadFetchesTheListAgain()
+        public async Task ReloadFetchesTheListAgainAndOneAskedForMeanwhileIsDropped()
         {
             await using var run = await ListAsync();
             var rest = new RestService();
@@ -76,6 +76,12 @@ namespace ZalriLia.Tests
 
             await AppRun.OnMain(() => Screen.Tap("add"));
             await AppRun.PromptAsync(null);
+            await AppRun.ShowsAsync("Pump by the well");
+
+            // a reload asked for while one runs leaves it busy until it ends
+            var list = (DevicesListViewModel)App.Views.Devices.DevicesListView.CurrentInstance.BindingContext;
+            Assert.True(await AppRun.OnMain(() => { _ = list.LoadDevicesAsync(); _ = list.LoadDevicesAsync(); return list.IsBusy; }));
+            await AppRun.WaitFor(() => list.IsBusy ? null : "");
             await AppRun.ShowsAsync("Pump by the well");
         }
 

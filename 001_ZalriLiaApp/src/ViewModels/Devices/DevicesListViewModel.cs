@@ -144,13 +144,13 @@ namespace ZalriLia.App.ViewModels.Devices
 
         public async Task<bool> LoadDevicesAsync()
         {
+            // A second load while one is in progress returns false at once, before try, so the
+            // finally block of the running load alone clears IsBusy and raises LoadingEndEvent.
+            if (IsBusy)
+                return false;
+
             try
             {
-                // A second load while one is in progress returns false at once, yet the finally
-                // block still runs the MQTT steps and raises LoadingEndEvent.
-                if (IsBusy)
-                    return false;
-
                 ShowFiltered = false;
                 ShowGroups = true;
 
