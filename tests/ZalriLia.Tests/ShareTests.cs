@@ -85,6 +85,10 @@ namespace ZalriLia.Tests
             var sent = (await SharesAsync()).Single();
             Assert.True(sent.Working && sent.Program && sent.Panel && sent.User);
 
+            // pulled again while the list refreshes: it shows busy until the refresh ends
+            Assert.True(await AppRun.OnMain(() => { page._Model.LoadItemsCommand.Execute(null); page._Model.LoadItemsCommand.Execute(null); return page._Model.IsBusy; }));
+            await AppRun.WaitFor(() => page._Model.IsBusy ? null : page._Model.Shares.FirstOrDefault(s => s.UserName == Friend));
+
             // Back on the list, its reload (the add prompt's cancel) still lists the devices.
             await AppRun.OnMain(() => Application.Current.MainPage.SendBackButtonPressed());
             await PromptAsync(null);

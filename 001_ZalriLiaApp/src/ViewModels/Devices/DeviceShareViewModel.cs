@@ -32,12 +32,12 @@ namespace ZalriLia.App.ViewModels.Devices
 
         public async Task RefreshShares()
         {
+            // IsBusy is checked before try, so a refresh asked for while one runs returns without
+            // clearing the IsBusy of the running one.
+            if (IsBusy)
+                return;
             try
             {
-                // IsBusy is checked and set inside try, so an early return still reaches finally,
-                // which clears IsBusy and notifies.
-                if (IsBusy)
-                    return;
                 IsBusy = true;
                 var result = await DependencyService.Get<IService>().GetSharedUsers(Serial, AppViewModel.CurrentUser?.Token);
 
