@@ -344,7 +344,11 @@ namespace ZalriLia.App.ViewModels.Devices
                                 else
                                 {
                                     ResponseObj resp = await DependencyService.Get<IService>().GetPayloadsStructureAsync(CurrentUser.Token, device.FamilyId.Value, device.StructVersion, $"{CurrentLanguage}");
-                                    structContainer = await DatabaseHelper.UpdateStructuresAsync(device.FamilyId.Value, device.StructVersion, sVersions[structKey].MobileVersion, resp.Detail?.ToString(), CurrentLanguage);
+
+                                    if (resp != null && resp.Success && resp.Detail != null)
+                                    {
+                                        structContainer = await DatabaseHelper.UpdateStructuresAsync(device.FamilyId.Value, device.StructVersion, sVersions[structKey].MobileVersion, resp.Detail?.ToString(), CurrentLanguage);
+                                    }
                                 }
 
                                 var datastructures = structContainer?.GetStructures();
