@@ -47,11 +47,10 @@ namespace ZalriLia.App.ViewModels
     {
         public RGB(double r, double g, double b)
         {
-            // Values of 255 or more become 0, not 255, so pure white channels come out as 0.
-            // Values below 255 are truncated by the byte cast.
-            R = r < 255 ? (byte)r : (byte)0;
-            G = g < 255 ? (byte)g : (byte)0;
-            B = b < 255 ? (byte)b : (byte)0;
+            // Values of 255 or more become 255. Values below 255 are truncated by the byte cast.
+            R = r < 255 ? (byte)r : (byte)255;
+            G = g < 255 ? (byte)g : (byte)255;
+            B = b < 255 ? (byte)b : (byte)255;
         }
         public byte R { get; set; }
         public byte G { get; set; }
@@ -123,15 +122,14 @@ namespace ZalriLia.App.ViewModels
         public static string SVGUnselectedHex => Resx.AppTheme.DefaultImageDisabledHex;
 
         /// <summary>
-        /// Color.FromHex gives channels in the 0..1 range, so the values passed to RGB here
-        /// truncate to 0 or 1, not to 0..255.
+        /// Color.FromHex gives channels in the 0..1 range, so they are scaled to 0..255 for RGB.
         /// </summary>
         public static RGB ControlsBackgroundColorRGB
         {
             get
             {
                 var _color = Xamarin.Forms.Color.FromHex(ControlsBackgroundColorHex);
-                return new RGB(_color.R, _color.G, _color.B);
+                return new RGB(_color.R * 255, _color.G * 255, _color.B * 255);
             }
         }
         public static RGB ControlsTextColorRGB
@@ -139,7 +137,7 @@ namespace ZalriLia.App.ViewModels
             get
             {
                 var _color = Xamarin.Forms.Color.FromHex(MainTextColorHex);
-                return new RGB(_color.R, _color.G, _color.B);
+                return new RGB(_color.R * 255, _color.G * 255, _color.B * 255);
             }
         }
         public static string SVGSelectedHex => Resx.AppTheme.SVGSelectedColorHex;
@@ -185,7 +183,7 @@ namespace ZalriLia.App.ViewModels
         public System.Drawing.Color PointerColor => Xamarin.Forms.Color.FromHex(Resx.AppTheme.PointerColorHex);
         public System.Drawing.Color ControlsBackgroundColor => ControlsBackgroundColorStatic;
         public System.Drawing.Color BusyIndicatorColor => Xamarin.Forms.Color.FromHex(Resx.AppTheme.IrrigationBoxColorHex);
-        public string SVGUnselected => SVGSelectedHex;
+        public string SVGUnselected => SVGUnselectedHex;
         public string SVGSelected => SVGSelectedHex;
         public int TextBoxSize => _MIN_BAR_HEIGHT + 0;
         public static bool IsPhone => Xamarin.Forms.Device.Idiom == Xamarin.Forms.TargetIdiom.Phone;
