@@ -7,8 +7,8 @@ namespace ZalriLia.App.Helpers
 {
     /// <summary>
     /// A keyed list: the dictionary gives lookup by serial and the base list raises change
-    /// notifications for the UI. Only the members here keep both in step; base Add, Remove or Clear
-    /// calls change the list alone.
+    /// notifications for the UI. Only the members here and Clear keep both in step; base Add or
+    /// Remove calls change the list alone.
     /// </summary>
     public class ID4DevicesCollection : ObservableCollection<ID4Device>, IDictionary<string, ID4Device>
     {
@@ -32,8 +32,16 @@ namespace ZalriLia.App.Helpers
             }
             set
             {
-                // The setter updates the dictionary only, so the observable list keeps any old
-                // device and never shows a new one.
+                // The list entry of the key is replaced too, or the device appended for a new key,
+                // so the observable list shows what the dictionary holds.
+                if (_Devices.ContainsKey(key))
+                {
+                    base[IndexOf(_Devices[key])] = value;
+                }
+                else
+                {
+                    base.Add(value);
+                }
                 _Devices[key] = value;
             }
         }
@@ -45,16 +53,15 @@ namespace ZalriLia.App.Helpers
         public bool IsReadOnly => false;
 
         /// <summary>
-        /// A duplicate key leaves the dictionary entry unchanged but still appends to the list, so
-        /// the list can hold two devices under one key.
+        /// A duplicate key leaves the dictionary entry and the list unchanged.
         /// </summary>
         public void Add(string key, ID4Device value)
         {
             if (!_Devices.ContainsKey(key))
             {
                 _Devices.Add(key, value);
+                base.Add(value);
             }
-            base.Add(value);
         }
 
         public void Add(KeyValuePair<string, ID4Device> item)
@@ -92,6 +99,15 @@ namespace ZalriLia.App.Helpers
         public bool TryGetValue(string key, out ID4Device value)
         {
             return _Devices.TryGetValue(key, out value);
+        }
+
+        /// <summary>
+        /// Clear, also through the dictionary interface, empties the dictionary with the list.
+        /// </summary>
+        protected override void ClearItems()
+        {
+            _Devices.Clear();
+            base.ClearItems();
         }
 
         /// <summary>
