@@ -516,14 +516,13 @@ namespace ZalriLia.App.ViewModels.Devices
         public byte[] RunPayloadIdx { get; set; }
         public byte[] RunPayloadSize { get; set; }
         /// <summary>
-        /// Throws when no OBJ_RUN structure exists, even though callers check this property for
-        /// null.
+        /// Null when no OBJ_RUN structure exists, as its callers expect.
         /// </summary>
         public IDataType[] RunDataRecords
         {
             get
             {
-                var _dat = GetStructure(EnumMqttDefaultTopics.OBJ_RUN).DataTypes;
+                var _dat = GetStructure(EnumMqttDefaultTopics.OBJ_RUN)?.DataTypes;
                 return _dat;
             }
         }
@@ -743,9 +742,13 @@ namespace ZalriLia.App.ViewModels.Devices
                                 LibDataType d2 = GetDataType(item.HideDataType2.Name, item.HideDataType2.ParentObjType);
                                 item.SetHideDataType(d2, item.HideValues2, item.InvertResults2);
                             }
-                            // _dataRpm must exist in the _current structure; its ParentObjType
-                            // selects the structure handed to the model.
-                            item.SetCurrentDataType(_dataRpm, GetStructure(_dataRpm.ParentObjType));
+                            // _dataRpm's ParentObjType selects the structure handed to the model. A
+                            // field the _current structure lacks, as in manual mode (UNDEFINED),
+                            // leaves the model as it was.
+                            if (_dataRpm != null)
+                            {
+                                item.SetCurrentDataType(_dataRpm, GetStructure(_dataRpm.ParentObjType));
+                            }
                         }
                     }
                 }
