@@ -459,7 +459,7 @@ namespace ZalriLia.App.ViewModels.Devices
             this.Clicked = true;
             DeviceDetailPage devicePage = new DeviceDetailPage(this);
             await devicePage.InitAsync(this);
-            await this.Navigation?.PushAsync(devicePage, true);
+            await (this.Navigation?.PushAsync(devicePage, true) ?? Task.CompletedTask);
 
             await Task.CompletedTask;
 
