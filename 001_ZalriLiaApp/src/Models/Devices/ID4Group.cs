@@ -39,7 +39,7 @@ namespace ZalriLia.App.Models.Devices
 
   public override bool Equals(object obj)
   {
-   return Equals((obj as ID4Group)?.GroupName, GroupName);
+   return obj is ID4Group group && Equals(group.GroupName, GroupName);
   }
 
   public void AddDevice(ID4LightDeviceViewModel device)
@@ -63,7 +63,7 @@ namespace ZalriLia.App.Models.Devices
 
   public bool Equals(ID4Group other)
   {
-   return String.Equals(GroupName, other?.GroupName);
+   return other != null && String.Equals(GroupName, other.GroupName);
   }
  }
 }
