@@ -31,6 +31,7 @@ namespace ZalriLia.App.ViewModels.PopUp
 
         public BasePopUpViewModel(EnumPopUpType popType)
         {
+            PopUpType = popType;
             OkCommand = new Command(async () =>
             {
                 await ClosePopUp(EnumPopUpAnswer.Ok);
