@@ -84,7 +84,11 @@ namespace ZalriLia.App.Views
                 {
                     var TMPUser = DatabaseHelper.GetEtcValue<string>("LastUser", null);
                     if (!FlowHelper.IsUserTokenValid())
+                    {
+                        // This page goes with the old root, so it stops listening to the static event.
+                        Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
                         Application.Current.MainPage = new LoginPage(TMPUser);
+                    }
                 }
             });
 
