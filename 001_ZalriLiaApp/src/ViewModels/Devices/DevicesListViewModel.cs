@@ -144,13 +144,13 @@ namespace ZalriLia.App.ViewModels.Devices
 
         public async Task<bool> LoadDevicesAsync()
         {
+            // A second load while one is in progress returns false at once, before try, so the
+            // finally block of the running load alone clears IsBusy and raises LoadingEndEvent.
+            if (IsBusy)
+                return false;
+
             try
             {
-                // A second load while one is in progress returns false at once, yet the finally
-                // block still runs the MQTT steps and raises LoadingEndEvent.
-                if (IsBusy)
-                    return false;
-
                 ShowFiltered = false;
                 ShowGroups = true;
 
@@ -344,7 +344,11 @@ namespace ZalriLia.App.ViewModels.Devices
                                 else
                                 {
                                     ResponseObj resp = await DependencyService.Get<IService>().GetPayloadsStructureAsync(CurrentUser.Token, device.FamilyId.Value, device.StructVersion, $"{CurrentLanguage}");
-                                    structContainer = await DatabaseHelper.UpdateStructuresAsync(device.FamilyId.Value, device.StructVersion, sVersions[structKey].MobileVersion, resp.Detail?.ToString(), CurrentLanguage);
+
+                                    if (resp != null && resp.Success && resp.Detail != null)
+                                    {
+                                        structContainer = await DatabaseHelper.UpdateStructuresAsync(device.FamilyId.Value, device.StructVersion, sVersions[structKey].MobileVersion, resp.Detail?.ToString(), CurrentLanguage);
+                                    }
                                 }
 
                                 var datastructures = structContainer?.GetStructures();
