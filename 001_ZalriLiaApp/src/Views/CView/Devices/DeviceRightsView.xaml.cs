@@ -241,8 +241,9 @@ namespace ZalriLia.App.Views.CView.Devices
                         return;
                     }
                     // The share list is only reloaded after a successful delete. If no share page
-                    // is current, the null-conditional skips the reload.
-                    await DeviceSharePage.CurrentSharePage?._Model.RefreshShares();
+                    // is current, the reload is skipped.
+                    if (DeviceSharePage.CurrentSharePage != null)
+                        await DeviceSharePage.CurrentSharePage._Model.RefreshShares();
                 }
                 finally
                 {
