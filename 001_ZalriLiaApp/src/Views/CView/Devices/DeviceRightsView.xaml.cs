@@ -133,12 +133,18 @@ namespace ZalriLia.App.Views.CView.Devices
             }
         }
 
+        // The model this row subscribed to last, let go of when the binding context changes.
+        SettingsRights _SubscribedModel;
+
         void DeviceRightsView_BindingContextChanged(object sender, EventArgs e)
         {
+            if (_SubscribedModel != null)
+                _SubscribedModel.PropertyChanged -= _SettingsModel_PropertyChanged;
+            _SubscribedModel = _SettingsModel;
             if (_SettingsModel != null)
             {
-                // This handler is attached on every binding context change. A recycled row that
-                // gets a new model adds another subscription.
+                // This handler is attached on every binding context change; the model the row
+                // showed before has let go of it above, so a recycled row follows only its new one.
                 _SettingsModel.PropertyChanged += _SettingsModel_PropertyChanged;
 
                 // This amounts to "the device is shared with the current user, or this row is the
@@ -155,6 +161,7 @@ namespace ZalriLia.App.Views.CView.Devices
                 // AlternateColorViewCell at this point, this row gets no alternating background.
                 if (Parent is AlternateColorViewCell cls)
                 {
+                    cls.OnAppearingEvent -= ViewCell_OnAppearingEvent;
                     cls.OnAppearingEvent += ViewCell_OnAppearingEvent;
                 }
             }
