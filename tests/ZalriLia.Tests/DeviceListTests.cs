@@ -150,6 +150,16 @@ namespace ZalriLia.Tests
             await AppRun.OnMain(() => Screen.Tab("Map"));
             await AppRun.WaitFor(() => home.BindingContext is HomePageViewModel { SatelliteFilledEnabled: true } m ? m : null);
             Assert.Equal(MapType.Hybrid, Screen.Elements(home).OfType<Map>().Single().MapType);
+
+            // signed out, the next user's map shows his devices (none), not the last user's
+            await AppRun.MenuAsync(AppResources.lblLogout);
+            await AppRun.AlertAsync();
+            await AppRun.PageAsync<App.Views.Logon.LoginPage>();
+            await Task.Delay(500);
+            await AppRun.OnMain(() => { Screen.Enter(1, "friend@farm.example"); Screen.Enter(2, "Sharing25"); Screen.Click(AppResources.lblLogin); });
+            await AppRun.PageAsync<HomePage>();
+            await AppRun.OnMain(() => Screen.Tab("Map"));
+            Assert.Empty((await AppRun.WaitFor(() => Screen.Elements(Screen.Top).OfType<Map>().FirstOrDefault())).Pins);
         }
     }
 }

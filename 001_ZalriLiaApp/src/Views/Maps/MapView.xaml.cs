@@ -19,9 +19,11 @@ namespace ZalriLia.App.Views.Maps
         public event EventHandler MapTypeIsChanged;
         /// <summary>
         /// Static, so every MapView instance shares one map and its pins; InitAsync only builds it
-        /// the first time.
+        /// the first time, and again once the session's device list has been replaced (a reload,
+        /// another user signed in).
         /// </summary>
         private static ID4Map CurrentMap;
+        private static ID4DevicesCollection CurrentMapDevices;
         #endregion Attributes
         #region Constructors 
         public MapView()
@@ -50,8 +52,9 @@ namespace ZalriLia.App.Views.Maps
         {
             // Map and pin changes run on the main thread because they touch UI elements.
             await Device.InvokeOnMainThreadAsync((() => {
-                if (CurrentMap == null)
+                if (CurrentMap == null || CurrentMapDevices != ID4Session.Devices)
                 {
+                    CurrentMapDevices = ID4Session.Devices;
                     CurrentMap = new ID4Map();
                     CurrentMap.PropertyChanged += Map_PropertyChanged;
                     CurrentMap.Devices = new Dictionary<string, ID4DevicePin>();
