@@ -173,6 +173,16 @@ namespace ZalriLia.Cloud
             await _PublishRunAsync();
         });
 
+        /// <summary>
+        /// The controller's GPS reports where it stands now (0, 0: it has no fix).
+        /// </summary>
+        public Task MoveAsync(double latitude, double longitude) => _Locked(async () =>
+        {
+            _Device.Latitude = latitude;
+            _Device.Longitude = longitude;
+            await _PublishAsync($"APP/GPS/{_Serial}", BitConverter.GetBytes(latitude).Concat(BitConverter.GetBytes(longitude)).ToArray());
+        });
+
         private async Task _TickAsync(CancellationToken stop)
         {
             using var timer = new PeriodicTimer(_Tick);

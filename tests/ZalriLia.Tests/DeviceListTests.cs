@@ -136,6 +136,9 @@ namespace ZalriLia.Tests
         public async Task MapPinsEachDeviceWhereItIsAndKeepsTheChosenMapType()
         {
             await using var run = await ListAsync();
+            // one controller stands west of Greenwich and south of the equator
+            await run.Cloud.Simulated("30000002").MoveAsync(-34.6, -58.4);
+            await AppRun.WaitFor(() => ID4Session.Devices["30000002"].Longitude < 0 ? "" : null);
 
             await AppRun.OnMain(() => Screen.Tab("Map"));
             var map = await AppRun.WaitFor(() => Screen.Elements(Screen.Top).OfType<Map>().FirstOrDefault());

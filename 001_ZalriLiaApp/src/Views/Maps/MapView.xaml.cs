@@ -60,9 +60,9 @@ namespace ZalriLia.App.Views.Maps
                     CurrentMap.Devices = new Dictionary<string, ID4DevicePin>();
                     foreach (var device in ID4Session.Devices)
                     {
-                        // Devices with zero or negative coordinates get no pin, so no GPS or
+                        // Devices with a zero coordinate (no position) get no pin, so no GPS or
                         // status handlers either.
-                        if (device.Longitude > 0 && device.Latitude > 0)
+                        if (device.Longitude != 0 && device.Latitude != 0)
                         {
                             var pin = new ID4DevicePin(device);
                             device.GpsRefreshedEvent += Device_GpsRefreshedEvent;
