@@ -147,6 +147,10 @@ namespace ZalriLia.Tests
             Assert.Equal(MapType.Street, map.MapType);
             await AppRun.OnMain(() => Screen.Tap("Satellite"));
             Assert.Equal(MapType.Hybrid, map.MapType);
+            // one that loses its fix leaves the map drawn again
+            await run.Cloud.Simulated("20000001").MoveAsync(0, 0);
+            var redrawn = await AppRun.WaitFor(() => Screen.Elements(Screen.Top).OfType<Map>().Single() is var m && m != map ? m : null);
+            Assert.DoesNotContain(redrawn.Pins, p => p.Label == "20000001");
 
             await run.RestartAsync();
             var home = await AppRun.PageAsync<HomePage>();

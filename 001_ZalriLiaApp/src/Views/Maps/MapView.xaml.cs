@@ -81,8 +81,8 @@ namespace ZalriLia.App.Views.Maps
         #region Events
 
         /// <summary>
-        /// Rebuilds the whole map from every session device whenever any device's GPS refreshes,
-        /// then raises MapTypeIsChanged with the new map.
+        /// Rebuilds the whole map from every session device with a position whenever any device's
+        /// GPS refreshes, then raises MapTypeIsChanged with the new map.
         /// </summary>
         private async void Device_GpsRefreshedEvent(object sender, System.EventArgs e)
         {
@@ -99,6 +99,9 @@ namespace ZalriLia.App.Views.Maps
                     // per event across repeated rebuilds.
                     device.GpsRefreshedEvent -= Device_GpsRefreshedEvent;
                     device.OnStatusChanged -= Device_OnStatusChanged;
+                    // As in InitAsync, a device with no position gets no pin and no handlers.
+                    if (device.Longitude == 0 || device.Latitude == 0)
+                        continue;
                     var pin = new ID4DevicePin(device);
                     device.GpsRefreshedEvent += Device_GpsRefreshedEvent;
                     device.OnStatusChanged += Device_OnStatusChanged;
