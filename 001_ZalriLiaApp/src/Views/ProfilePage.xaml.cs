@@ -126,12 +126,12 @@ namespace ZalriLia.App.Views
         }
 
         /// <summary>
-        /// An empty VAT skips the lookup. A company name is replaced only when the lookup returns a
-        /// non-empty name.
+        /// An empty VAT or no selected country skips the lookup. A company name is replaced only
+        /// when the lookup returns a non-empty name.
         /// </summary>
         private async void Entry_Unfocused(object sender, FocusEventArgs e)
         {
-            if (!string.IsNullOrEmpty(_Model?.Customer?.VAT))
+            if (!string.IsNullOrEmpty(_Model?.Customer?.VAT) && _Model.SelectedCountry != null)
             {
                 UserDialogs.Instance.ShowLoading(AppResources.lblLoading);
                 var name = await DependencyService.Get<IViesService>().CheckVat(_Model.SelectedCountry.Iso, _Model.Customer.VAT);
