@@ -208,6 +208,14 @@ namespace ZalriLia.Tests
             await AppRun.WaitFor(() => Shown("Low battery") == "<OK>" ? "" : null);
             await AppRun.OnMain(() => Screen.Click("OK"));
             await AppRun.PageAsync<DeviceDetailPage>();
+
+            // closed, it follows them no more: their end leaves a popup opened since open
+            await AppRun.MenuAsync(AppResources.PasswordChange);
+            var change = await AppRun.PageAsync<PasswordChange>();
+            await run.Cloud.Simulated("20000001").FaultAsync(0, 0);
+            await AppRun.WaitFor(() => DeviceDetailPage.CurrentDevice.Warnings ? null : "");
+            await Task.Delay(500);
+            Assert.Same(change, await AppRun.OnMain(() => Screen.Top));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using ZalriLia.App.ViewModels;
@@ -26,6 +27,8 @@ namespace ZalriLia.App.Views.Popup
                 VerticalOptions = LayoutOptions.Center,
                 Content = new StackLayout { Children = { title, view, ok } }
             };
+            // A view that follows something while shown lets go of it once the popup has closed.
+            Disappearing += (s, e) => (view as IDisposable)?.Dispose();
         }
     }
 }

@@ -9,7 +9,7 @@ using Xamarin.Forms;
 
 namespace ZalriLia.App.Views.Popup
 {
-    public partial class WarningPopUpView : BasePopUpView
+    public partial class WarningPopUpView : BasePopUpView, IDisposable
     {
         #region Constructors 
 
@@ -65,6 +65,14 @@ namespace ZalriLia.App.Views.Popup
                 }
                 PopUpViewModel.RefreshPopUpList();
             }
+        }
+
+        /// <summary>
+        /// Called once the popup has closed: the closed popup no longer follows the device.
+        /// </summary>
+        public void Dispose()
+        {
+            DeviceDetailPage.CurrentDevice.RunPayloadReceivedEvent -= CurrentDevice_RunPayloadReceivedEvent;
         }
         #endregion
 
