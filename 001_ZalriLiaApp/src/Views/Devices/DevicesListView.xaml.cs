@@ -225,7 +225,8 @@ namespace ZalriLia.App.Views.Devices
             }
             catch (Exception ex)
             {
-                throw new Exception(string.Format("Error in '_PromptAction()': {0}", ex.Message));
+                Crashes.TrackError(ex);
+                await Application.Current.MainPage.DisplayAlert(AppResources.AlertErrorLabel, ex.Message, "OK");
             }
         }
 
@@ -284,7 +285,8 @@ namespace ZalriLia.App.Views.Devices
             }
             catch (Exception ex)
             {
-                throw new Exception(string.Format("Error in '_PromptAction()': {0}", ex.Message));
+                Crashes.TrackError(ex);
+                await Application.Current.MainPage.DisplayAlert(AppResources.AlertErrorLabel, ex.Message, "OK");
             }
         }
 
