@@ -251,8 +251,7 @@ namespace ZalriLia.App.Views.Logon
             }
             catch (Exception ex)
             {
-                Exception error = new Exception(String.Format("Error in '_PromptAction()': {0}", ex.Message));
-                throw error;
+                LogHelper.ShowReportError(ex);
             }
             finally
             {
