@@ -82,7 +82,7 @@ namespace ZalriLia.App.Views.Logon
             {
                 string usr = txtEmail.Text;
                 string pwd = txtPassword.Text;
-                if (String.IsNullOrEmpty(usr) && String.IsNullOrEmpty(pwd))
+                if (String.IsNullOrEmpty(usr) || String.IsNullOrEmpty(pwd))
                 {
                     await DisplayAlert(AppResources.AlertAttentionLabel, AppResources.LoginRequiredField, "OK");
                     return;
