@@ -120,8 +120,7 @@ namespace ZalriLia.App.Views.Popup
                 int progNumber = _Program - 12;
 
                 // A null structure gives a null cycles value, which is not equal to 0, so no
-                // warning is raised. The AddSetting calls below still use structure without a null
-                // check.
+                // warning is raised, and the AddSetting calls below add nothing.
                 byte? cycles = structure?.GetValue("A02");
                 if (cycles == 0)
                 {
@@ -132,14 +131,14 @@ namespace ZalriLia.App.Views.Popup
 
                 programGroup.AddSetting("A02");
                 // The settings after A02 all take A02's data type and a default of 0.
-                programGroup.AddSetting("A04", structure.GetDataType("A02"), (byte)0);
-                programGroup.AddSetting("A08", structure.GetDataType("A02"), (byte)0);
-                programGroup.AddSetting("A13", structure.GetDataType("A02"), (byte)0);
-                programGroup.AddSetting("A12", structure.GetDataType("A02"), (byte)0);
-                programGroup.AddSetting("A06", structure.GetDataType("A02"), (byte)0);
-                programGroup.AddSetting("A09", structure.GetDataType("A02"), (byte)0);
-                programGroup.AddSetting<CView.Settings.Controls.SwitchLabelSettingView>("A03", structure.GetDataType("A02"), (byte)0);
-                programGroup.AddSetting("A15", structure.GetDataType("A02"), (byte)0);
+                programGroup.AddSetting("A04", structure?.GetDataType("A02"), (byte)0);
+                programGroup.AddSetting("A08", structure?.GetDataType("A02"), (byte)0);
+                programGroup.AddSetting("A13", structure?.GetDataType("A02"), (byte)0);
+                programGroup.AddSetting("A12", structure?.GetDataType("A02"), (byte)0);
+                programGroup.AddSetting("A06", structure?.GetDataType("A02"), (byte)0);
+                programGroup.AddSetting("A09", structure?.GetDataType("A02"), (byte)0);
+                programGroup.AddSetting<CView.Settings.Controls.SwitchLabelSettingView>("A03", structure?.GetDataType("A02"), (byte)0);
+                programGroup.AddSetting("A15", structure?.GetDataType("A02"), (byte)0);
             }
             else
             {
