@@ -56,6 +56,8 @@ namespace ZalriLia.App.Views.CView.Common
             {
                 arcPaint.Color = Green.ToSKColor();
                 OnGoing = true;
+                // A tap that stopped an earlier run must not end this one.
+                exitRequest = false;
                 // The spin timer keeps firing only while runAngle returns OnGoing, so it stops on
                 // the first tick after StartAsync exits.
                 Device.StartTimer(TimeSpan.FromMilliseconds(frequency), runAngle);
