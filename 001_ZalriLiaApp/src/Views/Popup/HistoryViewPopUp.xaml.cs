@@ -225,7 +225,7 @@ namespace ZalriLia.App.Views.Popup
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
-            return false;
+            return true;
         }
 
         private void exit_tapped(object sender, EventArgs e)
