@@ -142,6 +142,9 @@ namespace ZalriLia.Tests
         public async Task MapPinsEachDeviceWhereItIsAndKeepsTheChosenMapType()
         {
             await using var run = await ListAsync();
+            // one controller stands west of Greenwich and south of the equator
+            await run.Cloud.Simulated("30000002").MoveAsync(-34.6, -58.4);
+            await AppRun.WaitFor(() => ID4Session.Devices["30000002"].Longitude < 0 ? "" : null);
 
             await AppRun.OnMain(() => Screen.Tab("Map"));
             var map = await AppRun.WaitFor(() => Screen.Elements(Screen.Top).OfType<Map>().FirstOrDefault());
@@ -150,12 +153,26 @@ namespace ZalriLia.Tests
             Assert.Equal(MapType.Street, map.MapType);
             await AppRun.OnMain(() => Screen.Tap("Satellite"));
             Assert.Equal(MapType.Hybrid, map.MapType);
+            // one that loses its fix leaves the map drawn again
+            await run.Cloud.Simulated("20000001").MoveAsync(0, 0);
+            var redrawn = await AppRun.WaitFor(() => Screen.Elements(Screen.Top).OfType<Map>().Single() is var m && m != map ? m : null);
+            Assert.DoesNotContain(redrawn.Pins, p => p.Label == "20000001");
 
             await run.RestartAsync();
             var home = await AppRun.PageAsync<HomePage>();
             await AppRun.OnMain(() => Screen.Tab("Map"));
             await AppRun.WaitFor(() => home.BindingContext is HomePageViewModel { SatelliteFilledEnabled: true } m ? m : null);
             Assert.Equal(MapType.Hybrid, Screen.Elements(home).OfType<Map>().Single().MapType);
+
+            // signed out, the next user's map shows his devices (none), not the last user's
+            await AppRun.MenuAsync(AppResources.lblLogout);
+            await AppRun.AlertAsync();
+            await AppRun.PageAsync<App.Views.Logon.LoginPage>();
+            await Task.Delay(500);
+            await AppRun.OnMain(() => { Screen.Enter(1, "friend@farm.example"); Screen.Enter(2, "Sharing25"); Screen.Click(AppResources.lblLogin); });
+            await AppRun.PageAsync<HomePage>();
+            await AppRun.OnMain(() => Screen.Tab("Map"));
+            Assert.Empty((await AppRun.WaitFor(() => Screen.Elements(Screen.Top).OfType<Map>().FirstOrDefault())).Pins);
         }
     }
 }

@@ -82,7 +82,7 @@ namespace ZalriLia.App.Views.Logon
             {
                 string usr = txtEmail.Text;
                 string pwd = txtPassword.Text;
-                if (String.IsNullOrEmpty(usr) && String.IsNullOrEmpty(pwd))
+                if (String.IsNullOrEmpty(usr) || String.IsNullOrEmpty(pwd))
                 {
                     await DisplayAlert(AppResources.AlertAttentionLabel, AppResources.LoginRequiredField, "OK");
                     return;
@@ -251,8 +251,7 @@ namespace ZalriLia.App.Views.Logon
             }
             catch (Exception ex)
             {
-                Exception error = new Exception(String.Format("Error in '_PromptAction()': {0}", ex.Message));
-                throw error;
+                LogHelper.ShowReportError(ex);
             }
             finally
             {

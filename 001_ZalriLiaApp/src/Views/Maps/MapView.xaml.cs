@@ -19,9 +19,11 @@ namespace ZalriLia.App.Views.Maps
         public event EventHandler MapTypeIsChanged;
         /// <summary>
         /// Static, so every MapView instance shares one map and its pins; InitAsync only builds it
-        /// the first time.
+        /// the first time, and again once the session's device list has been replaced (a reload,
+        /// another user signed in).
         /// </summary>
         private static ID4Map CurrentMap;
+        private static ID4DevicesCollection CurrentMapDevices;
         #endregion Attributes
         #region Constructors 
         public MapView()
@@ -50,16 +52,17 @@ namespace ZalriLia.App.Views.Maps
         {
             // Map and pin changes run on the main thread because they touch UI elements.
             await Device.InvokeOnMainThreadAsync((() => {
-                if (CurrentMap == null)
+                if (CurrentMap == null || CurrentMapDevices != ID4Session.Devices)
                 {
+                    CurrentMapDevices = ID4Session.Devices;
                     CurrentMap = new ID4Map();
                     CurrentMap.PropertyChanged += Map_PropertyChanged;
                     CurrentMap.Devices = new Dictionary<string, ID4DevicePin>();
                     foreach (var device in ID4Session.Devices)
                     {
-                        // Devices with zero or negative coordinates get no pin, so no GPS or
+                        // Devices with a zero coordinate (no position) get no pin, so no GPS or
                         // status handlers either.
-                        if (device.Longitude > 0 && device.Latitude > 0)
+                        if (device.Longitude != 0 && device.Latitude != 0)
                         {
                             var pin = new ID4DevicePin(device);
                             device.GpsRefreshedEvent += Device_GpsRefreshedEvent;
@@ -78,8 +81,8 @@ namespace ZalriLia.App.Views.Maps
         #region Events
 
         /// <summary>
-        /// Rebuilds the whole map from every session device whenever any device's GPS refreshes,
-        /// then raises MapTypeIsChanged with the new map.
+        /// Rebuilds the whole map from every session device with a position whenever any device's
+        /// GPS refreshes, then raises MapTypeIsChanged with the new map.
         /// </summary>
         private async void Device_GpsRefreshedEvent(object sender, System.EventArgs e)
         {
@@ -96,6 +99,9 @@ namespace ZalriLia.App.Views.Maps
                     // per event across repeated rebuilds.
                     device.GpsRefreshedEvent -= Device_GpsRefreshedEvent;
                     device.OnStatusChanged -= Device_OnStatusChanged;
+                    // As in InitAsync, a device with no position gets no pin and no handlers.
+                    if (device.Longitude == 0 || device.Latitude == 0)
+                        continue;
                     var pin = new ID4DevicePin(device);
                     device.GpsRefreshedEvent += Device_GpsRefreshedEvent;
                     device.OnStatusChanged += Device_OnStatusChanged;
