@@ -72,7 +72,8 @@ namespace ZalriLia.App.Views.Popup
         /// </summary>
         public void Dispose()
         {
-            DeviceDetailPage.CurrentDevice.RunPayloadReceivedEvent -= CurrentDevice_RunPayloadReceivedEvent;
+            if (DeviceDetailPage.CurrentDevice != null)
+                DeviceDetailPage.CurrentDevice.RunPayloadReceivedEvent -= CurrentDevice_RunPayloadReceivedEvent;
         }
         #endregion
 
