@@ -179,9 +179,10 @@ namespace ZalriLia.Tests
             await OpenAsync(run, "Hose reel");
             await AppRun.OnMain(() => Screen.Tab(AppResources.Programs));
             await AppRun.ShowsAsync("25.0");
-            await AppRun.OnMain(() => { Screen.Tap("25.0"); Screen.Wheels("3|0|.|0"); });
+            // 12.6 m/h is 126 tenths, though 12.6 / 0.1 comes to 125.99999999999999
+            await AppRun.OnMain(() => { Screen.Tap("25.0"); Screen.Wheels("1|2|.|6"); });
             await SendAsync(() => Screen.Click(AppResources.Send));
-            await AppRun.WaitFor(() => DeviceDetailPage.CurrentDevice.GetValue<double>("p_speed_1", EnumMqttDefaultTopics.OBJ_MANUAL) == 30 ? "" : null);
+            await AppRun.WaitFor(() => Math.Round(DeviceDetailPage.CurrentDevice.GetValue<double>("p_speed_1", EnumMqttDefaultTopics.OBJ_MANUAL), 1) == 12.6 ? "" : null);
         }
 
         [Fact]

@@ -788,24 +788,24 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
             var T = typeof(T);
             iValue = null;
 
-            // Doubles are scaled to raw units and truncated to ushort. Rate 0.1 with value 2.57
-            // gives 25.7, stored as 25. Rate 10 with value 3 gives 30.
+            // Doubles are scaled to raw units and rounded to ushort. Rate 0.1 with value 12.6
+            // gives 125.99999999999999, stored as 126. Rate 10 with value 3 gives 30.
             if (T == typeof(double))
             {
                 if (this.DataType.ConvertionRate < 1)
                 {
                     double tempValue = Convert.ToDouble(this.Value) / this.DataType.ConvertionRate;
-                    iValue = (object)(ushort)tempValue;
+                    iValue = (object)(ushort)Math.Round(tempValue);
                 }
                 else if (this.DataType.ConvertionRate > 1)
                 {
                     double tempValue = Convert.ToDouble(this.Value) * this.DataType.ConvertionRate;
-                    iValue = (object)(ushort)tempValue;
+                    iValue = (object)(ushort)Math.Round(tempValue);
                 }
                 else
                 {
                     double tempValue = Convert.ToDouble(this.Value);
-                    iValue = (object)(ushort)tempValue;
+                    iValue = (object)(ushort)Math.Round(tempValue);
                 }
             }
 
