@@ -855,11 +855,13 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
                     case EnumDataTypes.UINT32:
                         return BitConverter.GetBytes(Convert.ToUInt32(iValue));
 
+                    // Signed fields take the value's low bits, so -5 gives FB FF and a double
+                    // row's raw ushort keeps its bytes.
                     case EnumDataTypes.INT16:
-                        return BitConverter.GetBytes(Convert.ToUInt16(iValue));
+                        return BitConverter.GetBytes(unchecked((short)Convert.ToInt64(iValue)));
 
                     case EnumDataTypes.INT32:
-                        return BitConverter.GetBytes(Convert.ToUInt32(iValue));
+                        return BitConverter.GetBytes(unchecked((int)Convert.ToInt64(iValue)));
                 }
             }
 
