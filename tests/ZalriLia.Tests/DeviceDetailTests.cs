@@ -158,7 +158,7 @@ namespace ZalriLia.Tests
             await AppRun.ShowsAsync("AUTOMATIC PROGRAM 1");
             await AppRun.OnMain(() => { Screen.Tap("AUTOMATIC PROGRAM 1"); Screen.Tap("PROGRAM 1"); });
             await AppRun.WaitFor(() => UserDialogs.Instance.Current);
-            UserDialogs.Instance.Answer(true, "Night");
+            UserDialogs.Instance.Answer(true, "Été");
 
             // the irrigation time is 1 to 1440 min: 0 is refused with the limits
             await AppRun.OnMain(() => { Screen.Tap("120"); Screen.Wheels("0|0|0|0"); });
@@ -167,9 +167,10 @@ namespace ZalriLia.Tests
             await AppRun.OnMain(() => { Screen.Tap("120"); Screen.Wheels("0|0|9|0"); });
             await SendAsync(() => Screen.Click(AppResources.Send));
             var program = DeviceDetailPage.CurrentDevice.GetStructure(EnumMqttDefaultTopics.OBJ_PROGRAM_1);
-            await AppRun.WaitFor(() => program.GetValue("programName") == "NIGHT" && program.GetValue("A03") == 90 ? "" : null);
+            // the name's accented letters take two bytes each: the program stays active
+            await AppRun.WaitFor(() => program.GetValue("programName") == "ÉTÉ" && program.GetValue("A03") == 90 && program.GetValue("A02") ? "" : null);
             await AppRun.OnMain(() => Screen.Tab(AppResources.lblRunTime));
-            Assert.Equal("NIGHT", await ShownAsync("A1"));
+            Assert.Equal("ÉTÉ", await ShownAsync("A1"));
         }
 
         [Fact]

@@ -841,6 +841,9 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
 
                 // convert to a byte array
                 byte[] data = System.Text.Encoding.UTF8.GetBytes(padded);
+                // Multi-byte characters make more bytes than characters: the field keeps its
+                // ValueSize bytes, so the fields after it are not overwritten.
+                Array.Resize(ref data, this.DataType.ValueSize);
 
                 return data;
             }
