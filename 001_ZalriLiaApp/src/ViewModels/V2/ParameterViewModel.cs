@@ -273,7 +273,7 @@ namespace ZalriLia.App.ViewModels.V2
                 if (checkIdx != null)
                 {
                     var wsValue = WorkingStatus;
-                    bool[] wsBytes = wsValue.GetValue();
+                    bool[] wsBytes = wsValue?.GetValue();
                     if (wsBytes != null && wsBytes.Length > 0)
                     {
                         // checkIdx is a bit position in workingState and must be below the array

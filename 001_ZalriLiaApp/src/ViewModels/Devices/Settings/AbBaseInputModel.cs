@@ -1060,7 +1060,7 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
 
             if (checkIdx != null)
             {
-                if ((_SettingsWorkingValue) != null)
+                if (this.WorkingStatus != null)
                 {
                     bool[] aux = this.WorkingStatus.GetValue();
 
