@@ -193,10 +193,12 @@ namespace ZalriLia.Tests
             var page = await OpenAsync(run, "Well pump");
             await AppRun.OnMain(() => Screen.Tab(AppResources.Diagnostic));
             await AppRun.ShowsAsync("Obstacle sensor");
-            // the working state has WiFi, its signal and MQTT on, the WiFi network and Ethernet off
+            // the working state has WiFi, its signal and MQTT on, the WiFi network and Ethernet off (their sensors set up);
+            // the inputs and the battery voltage on, WPAN off (no setting behind them)
             var off = Color.FromHex(AppTheme.AlarmColorHex);
-            Assert.Equal(new[] { Color.Green, Color.Green, off, Color.Green, off }, await AppRun.OnMain(() =>
-                page.Descendants().OfType<DiagnosticFieldView>().Take(5).Select(v => ((DiagnostiViewModel)v.BindingContext).IconColor).ToArray()));
+            var idle = Color.FromHex(AppTheme.SecondaryColorHex);
+            Assert.Equal(new[] { Color.Green, Color.Green, off, Color.Green, off, Color.Green, Color.Green, idle }, await AppRun.OnMain(() =>
+                page.Descendants().OfType<DiagnosticFieldView>().Take(8).Select(v => ((DiagnostiViewModel)v.BindingContext).IconColor).ToArray()));
 
             // stopped from another phone, it signals two warnings: the popup lists them and follows them
             var rest = new RestService();

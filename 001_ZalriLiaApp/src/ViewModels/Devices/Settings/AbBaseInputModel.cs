@@ -1050,12 +1050,12 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
 
         /// <summary>
         /// Icon colours: main background when disconnected, green when the enabling values match
-        /// and the state bit is set, alarm colour when they match but the bit is clear, and
-        /// secondary colour otherwise.
+        /// (as a row without a setting value does) and the state bit is set, alarm colour when a
+        /// setting value matches but the bit is clear, and secondary colour otherwise.
         /// </summary>
         public void CheckIconStatus()
         {
-            bool matches = false;
+            bool matches = _SettingsWorkingValue == null;
             bool working = false;
 
             if (checkIdx != null)
