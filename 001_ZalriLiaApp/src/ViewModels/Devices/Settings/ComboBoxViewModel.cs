@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using ZalriLia.Lib;
 using ZalriLia.Lib.API;
 using ZalriLia.Lib.Models.MasterData;
@@ -45,14 +46,14 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
         public String TextValue { get { return SelectedItem?.ItemName; } }
 
         /// <summary>
-        /// Indexes AllowedValues by the raw value, so it assumes allowed values run 0..n-1 in list
-        /// order; any other value throws out of range.
+        /// Selects the entry whose value equals the raw value, as the constructor does; if none
+        /// matches, SelectedItem becomes null.
         /// </summary>
         protected override void OnValuechanged()
         {
             base.OnValuechanged();
             dynamic value = DataType.GetValue();
-            SelectedItem = AllowedValues[value];
+            SelectedItem = AllowedValues.FirstOrDefault(item => item.ItemValue == value);
             OnPropertyChanged(nameof(TextValue));
         }
 
