@@ -659,9 +659,9 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
 
                 if (_DynamicDescriptions.Count > 0)
                 {
-                    // In description mode the value is used directly as a position in _value2idx,
-                    // so values must start at the first listed index.
-                    value = _value2idx[(int)DataValue];
+                    // In description mode _value2idx lists the indexes from MinValue on, so a
+                    // value's position is the value less MinValue.
+                    value = _value2idx[(int)DataValue - (byte)MinValue];
                 }
                 return value;
             }
@@ -673,9 +673,10 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
                     {
                         if (IsComboBox || _DynamicDescriptions.Values.Count > 0)
                         {
-                            // List modes store the label's position in _value2idx; an unknown
-                            // label gives -1, which the setter then clamps to MinValue.
-                            DataValue = _value2idx.IndexOf(value);
+                            // List modes store the label's position in _value2idx, plus MinValue in
+                            // description mode; an unknown label falls below MinValue, which the
+                            // setter then clamps to MinValue.
+                            DataValue = _value2idx.IndexOf(value) + (IsComboBox ? 0 : (byte)MinValue);
                             return;
                         }
                         // Commas are accepted as decimal separators by turning them into points
