@@ -219,15 +219,16 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
                         NumberOfColumns = 6;
 
                     // MinValue is left-padded with zeros to the same width so its first digit
-                    // lines up with the first column.
-                    String minValue = String.Format(new CultureInfo("en-us"), FormatString, MinValue).Replace(".", String.Empty).PadLeft(NumberOfColumns, '0');
+                    // lines up with the first column; the columns hold no sign, so a negative
+                    // MinValue counts as 0.
+                    String minValue = String.Format(new CultureInfo("en-us"), FormatString, Math.Max(MinValue, 0)).Replace(".", String.Empty).PadLeft(NumberOfColumns, '0');
 
                     Byte[] minValues = new Byte[6];
                     Byte[] maxValues = new Byte[6];
 
                     if (NumberOfColumns == 1)
                     {
-                        minValues[0] = (byte)MinValue;
+                        minValues[0] = (byte)Math.Max(MinValue, 0);
                         maxValues[0] = (byte)MaxValue;
                     }
                     else
