@@ -11,7 +11,9 @@ using ZalriLia.App.Helpers;
 using ZalriLia.App.Resx;
 using ZalriLia.App.Services;
 using ZalriLia.App.ViewModels.Devices.Settings;
+using ZalriLia.App.ViewModels.V2;
 using ZalriLia.App.Views.CView.Settings.Controls;
+using ZalriLia.App.Views.CView.V2.Widgets;
 using ZalriLia.App.Views.Popup;
 using ZalriLia.App.Views.Devices.V2;
 using ZalriLia.Lib;
@@ -84,6 +86,17 @@ namespace ZalriLia.Tests
             Assert.Equal((new DateTime(2099, 12, 31) - DateTime.Today).Days.ToString(), await ShownAsync(AppResources.DaysRemain));
             var total = double.Parse(await ShownAsync("Total hours"), CultureInfo.InvariantCulture);
             await AppRun.WaitFor(() => double.Parse(Shown("Total hours"), CultureInfo.InvariantCulture) > total ? "" : null);
+        }
+
+        [Fact]
+        public async Task PipePressureGaugeFollowsTheInputsOfTheWorkingState()
+        {
+            await using var run = await AppRun.StartAsync();
+            var page = await OpenAsync(run, "Well pump");
+            var pipe = await AppRun.OnMain(() => (ParameterViewModel<double>)page.Descendants().OfType<LightGaugeView>().Single(v => v.ParameterName == "barPipe").BaseModel);
+
+            // the inputs (bit 5 of the working state) are on: the gauge shows in its enabled look
+            await AppRun.WaitFor(() => pipe.IconColor == pipe.EnabledColor && pipe.Opacity == 1 ? "" : null);
         }
 
         [Fact]

@@ -250,7 +250,7 @@ namespace ZalriLia.App.ViewModels.V2
             _AlarmIdx = idx;
         }
 
-        public double OpacityEnabled { get; set; }
+        public double OpacityEnabled { get; set; } = 1.0;
         public double OpacityDisabled { get; set; }
 
         /// <summary>
