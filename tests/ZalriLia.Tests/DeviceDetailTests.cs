@@ -97,6 +97,13 @@ namespace ZalriLia.Tests
 
             // the inputs (bit 5 of the working state) are on: the gauge shows in its enabled look
             await AppRun.WaitFor(() => pipe.IconColor == pipe.EnabledColor && pipe.Opacity == 1 ? "" : null);
+
+            // the controller reports its inputs off: the gauge takes its disabled look
+            var state = await AppRun.OnMain(() => DeviceDetailPage.CurrentDevice.GetStructure(EnumMqttDefaultTopics.OBJ_RUN));
+            var buffer = await AppRun.OnMain(() => (byte[])state.Buffer.Clone());
+            buffer[state.GetDataType("workingState").Index] &= 0b1101_1111;
+            await run.Cloud.Simulated("20000001").SetupAsync((byte)EnumMqttDefaultTopics.OBJ_RUN, buffer, null);
+            await AppRun.WaitFor(() => pipe.IconColor == pipe.DisabledColor ? "" : null);
         }
 
         [Fact]

@@ -334,7 +334,7 @@ namespace ZalriLia.App.ViewModels.V2
                     IconColor = Color.FromHex(AppTheme.WarningsColorHex);
                     Opacity = OpacityEnabled;
                 }
-                else if ((!activeSettings && activeStatus) || (activeSettings && !activeStatus))
+                else if ((!activeSettings && activeStatus) || (activeSettings && !activeStatus && _SettingsWorkingValue != null))
                 {
                     IconColor = EnabledColor;
                     Opacity = OpacityEnabled;
