@@ -84,7 +84,7 @@ namespace ZalriLia.App.ViewModels.V2
 
         private void SetImage()
         {
-            switch (ID4Device.Status)
+            switch (ID4Device?.Status)
             {
                 case EnumDeviceStatus.Restoring:
                 case EnumDeviceStatus.Alarming:
@@ -112,12 +112,12 @@ namespace ZalriLia.App.ViewModels.V2
 
         /// <summary>
         /// Alarmed maps to reset, Alarming and Restoring map to emergency stop, Working maps to
-        /// work; any other status gives NONE, which the tap handler ignores.
+        /// work; any other status, or no device, gives NONE, which the tap handler ignores.
         /// </summary>
         private void SetCMD()
         {
             //Setup command if expected
-            switch (ID4Device.Status)
+            switch (ID4Device?.Status)
             {
                 case EnumDeviceStatus.Alarmed:
                     CMDType = EnumCMDIndex.CMD_DEVICE_RESET;
@@ -159,9 +159,9 @@ namespace ZalriLia.App.ViewModels.V2
 
             try
             {
-                // A disconnected device returns before busy is set, and a NONE command returns
-                // after it; finally clears busy in both cases.
-                if (!ID4Device.Connected)
+                // A disconnected or unresolved device returns before busy is set, and a NONE command
+                // returns after it; finally clears busy in both cases.
+                if (ID4Device?.Connected != true)
                     return;
                 busy = true;
 
