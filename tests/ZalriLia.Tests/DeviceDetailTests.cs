@@ -12,7 +12,9 @@ using ZalriLia.App.Helpers;
 using ZalriLia.App.Resx;
 using ZalriLia.App.Services;
 using ZalriLia.App.ViewModels.Devices.Settings;
+using ZalriLia.App.ViewModels.V2;
 using ZalriLia.App.Views.CView.Settings.Controls;
+using ZalriLia.App.Views.CView.V2.Widgets;
 using ZalriLia.App.Views.Popup;
 using ZalriLia.App.Views.Devices.V2;
 using ZalriLia.Lib;
@@ -85,6 +87,24 @@ namespace ZalriLia.Tests
             Assert.Equal((new DateTime(2099, 12, 31) - DateTime.Today).Days.ToString(), await ShownAsync(AppResources.DaysRemain));
             var total = double.Parse(await ShownAsync("Total hours"), CultureInfo.InvariantCulture);
             await AppRun.WaitFor(() => double.Parse(Shown("Total hours"), CultureInfo.InvariantCulture) > total ? "" : null);
+        }
+
+        [Fact]
+        public async Task PipePressureGaugeFollowsTheInputsOfTheWorkingState()
+        {
+            await using var run = await AppRun.StartAsync();
+            var page = await OpenAsync(run, "Well pump");
+            var pipe = await AppRun.OnMain(() => (ParameterViewModel<double>)page.Descendants().OfType<LightGaugeView>().Single(v => v.ParameterName == "barPipe").BaseModel);
+
+            // the inputs (bit 5 of the working state) are on: the gauge shows in its enabled look
+            await AppRun.WaitFor(() => pipe.IconColor == pipe.EnabledColor && pipe.Opacity == 1 ? "" : null);
+
+            // the controller reports its inputs off: the gauge takes its disabled look
+            var state = await AppRun.OnMain(() => DeviceDetailPage.CurrentDevice.GetStructure(EnumMqttDefaultTopics.OBJ_RUN));
+            var buffer = await AppRun.OnMain(() => (byte[])state.Buffer.Clone());
+            buffer[state.GetDataType("workingState").Index] &= 0b1101_1111;
+            await run.Cloud.Simulated("20000001").SetupAsync((byte)EnumMqttDefaultTopics.OBJ_RUN, buffer, null);
+            await AppRun.WaitFor(() => pipe.IconColor == pipe.DisabledColor ? "" : null);
         }
 
         [Fact]
@@ -189,7 +209,7 @@ namespace ZalriLia.Tests
             await AppRun.ShowsAsync("AUTOMATIC PROGRAM 1");
             await AppRun.OnMain(() => { Screen.Tap("AUTOMATIC PROGRAM 1"); Screen.Tap("PROGRAM 1"); });
             await AppRun.WaitFor(() => UserDialogs.Instance.Current);
-            UserDialogs.Instance.Answer(true, "Night");
+            UserDialogs.Instance.Answer(true, "Été");
 
             // the irrigation time is 1 to 1440 min: 0 is refused with the limits
             await AppRun.OnMain(() => { Screen.Tap("120"); Screen.Wheels("0|0|0|0"); });
@@ -198,9 +218,10 @@ namespace ZalriLia.Tests
             await AppRun.OnMain(() => { Screen.Tap("120"); Screen.Wheels("0|0|9|0"); });
             await SendAsync(() => Screen.Click(AppResources.Send));
             var program = DeviceDetailPage.CurrentDevice.GetStructure(EnumMqttDefaultTopics.OBJ_PROGRAM_1);
-            await AppRun.WaitFor(() => program.GetValue("programName") == "NIGHT" && program.GetValue("A03") == 90 ? "" : null);
+            // the name's accented letters take two bytes each: the program stays active
+            await AppRun.WaitFor(() => program.GetValue("programName") == "ÉTÉ" && program.GetValue("A03") == 90 && program.GetValue("A02") ? "" : null);
             await AppRun.OnMain(() => Screen.Tab(AppResources.lblRunTime));
-            Assert.Equal("NIGHT", await ShownAsync("A1"));
+            Assert.Equal("ÉTÉ", await ShownAsync("A1"));
         }
 
         [Fact]
@@ -210,9 +231,10 @@ namespace ZalriLia.Tests
             await OpenAsync(run, "Hose reel");
             await AppRun.OnMain(() => Screen.Tab(AppResources.Programs));
             await AppRun.ShowsAsync("25.0");
-            await AppRun.OnMain(() => { Screen.Tap("25.0"); Screen.Wheels("3|0|.|0"); });
+            // 12.6 m/h is 126 tenths, though 12.6 / 0.1 comes to 125.99999999999999
+            await AppRun.OnMain(() => { Screen.Tap("25.0"); Screen.Wheels("1|2|.|6"); });
             await SendAsync(() => Screen.Click(AppResources.Send));
-            await AppRun.WaitFor(() => DeviceDetailPage.CurrentDevice.GetValue<double>("p_speed_1", EnumMqttDefaultTopics.OBJ_MANUAL) == 30 ? "" : null);
+            await AppRun.WaitFor(() => Math.Round(DeviceDetailPage.CurrentDevice.GetValue<double>("p_speed_1", EnumMqttDefaultTopics.OBJ_MANUAL), 1) == 12.6 ? "" : null);
         }
 
         [Fact]
@@ -222,10 +244,12 @@ namespace ZalriLia.Tests
             var page = await OpenAsync(run, "Well pump");
             await AppRun.OnMain(() => Screen.Tab(AppResources.Diagnostic));
             await AppRun.ShowsAsync("Obstacle sensor");
-            // the working state has WiFi, its signal and MQTT on, the WiFi network and Ethernet off
+            // the working state has WiFi, its signal and MQTT on, the WiFi network and Ethernet off (their sensors set up);
+            // the inputs and the battery voltage on, WPAN off (no setting behind them)
             var off = Color.FromHex(AppTheme.AlarmColorHex);
-            Assert.Equal(new[] { Color.Green, Color.Green, off, Color.Green, off }, await AppRun.OnMain(() =>
-                page.Descendants().OfType<DiagnosticFieldView>().Take(5).Select(v => ((DiagnostiViewModel)v.BindingContext).IconColor).ToArray()));
+            var idle = Color.FromHex(AppTheme.SecondaryColorHex);
+            Assert.Equal(new[] { Color.Green, Color.Green, off, Color.Green, off, Color.Green, Color.Green, idle }, await AppRun.OnMain(() =>
+                page.Descendants().OfType<DiagnosticFieldView>().Take(8).Select(v => ((DiagnostiViewModel)v.BindingContext).IconColor).ToArray()));
 
             // stopped from another phone, it signals two warnings: the popup lists them and follows them
             var rest = new RestService();

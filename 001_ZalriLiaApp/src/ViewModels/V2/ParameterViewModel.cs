@@ -250,7 +250,7 @@ namespace ZalriLia.App.ViewModels.V2
             _AlarmIdx = idx;
         }
 
-        public double OpacityEnabled { get; set; }
+        public double OpacityEnabled { get; set; } = 1.0;
         public double OpacityDisabled { get; set; }
 
         /// <summary>
@@ -273,7 +273,7 @@ namespace ZalriLia.App.ViewModels.V2
                 if (checkIdx != null)
                 {
                     var wsValue = WorkingStatus;
-                    bool[] wsBytes = wsValue.GetValue();
+                    bool[] wsBytes = wsValue?.GetValue();
                     if (wsBytes != null && wsBytes.Length > 0)
                     {
                         // checkIdx is a bit position in workingState and must be below the array
@@ -334,7 +334,7 @@ namespace ZalriLia.App.ViewModels.V2
                     IconColor = Color.FromHex(AppTheme.WarningsColorHex);
                     Opacity = OpacityEnabled;
                 }
-                else if ((!activeSettings && activeStatus) || (activeSettings && !activeStatus))
+                else if ((!activeSettings && activeStatus) || (activeSettings && !activeStatus && _SettingsWorkingValue != null))
                 {
                     IconColor = EnabledColor;
                     Opacity = OpacityEnabled;

@@ -788,24 +788,24 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
             var T = typeof(T);
             iValue = null;
 
-            // Doubles are scaled to raw units and truncated to ushort. Rate 0.1 with value 2.57
-            // gives 25.7, stored as 25. Rate 10 with value 3 gives 30.
+            // Doubles are scaled to raw units and rounded to ushort. Rate 0.1 with value 12.6
+            // gives 125.99999999999999, stored as 126. Rate 10 with value 3 gives 30.
             if (T == typeof(double))
             {
                 if (this.DataType.ConvertionRate < 1)
                 {
                     double tempValue = Convert.ToDouble(this.Value) / this.DataType.ConvertionRate;
-                    iValue = (object)(ushort)tempValue;
+                    iValue = (object)(ushort)Math.Round(tempValue);
                 }
                 else if (this.DataType.ConvertionRate > 1)
                 {
                     double tempValue = Convert.ToDouble(this.Value) * this.DataType.ConvertionRate;
-                    iValue = (object)(ushort)tempValue;
+                    iValue = (object)(ushort)Math.Round(tempValue);
                 }
                 else
                 {
                     double tempValue = Convert.ToDouble(this.Value);
-                    iValue = (object)(ushort)tempValue;
+                    iValue = (object)(ushort)Math.Round(tempValue);
                 }
             }
 
@@ -841,6 +841,9 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
 
                 // convert to a byte array
                 byte[] data = System.Text.Encoding.UTF8.GetBytes(padded);
+                // Multi-byte characters make more bytes than characters: the field keeps its
+                // ValueSize bytes, so the fields after it are not overwritten.
+                Array.Resize(ref data, this.DataType.ValueSize);
 
                 return data;
             }
@@ -855,11 +858,13 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
                     case EnumDataTypes.UINT32:
                         return BitConverter.GetBytes(Convert.ToUInt32(iValue));
 
+                    // Signed fields take the value's low bits, so -5 gives FB FF and a double
+                    // row's raw ushort keeps its bytes.
                     case EnumDataTypes.INT16:
-                        return BitConverter.GetBytes(Convert.ToUInt16(iValue));
+                        return BitConverter.GetBytes(unchecked((short)Convert.ToInt64(iValue)));
 
                     case EnumDataTypes.INT32:
-                        return BitConverter.GetBytes(Convert.ToUInt32(iValue));
+                        return BitConverter.GetBytes(unchecked((int)Convert.ToInt64(iValue)));
                 }
             }
 
@@ -1045,17 +1050,17 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
 
         /// <summary>
         /// Icon colours: main background when disconnected, green when the enabling values match
-        /// and the state bit is set, alarm colour when they match but the bit is clear, and
-        /// secondary colour otherwise.
+        /// (as a row without a setting value does) and the state bit is set, alarm colour when a
+        /// setting value matches but the bit is clear, and secondary colour otherwise.
         /// </summary>
         public void CheckIconStatus()
         {
-            bool matches = false;
+            bool matches = _SettingsWorkingValue == null;
             bool working = false;
 
             if (checkIdx != null)
             {
-                if ((_SettingsWorkingValue) != null)
+                if (this.WorkingStatus != null)
                 {
                     bool[] aux = this.WorkingStatus.GetValue();
 
