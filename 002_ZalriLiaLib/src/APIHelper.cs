@@ -1286,7 +1286,7 @@ namespace ZalriLia.Lib
         public static EnumDefaultFirmwares GetModel(this IDevice device)
         {
             var platform = device.Platform;
-            if (platform == 85)
+            if (platform == FirmwareDataStruct._IRRIGATION)
             {
                 switch (device.Firmware)
                 {
@@ -1300,7 +1300,7 @@ namespace ZalriLia.Lib
                         return EnumDefaultFirmwares.Fox;
                 }
             }
-            else if (platform == 170)
+            else if (platform == FirmwareDataStruct._MULTIDRIVE)
             {
                 switch (device.Firmware)
                 {

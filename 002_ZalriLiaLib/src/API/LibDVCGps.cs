@@ -9,7 +9,7 @@ namespace ZalriLia.Lib.API
         public LibDVCGps() :base()
         {
 			this.MqttTopic = new LibMqttTopic() {Topic="DVC", QoS=EnumQoS.ExactlyOnce, Direction=EnumMqttTopicDirection.Receive};
-			this.Obj = 5;
+			this.Obj = (byte)EnumMqttDefaultTopics.OBJ_DEVICE_GPS;
 			this.AddDataType(new LibDataType("SetDeviceTime", EnumDataTypes.Boolean, null,null,0,null,EnumDataTypes.Boolean), null);
 			this.AddDataType(new LibDataType("NMEAFormat", EnumDataTypes.Boolean, null,null,0,null,EnumDataTypes.Boolean), null);
 			// GPS is a fixed block of 78 bytes, returned as a string.

@@ -96,7 +96,7 @@ namespace ZalriLia.Lib.API
                 // Each block's data is checked with the Kermit variant of CRC-16 CCITT, compared
                 // against the little-endian value in header bytes 2-3.
                 var xmodemCrc16Instance = new Crc16Ccitt(Crc16Mode.CcittKermit);
-                if (ObjectId == 2)
+                if (ObjectId == (byte)EnumMqttDefaultTopics.OBJ_RUNTIME)
                 {
                     if (Message != null && Message.Length > 0)
                     {
@@ -334,8 +334,8 @@ namespace ZalriLia.Lib.API
 
             try
             {
-                // Only 0x55 and 0xAA are accepted; every other byte becomes NAN.
-                if (value == 0x55 || value == 0xAA)
+                // Only NAK and ACK are accepted; every other byte becomes NAN.
+                if (value == (byte)EnumDeviceResponse.NAK || value == (byte)EnumDeviceResponse.ACK)
                 {
                     return (EnumDeviceResponse)value;
                 }
@@ -422,8 +422,8 @@ namespace ZalriLia.Lib.API
         public static LibID4Header GetRunHeaderIdx(string serial, LibRunIDX libRunIDX)
         {
             LibID4Header iD4Header = new LibID4Header(serial);
-            // Object 2 is the runtime object that _SetRunStructures parses.
-            iD4Header.ObjectId = 2;
+            // The runtime object is the one that _SetRunStructures parses.
+            iD4Header.ObjectId = (byte)EnumMqttDefaultTopics.OBJ_RUNTIME;
             iD4Header.Message = libRunIDX.Payload;
             iD4Header.MessageLenght = 1;
             // The dictionary is filled directly with the given index instead of being parsed, so
@@ -436,7 +436,7 @@ namespace ZalriLia.Lib.API
         public static LibID4Header GetRunHeader(string serial, byte[] vs)
         {
             LibID4Header iD4Header = new LibID4Header(serial);
-            iD4Header.ObjectId = 2;
+            iD4Header.ObjectId = (byte)EnumMqttDefaultTopics.OBJ_RUNTIME;
             iD4Header.Message = vs;
             // A length of 1 makes _SetRunStructures read only the first block of vs.
             iD4Header.MessageLenght = 1;

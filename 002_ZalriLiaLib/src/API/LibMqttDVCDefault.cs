@@ -14,8 +14,7 @@ namespace ZalriLia.Lib.API
                 QoS = EnumQoS.ExactlyOnce,
                 Direction = EnumMqttTopicDirection.Receive
             };
-            // Object number 3 identifies this structure among the device payloads.
-            Obj = 3;
+            Obj = (byte)EnumMqttDefaultTopics.OBJ_DEVICE_REGISTRATION;
 
 
             AddDataType(new Models.MasterData.LibDataType("Platform", EnumDataTypes.Byte));

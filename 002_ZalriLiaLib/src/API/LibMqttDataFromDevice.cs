@@ -23,7 +23,7 @@ namespace ZalriLia.Lib.API
         public LibMqttDataFromDevice()
         {
             Buffer = new byte[0];
-            StructVersion = 11;
+            StructVersion = (byte)Models.DataStructVersion.Ver_11_Uart;
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace ZalriLia.Lib.API
             // structure this is.
             Obj = (byte)EnumMqttDefaultTopics.OBJ_RUNTIME;
             Idx = (byte)idx;
-            StructVersion = 11;
+            StructVersion = (byte)Models.DataStructVersion.Ver_11_Uart;
         }
 
         /// <summary>

@@ -14,8 +14,7 @@ namespace ZalriLia.Lib.API
         public LibMqttJoinCode(char c1, char c2, char c3, char c4, string serial)
         {
             MqttTopic = new LibMqttTopic(EnumPayloadType.Write, serial, EnumQoS.ExactlyOnce);
-            // Object number 254 marks a join code.
-            Obj = 254;
+            Obj = (byte)EnumMqttDefaultTopics.OBJ_JOIN_CODE;
             Serial = serial;
             Buffer = new byte[4];
             Buffer[0] = (byte)c1;
