@@ -816,7 +816,7 @@ namespace ZalriLia.Lib
         {
             try
             {
-                dynamic value = ((IBaseDataType)data).GetValue();
+                dynamic value = data.GetValue();
                 IDataValue[] allowedValues = data.AllowedValuesList?.AllowedValues;
                 if (allowedValues == null)
                 {
@@ -877,7 +877,7 @@ namespace ZalriLia.Lib
                             {
                                 foreach (IDataValue item in allowedValues)
                                 {
-                                    dynamic itemValue = ((IBaseDataType)item).GetValue();
+                                    dynamic itemValue = item.GetValue();
                                     if (itemValue == value && item.Translations != null)
                                     {
                                         return item.GetCurrentTranslation(firmware).TranslationText;
@@ -903,7 +903,7 @@ namespace ZalriLia.Lib
                                 }
                                 foreach (IDataValue item in allowedValues)
                                 {
-                                    dynamic itemValue = ((IBaseDataType)item).GetValue();
+                                    dynamic itemValue = item.GetValue();
                                     if (itemValue == value && item.Translations != null)
                                     {
                                         return item.GetCurrentTranslation(firmware).TranslationText;
@@ -930,7 +930,7 @@ namespace ZalriLia.Lib
                                 }
                                 foreach (IDataValue item in allowedValues)
                                 {
-                                    dynamic itemValue = ((IBaseDataType)item).GetValue();
+                                    dynamic itemValue = item.GetValue();
                                     if (itemValue == value && item.Translations != null)
                                     {
                                         return item.GetCurrentTranslation(firmware).TranslationText;
@@ -1256,7 +1256,7 @@ namespace ZalriLia.Lib
                 var mode = device.GetRunData("mode");
                 if (mode != null)
                 {
-                    byte modeValue = ((IBaseDataType)mode).GetValue();
+                    byte modeValue = mode.GetValue();
                     switch (modeValue)
                     {
                         case 80:

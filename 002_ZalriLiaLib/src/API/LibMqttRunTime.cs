@@ -119,7 +119,7 @@ namespace ZalriLia.Lib.API
                     System.Array.Copy(buffer, 0, Buffer, i, buffer.Length);
             }
         }
-        public override System.Nullable<byte> SetIncomingBuffer(byte[] payload)
+        public override byte? SetIncomingBuffer(byte[] payload)
         {
             LibRunTimeHeader lib = new LibRunTimeHeader(payload);
             // The payload must be exactly the four byte header plus the stated length. Returns the

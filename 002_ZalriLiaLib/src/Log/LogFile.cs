@@ -12,7 +12,7 @@ namespace ZalriLia.Lib.Log
                 // Opens the file for appending in the temp folder, creating it if needed; the path
                 // is joined with a backslash.
                 FileStream objFilestream = new FileStream($"{Path.GetTempPath()}\\{strFileName}", FileMode.Append, FileAccess.Write);
-                StreamWriter objStreamWriter = new StreamWriter((Stream)objFilestream);
+                StreamWriter objStreamWriter = new StreamWriter(objFilestream);
                 objStreamWriter.WriteLine(strMessage);
                 objStreamWriter.Close();
                 objFilestream.Close();

@@ -312,7 +312,7 @@ namespace ZalriLia.Lib.Models.MasterData
             {
                 if (DataType != null)
                 {
-                    return ((IConvertData)DataType).ParameterType;
+                    return DataType.ParameterType;
                 }
                 else
                 {
@@ -327,7 +327,7 @@ namespace ZalriLia.Lib.Models.MasterData
             {
                 if (DataType != null)
                 {
-                    return ((IConvertData)DataType).ValueDataType;
+                    return DataType.ValueDataType;
                 }
                 else
                 {
@@ -342,7 +342,7 @@ namespace ZalriLia.Lib.Models.MasterData
             {
                 if (DataType != null)
                 {
-                    return ((IConvertData)DataType).ConvertionRate;
+                    return DataType.ConvertionRate;
                 }
                 return 1;
             }
@@ -357,7 +357,7 @@ namespace ZalriLia.Lib.Models.MasterData
             {
                 if (DataType != null)
                 {
-                    return ((IConvertData)DataType).OffSet;
+                    return DataType.OffSet;
                 }
                 // When DataType is null the offset defaults to 0 and the conversion rate to 1,
                 // which leave a value as it is, and the types to Unknown.
