@@ -636,8 +636,6 @@ namespace ZalriLia.Lib
             try
             {
                 List<byte> deviceRunExpl = new List<byte>();
-                // This checksum object is never used in the loop.
-                var crc = new Crc16Ccitt(Crc16Mode.CcittKermit);
                 for (int i = 0; i < structures.Length; i++)
                 {
                     var structureBytes = GetTransmissionBuffer(structures[i]);
@@ -1385,14 +1383,13 @@ namespace ZalriLia.Lib
         public static byte GetWarningsCount(this IDevice device)
         {
             var warnlight = device.GetRunData("warningLight");
-            byte count = 0;
             if (warnlight != null)
             {
                 // This decodes the warning-light word raw and converts it to byte. A value above
                 // 255 fails the conversion and gives 0.
                 return DataGetValue<byte>(warnlight, nameof(LibDataType.Value));
             }
-            return count;
+            return 0;
         }
 
         public static void SetDeviceType(this IDevice device, IDynamicStructure manData)

@@ -415,8 +415,7 @@ namespace ZalriLia.Lib.API
 
         public static LibID4Header GetHeader(string serial, byte[] payload)
         {
-            LibID4Header iD4Header = new LibID4Header(serial, payload);
-            return iD4Header;
+            return new LibID4Header(serial, payload);
         }
 
         public static LibID4Header GetRunHeaderIdx(string serial, LibRunIDX libRunIDX)

@@ -105,7 +105,7 @@ namespace ZalriLia.Lib.API
                             // Byte fields take the default as a single byte, because BitConverter
                             // has no byte overload that returns one byte.
                             var val = (byte)type.DefaultValue.Value;
-                            if (!SetDataValue(type.Name, val)) { };
+                            SetDataValue(type.Name, val);
                         }
                         else
                         {
@@ -115,7 +115,7 @@ namespace ZalriLia.Lib.API
                             // {0x2C, 0x01} on a little-endian host.
                             var res = System.BitConverter.GetBytes((dynamic)data);
 
-                            if (!SetDataValue(type.Name, res)) { };
+                            SetDataValue(type.Name, res);
                         }
 
                     }
@@ -152,23 +152,6 @@ namespace ZalriLia.Lib.API
 
             foreach (IDataType type in source.DataTypes)
             {
-                LibDataType newtype = new LibDataType();
-
-                // With a language chosen, only translations for that language are copied, which
-                // keeps the clone small. Without one, translations are left unset here.
-                if (languageId != null)
-                {
-                    Models.Translations.LibTranslation[] newTranslations = new Models.Translations.LibTranslation[0];
-                    if (type.Translations != null)
-                    {
-                        newTranslations = type.Translations.Where(x => x.TranslationId == languageId)
-                            .Select((x) => new Models.Translations.LibTranslation(x)).ToArray();
-                    }
-                    newtype.Translations = newTranslations;
-                }
-
-
-
                 LibDataCollection dc = null;
                 if (type.AllowedValuesList != null)
                 {

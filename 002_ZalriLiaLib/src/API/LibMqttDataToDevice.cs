@@ -51,8 +51,6 @@ namespace ZalriLia.Lib.API
             APIHelper.CloneFrom(this, data);
             foreach (IDataType type in data.DataTypes)
             {
-                LibDataType newtype = new LibDataType();
-
                 this.AddDataType(type, null, false);
                 // Offsets are the running sum of ValueSize in field order, e.g. sizes 1, 2, 4 give
                 // offsets 0, 1, 3. Calling this twice throws on the duplicate key.
@@ -149,8 +147,7 @@ namespace ZalriLia.Lib.API
                         }
                         else if (res == typeof(byte))
                         {
-                            var bval = Convert.ToByte(value);
-                            byteval = new byte[] { bval };
+                            byteval = new byte[] { Convert.ToByte(value) };
                             valueset = true;
                         }
 

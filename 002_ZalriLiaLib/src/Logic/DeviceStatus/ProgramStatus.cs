@@ -81,8 +81,7 @@ namespace ZalriLia.Lib.Logic.DeviceStatus
             {
                 // The state reading is returned directly as the status, so its values must match
                 // EnumDeviceStatus.
-                var stateValue = mode.GetValue();
-                return stateValue;
+                return mode.GetValue();
             }
 
             // Reached only when there is no state record; it assumes the device is connected.

@@ -169,8 +169,6 @@ namespace ZalriLia.Lib.Models.MasterData
         /// <param name="dataTypes"></param>
         public virtual void AddRangeDataType(LibDataType[] dataTypes)
         {
-            // startIdx is accumulated but never read.
-            int startIdx = 0;
             foreach (var item in dataTypes)
             {
                 if (item.ValueDataType != EnumDataTypes.Dummy)
@@ -201,7 +199,6 @@ namespace ZalriLia.Lib.Models.MasterData
                     CurrentIndex += item.ValueSize;
                     Fields.Add(item.Name, item);
                 }
-                startIdx += item.ValueSize;
                 Size += item.ValueSize;
 
                 // The buffer is reallocated after every item, so any bytes already in it are
