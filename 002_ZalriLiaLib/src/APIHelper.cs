@@ -439,9 +439,9 @@ namespace ZalriLia.Lib
                                 // The value is read as an unsigned 16-bit number. Inputs longer
                                 // than 2 bytes make Array.Copy throw, and the exception is
                                 // swallowed, so the result is null.
-                                byte[] neonData = new byte[2];
-                                Array.Copy(datoBytes, neonData, datoBytes.Length);
-                                ushort value = BitConverter.ToUInt16(neonData, 0);
+                                byte[] wordData = new byte[2];
+                                Array.Copy(datoBytes, wordData, datoBytes.Length);
+                                ushort value = BitConverter.ToUInt16(wordData, 0);
                                 // A rate of 1 or less is a multiplier applied after the offset.
                                 // Anything greater is a divisor with no offset, so a raw value of
                                 // 250 with a rate of 10 gives 25.

@@ -95,7 +95,7 @@ namespace ZalriLia.Lib.API
             {
                 // Each block's data is checked with the Kermit variant of CRC-16 CCITT, compared
                 // against the little-endian value in header bytes 2-3.
-                var xmodemCrc16Instance = new Crc16Ccitt(Crc16Mode.CcittKermit);
+                var kermitCrc16 = new Crc16Ccitt(Crc16Mode.CcittKermit);
                 if (ObjectId == (byte)EnumMqttDefaultTopics.OBJ_RUNTIME)
                 {
                     if (Message != null && Message.Length > 0)
@@ -128,7 +128,7 @@ namespace ZalriLia.Lib.API
                                 {
                                     Array.Copy(Message, currentIdx, buffer, 0, structureLenght);
 
-                                    if (xmodemCrc16Instance.ComputeChecksum(buffer) == crc16)
+                                    if (kermitCrc16.ComputeChecksum(buffer) == crc16)
                                     {
                                         allStruct.AddRange(buffer);
                                         // Id 0 is never stored, and for a repeated id the first
@@ -448,7 +448,7 @@ namespace ZalriLia.Lib.API
         }
 
         /// <summary>
-        /// XmModem
+        /// XModem
         /// </summary>
         /// <param name="serial"></param>
         /// <param name="vs"></param>

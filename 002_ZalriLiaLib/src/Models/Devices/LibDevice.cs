@@ -207,9 +207,9 @@ namespace ZalriLia.Lib.Models.Devices
                 var runDataRecords = new List<IDataType>();
                 // Throws if run.DataTypes is null. The records are copied into a new array, so
                 // later changes to that collection do not show here.
-                foreach (var time in run.DataTypes)
+                foreach (var record in run.DataTypes)
                 {
-                    runDataRecords.Add(time);
+                    runDataRecords.Add(record);
                 }
 
                 this.RunDataRecords = runDataRecords.ToArray();
