@@ -185,7 +185,7 @@ namespace ZalriLia.App.ViewModels
         public System.Drawing.Color BusyIndicatorColor => Xamarin.Forms.Color.FromHex(Resx.AppTheme.IrrigationBoxColorHex);
         public string SVGUnselected => SVGUnselectedHex;
         public string SVGSelected => SVGSelectedHex;
-        public int TextBoxSize => _MIN_BAR_HEIGHT + 0;
+        public int TextBoxSize => _MIN_BAR_HEIGHT;
         public static bool IsPhone => Xamarin.Forms.Device.Idiom == Xamarin.Forms.TargetIdiom.Phone;
         public int TitleSize => (IsPhone ? 20 : 24) - TextReduction;
         public int BigChartValueSize => 38;
@@ -209,7 +209,7 @@ namespace ZalriLia.App.ViewModels
         public static byte CurrentLanguage
         {
             // Returns 1 (English) while APIHelper holds no language.
-            get => Lib.APIHelper.CurrentLanguage.HasValue ? Lib.APIHelper.CurrentLanguage.Value : (byte)1;
+            get => Lib.APIHelper.CurrentLanguage.HasValue ? Lib.APIHelper.CurrentLanguage.Value : (byte)Lib.LanguageTypes.GB;
             set => Lib.APIHelper.CurrentLanguage = value;
         }
         public static void SetCurrentDefaultDeviceLanguage()
@@ -225,22 +225,22 @@ namespace ZalriLia.App.ViewModels
                 switch (System.Threading.Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName)
                 {
                     case "it": //italian
-                        CurrentLanguage = 0;
+                        CurrentLanguage = (byte)Lib.LanguageTypes.I;
                         break;
                     case "en": //english
-                        CurrentLanguage = 1;
+                        CurrentLanguage = (byte)Lib.LanguageTypes.GB;
                         break;
                     case "fr": //french
-                        CurrentLanguage = 2;
+                        CurrentLanguage = (byte)Lib.LanguageTypes.F;
                         break;
                     case "es": //spanish
-                        CurrentLanguage = 3;
+                        CurrentLanguage = (byte)Lib.LanguageTypes.E;
                         break;
                     case "de": //german
-                        CurrentLanguage = 4;
+                        CurrentLanguage = (byte)Lib.LanguageTypes.D;
                         break;
                     default: //english
-                        CurrentLanguage = 1;
+                        CurrentLanguage = (byte)Lib.LanguageTypes.GB;
                         break;
                 }
                 Helpers.DatabaseHelper.SetEtcValue("Language", CurrentLanguage);
@@ -279,15 +279,15 @@ namespace ZalriLia.App.ViewModels
             // renders as en-us.
             switch (Language)
             {
-                case 0:
+                case (byte)Lib.LanguageTypes.I:
                     return new System.Globalization.CultureInfo("it-it");
-                case 1:
+                case (byte)Lib.LanguageTypes.GB:
                     return new System.Globalization.CultureInfo("en-us");
-                case 2:
+                case (byte)Lib.LanguageTypes.F:
                     return new System.Globalization.CultureInfo("fr-fr");
-                case 3:
+                case (byte)Lib.LanguageTypes.E:
                     return new System.Globalization.CultureInfo("es-es");
-                case 4:
+                case (byte)Lib.LanguageTypes.D:
                     return new System.Globalization.CultureInfo("de-de");
                 default: //english
                     return new System.Globalization.CultureInfo("en-us");
@@ -315,17 +315,17 @@ namespace ZalriLia.App.ViewModels
             // updates all of them.
             if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.Android)
             {
-                ShowFrame += SettingsViewModel_ShowFrame;
-                HideFrame += SettingsViewModel_HideFrame;
+                ShowFrame += AppViewModel_ShowFrame;
+                HideFrame += AppViewModel_HideFrame;
             }
         }
 
-        private void SettingsViewModel_HideFrame(object sender, EventArgs e)
+        private void AppViewModel_HideFrame(object sender, EventArgs e)
         {
             VisibleFrame = false;
         }
 
-        private void SettingsViewModel_ShowFrame(object sender, EventArgs e)
+        private void AppViewModel_ShowFrame(object sender, EventArgs e)
         {
             VisibleFrame = true;
         }

@@ -200,7 +200,7 @@ namespace ZalriLia.App.ViewModels.Devices
                         // A structure version of 0 is treated as version 11 before the structure
                         // key is built, so both map to the same cached definitions.
                         if (device.StructVersion == 0)
-                            device.StructVersion = 11;
+                            device.StructVersion = (byte)Lib.Models.DataStructVersion.Ver_11_Uart;
 
                         if (device.FamilyId != null)
                         {
@@ -309,7 +309,7 @@ namespace ZalriLia.App.ViewModels.Devices
                         if (device.FamilyId != null)
                         {
                             if (device.StructVersion == 0)
-                                device.StructVersion = 11;
+                                device.StructVersion = (byte)Lib.Models.DataStructVersion.Ver_11_Uart;
 
                             ID4Device id4device = new ID4Device(device);
                             ID4LightDeviceViewModel lightDevice = new ID4LightDeviceViewModel(device);

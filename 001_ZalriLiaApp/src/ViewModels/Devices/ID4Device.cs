@@ -85,7 +85,7 @@ namespace ZalriLia.App.ViewModels.Devices
             if (string.IsNullOrEmpty(DeviceStatus)) { DeviceStatus = Resx.AppResources.lblDisconnected; }
             // Structure versions below 11 are raised to 11, so this view model never runs with an
             // older layout.
-            if (StructVersion < 11) { StructVersion = 11; }
+            if (StructVersion < (byte)Lib.Models.DataStructVersion.Ver_11_Uart) { StructVersion = (byte)Lib.Models.DataStructVersion.Ver_11_Uart; }
         }
         #endregion
 
@@ -273,8 +273,7 @@ namespace ZalriLia.App.ViewModels.Devices
                 var _struct = GetStructure(obj);
                 if (_struct != null)
                 {
-                    var _param = _struct.GetDataType(paramName);
-                    return _param;
+                    return _struct.GetDataType(paramName);
                 }
                 return null;
             }
@@ -297,8 +296,7 @@ namespace ZalriLia.App.ViewModels.Devices
                 if (_struct != null)
                 {
                     var _param = _struct.GetValue(paramName);
-                    var _x = (T)Convert.ChangeType(_param, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
-                    return _x;
+                    return (T)Convert.ChangeType(_param, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
                 }
                 return default;
             }
@@ -318,8 +316,7 @@ namespace ZalriLia.App.ViewModels.Devices
                 var _struct = GetStructure(obj);
                 if (_struct != null)
                 {
-                    var _param = _struct.GetValue(paramName);
-                    return _param;
+                    return _struct.GetValue(paramName);
                 }
                 return 0;
             }
@@ -522,8 +519,7 @@ namespace ZalriLia.App.ViewModels.Devices
         {
             get
             {
-                var _dat = GetStructure(EnumMqttDefaultTopics.OBJ_RUN)?.DataTypes;
-                return _dat;
+                return GetStructure(EnumMqttDefaultTopics.OBJ_RUN)?.DataTypes;
             }
         }
         public bool UnlimitedSubscription { get => _UnlimintedSupscription; set => SetProperty(ref _UnlimintedSupscription, value); }
@@ -730,8 +726,8 @@ namespace ZalriLia.App.ViewModels.Devices
                         CurrentProgram = _current;
                         foreach (var item in _DynamicModels)
                         {
-                            var _dataN = item.DataType.Name;
-                            var _dataRpm = GetDataType(_dataN, _current);
+                            var _dataName = item.DataType.Name;
+                            var _currentDataType = GetDataType(_dataName, _current);
                             if (item.HideDataType != null)
                             {
                                 LibDataType d1 = GetDataType(item.HideDataType.Name, item.HideDataType.ParentObjType);
@@ -742,12 +738,12 @@ namespace ZalriLia.App.ViewModels.Devices
                                 LibDataType d2 = GetDataType(item.HideDataType2.Name, item.HideDataType2.ParentObjType);
                                 item.SetHideDataType(d2, item.HideValues2, item.InvertResults2);
                             }
-                            // _dataRpm's ParentObjType selects the structure handed to the model. A
+                            // _currentDataType's ParentObjType selects the structure handed to the model. A
                             // field the _current structure lacks, as in manual mode (UNDEFINED),
                             // leaves the model as it was.
-                            if (_dataRpm != null)
+                            if (_currentDataType != null)
                             {
-                                item.SetCurrentDataType(_dataRpm, GetStructure(_dataRpm.ParentObjType));
+                                item.SetCurrentDataType(_currentDataType, GetStructure(_currentDataType.ParentObjType));
                             }
                         }
                     }

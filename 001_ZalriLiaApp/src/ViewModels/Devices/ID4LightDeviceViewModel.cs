@@ -370,9 +370,9 @@ namespace ZalriLia.App.ViewModels.Devices
 
                     if (this.RunData != null && this.RunData.Length > 10)
                     {
-                        if (ID4Session.Alarms.TryGetValue(this.Key, out var a))
+                        if (ID4Session.Alarms.TryGetValue(this.Key, out var alarms))
                         {
-                            if (a.TryGetValue(this.RunData[10], out LibDataValue? val))
+                            if (alarms.TryGetValue(this.RunData[10], out LibDataValue? val))
                             {
                                 this.alarmName = val.GetCurrentTranslation(this.Firmware)?.TranslationText;
                             }
@@ -394,9 +394,9 @@ namespace ZalriLia.App.ViewModels.Devices
                     {
 
 #if !BETA && !EMU
-                        if (ID4Session.StatusList.TryGetValue(Key, out var a))
+                        if (ID4Session.StatusList.TryGetValue(Key, out var statuses))
                         {
-                            if (a.TryGetValue(RunData[9], out LibDataValue? pv))
+                            if (statuses.TryGetValue(RunData[9], out LibDataValue? pv))
                             {
                                 itemStatus = pv.GetCurrentTranslation(Firmware)?.TranslationText;
 

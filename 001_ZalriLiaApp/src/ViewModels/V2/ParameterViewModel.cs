@@ -272,8 +272,7 @@ namespace ZalriLia.App.ViewModels.V2
 
                 if (checkIdx != null)
                 {
-                    var wsValue = WorkingStatus;
-                    bool[] wsBytes = wsValue?.GetValue();
+                    bool[] wsBytes = WorkingStatus?.GetValue();
                     if (wsBytes != null && wsBytes.Length > 0)
                     {
                         // checkIdx is a bit position in workingState and must be below the array

@@ -600,9 +600,7 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
             {
                 _SetHide(new PropertyChangedEventArgs(nameof(Value)));
 
-                var value = this.DataType.GetValue();
-
-                this.Value = value;
+                this.Value = this.DataType.GetValue();
             }
 
             CheckIconStatus();
@@ -785,49 +783,49 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
                 return new byte[] { };
             }
 
-            var T = typeof(T);
+            var type = typeof(T);
             iValue = null;
 
             // Doubles are scaled to raw units and rounded to ushort. Rate 0.1 with value 12.6
             // gives 125.99999999999999, stored as 126. Rate 10 with value 3 gives 30.
-            if (T == typeof(double))
+            if (type == typeof(double))
             {
                 if (this.DataType.ConvertionRate < 1)
                 {
                     double tempValue = Convert.ToDouble(this.Value) / this.DataType.ConvertionRate;
-                    iValue = (object)(ushort)Math.Round(tempValue);
+                    iValue = (ushort)Math.Round(tempValue);
                 }
                 else if (this.DataType.ConvertionRate > 1)
                 {
                     double tempValue = Convert.ToDouble(this.Value) * this.DataType.ConvertionRate;
-                    iValue = (object)(ushort)Math.Round(tempValue);
+                    iValue = (ushort)Math.Round(tempValue);
                 }
                 else
                 {
                     double tempValue = Convert.ToDouble(this.Value);
-                    iValue = (object)(ushort)Math.Round(tempValue);
+                    iValue = (ushort)Math.Round(tempValue);
                 }
             }
 
             // Integer types go through unscaled. The ValueDataType switch below then sets the byte
             // width.
-            if (T == typeof(ushort) || (T == typeof(short)) || (T == typeof(int)) || (T == typeof(uint)))
+            if (type == typeof(ushort) || (type == typeof(short)) || (type == typeof(int)) || (type == typeof(uint)))
             {
                 iValue = this.Value;
             }
 
             // Single-byte types give one byte. A bool becomes 1 or 0.
-            if (T == typeof(byte))
+            if (type == typeof(byte))
             {
                 return new byte[] { Convert.ToByte(this.Value) };
             }
 
-            if (T == typeof(bool))
+            if (type == typeof(bool))
             {
                 return new byte[] { Convert.ToByte(this.Value) };
             }
 
-            if (T == typeof(string))
+            if (type == typeof(string))
             {
                 string temp = string.Empty;
 

@@ -261,9 +261,7 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
                         System.Reflection.PropertyInfo pi = this.GetType().GetProperty($"D{i}");
                         ObservableCollection<String> observableCollection = GetObservable(minValues[i], maxValues[i]);
                         pi.SetValue(this, observableCollection);
-                        var dx = pi.GetValue(this);
-
-                        Values.Add(dx);
+                        Values.Add(pi.GetValue(this));
 
                         // The splitter goes after the column that leaves exactly Decimals columns
                         // to its right, e.g. 4 columns with 2 decimals puts it after D1.
@@ -326,10 +324,10 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
                 {
                     // MaxValue is in seconds, so dividing by 60 gives whole minutes for the first
                     // column, capped at 255.
-                    Int32 hours = (Int32)((double)MaxValue / 60);
-                    if (hours > byte.MaxValue)
-                        hours = byte.MaxValue;
-                    return (Byte)hours;
+                    Int32 minutes = (Int32)(MaxValue / 60);
+                    if (minutes > byte.MaxValue)
+                        minutes = byte.MaxValue;
+                    return (Byte)minutes;
                 }
 
 
@@ -429,16 +427,16 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
                     {
                         // Minutes and seconds must each fit a byte; e.g. "2:30" gives 150 seconds,
                         // which is compared with the range.
-                        Int32 totalMinutes = (minutes * 60) + seconds;
+                        Int32 totalSeconds = (minutes * 60) + seconds;
 
-                        if (totalMinutes > MaxValue)
+                        if (totalSeconds > MaxValue)
                         {
                             selected[0] = $"{(Int32)MaxValue / 60}";
                             selected[2] = $"{(Int32)MaxValue % 60:00}";
                             error = true;
                         }
                         else
-                        if (totalMinutes < MinValue)
+                        if (totalSeconds < MinValue)
                         {
                             selected[0] = $"{(Int32)MinValue / 60}";
                             selected[2] = $"{(Int32)MinValue % 60:00}";
@@ -467,8 +465,8 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
         /// </summary>
         public Boolean ValidateValue()
         {
-            GetPickerValue(SelectedItem, out Boolean valid);
-            return valid;
+            GetPickerValue(SelectedItem, out Boolean error);
+            return error;
         }
 
         public Collection<Object> GetPickerValue(Object value, out bool error)
@@ -588,9 +586,9 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
 
             if (IsTimeManager)
             {
-                Double hours = (Int32)(value / 60);
-                Double mins = (Int32)(value % 60);
-                return hours + mins / 100;
+                Double minutes = (Int32)(value / 60);
+                Double seconds = (Int32)(value % 60);
+                return minutes + seconds / 100;
             }
             else
             {
