@@ -40,8 +40,7 @@ namespace ZalriLia.App
             if (string.IsNullOrEmpty(lastUser))
             {
                 // Ask for username
-                var p = new CustomNavigationPage(new Views.Logon.AskForLoginPage()) {BarTextColor = Color.White};
-                MainPage = p;
+                MainPage = new CustomNavigationPage(new Views.Logon.AskForLoginPage()) {BarTextColor = Color.White};
             }
             else
             {

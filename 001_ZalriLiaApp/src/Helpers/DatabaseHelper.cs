@@ -91,7 +91,7 @@ namespace ZalriLia.App.Helpers
                 }
                 string str = $"SELECT * FROM {nameof(User)} where {nameof(User.USR)} = ?";
 
-                List<User> credentials = db.Query<User>($"{str}", user);
+                List<User> credentials = db.Query<User>(str, user);
 
                 if (credentials.Count > 0)
                 {
@@ -125,7 +125,7 @@ namespace ZalriLia.App.Helpers
                 }
                 string str = $"SELECT * FROM {nameof(User)} where {nameof(User.USR)} = ?";
 
-                List<User> credentials = await db.QueryAsync<User>($"{str}", user);
+                List<User> credentials = await db.QueryAsync<User>(str, user);
 
                 if (credentials.Count > 0)
                 {
@@ -462,7 +462,7 @@ namespace ZalriLia.App.Helpers
 
                 string str = $"SELECT * FROM {nameof(User)} where {nameof(User.USR)} = ?";
 
-                List<User> users = await db.QueryAsync<User>($"{str}", customer.Email);
+                List<User> users = await db.QueryAsync<User>(str, customer.Email);
 
                 if (users.Count > 0)
                 {
@@ -521,7 +521,7 @@ namespace ZalriLia.App.Helpers
 
                 string str = $"SELECT * FROM {nameof(User)} where {nameof(User.USR)} = ?";
 
-                List<User> users = await db.QueryAsync<User>($"{str}", usr);
+                List<User> users = await db.QueryAsync<User>(str, usr);
 
                 if (users.Count > 0)
                 {
@@ -824,7 +824,7 @@ namespace ZalriLia.App.Helpers
 
                 string str = $"SELECT * FROM {nameof(DeviceHistory)} WHERE {nameof(DeviceHistory.TimeStamp)} = {APIHelper.CurrentTimestamp(historyTime)} AND {nameof(DeviceHistory.Device)} LIKE ?";
 
-                List<DeviceHistory> histories = await db.QueryAsync<DeviceHistory>($"{str}", serial);
+                List<DeviceHistory> histories = await db.QueryAsync<DeviceHistory>(str, serial);
 
                 if (histories != null && histories.Count > 0)
                 {
@@ -908,9 +908,7 @@ namespace ZalriLia.App.Helpers
                 // list when no database is available.
                 string str = $"SELECT * FROM {nameof(DeviceHistory)} WHERE {nameof(DeviceHistory.Device)} LIKE ? ORDER BY {nameof(DeviceHistory.HistoryTime)} ASC";
 
-                List<DeviceHistory> lsStructures = await db.QueryAsync<DeviceHistory>($"{str}", Serial);
-
-                return lsStructures;
+                return await db.QueryAsync<DeviceHistory>(str, Serial);
             }
             catch (Exception ex)
             {
@@ -939,7 +937,7 @@ namespace ZalriLia.App.Helpers
                     $"{nameof(ID4DynamicStructures.FamilyId)} = {familiyId} " +
                     $"AND {nameof(ID4DynamicStructures.StructVersion)} = {structVersion}";
 
-                List<ID4DynamicStructures> lsStructures = await db.QueryAsync<ID4DynamicStructures>($"{str}");
+                List<ID4DynamicStructures> lsStructures = await db.QueryAsync<ID4DynamicStructures>(str);
 
                 if (lsStructures.Count > 0)
                 {

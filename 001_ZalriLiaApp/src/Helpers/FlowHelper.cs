@@ -103,7 +103,7 @@ namespace ZalriLia.App.Helpers
 
             if (max > 0d && value > 0d)
             {
-                return Math.Round((double)(value * 100d) / max, 0);
+                return Math.Round(value * 100d / max, 0);
             }
             else
             {
@@ -148,8 +148,7 @@ namespace ZalriLia.App.Helpers
         {
             if(structure != null && !string.IsNullOrEmpty(parameter) && structure.DataStruct.ContainsKey(parameter))
             {
-                var lib = structure.DataStruct[parameter];
-                return lib.GetCurrentTranslation(firmware)?.TranslationText;
+                return structure.DataStruct[parameter].GetCurrentTranslation(firmware)?.TranslationText;
             }
             return null;
         }
@@ -275,24 +274,24 @@ namespace ZalriLia.App.Helpers
                     }
                 }
 
-                // Start uses program group 12 by default. On firmware other than 3 with mode 0xAA,
-                // the group follows autoProgram: 1 to 4 map to 13 to 16, 0 stops with a warning,
-                // and any other value keeps 12.
+                // Start uses the manual program group by default. On firmware other than the
+                // irrigation machine's with mode 0xAA, the group follows autoProgram: 1 to 4 map to
+                // programs 1 to 4, 0 stops with a warning, and any other value keeps the manual one.
                 if (command == EnumCMDIndex.OPTION_START)
                 {
-                    byte progGroup = 12;
-                    var dev = (DeviceDetailPage.CurrentDevice.GetStructure(EnumMqttDefaultTopics.CONFIGURATION_1));
-                    if (dev == null)
+                    byte progGroup = (byte)EnumMqttDefaultTopics.OBJ_MANUAL;
+                    var configuration = DeviceDetailPage.CurrentDevice.GetStructure(EnumMqttDefaultTopics.CONFIGURATION_1);
+                    if (configuration == null)
                     {
                         return new ResponseObj() { Message = "GENERIC ERROR", Success = false };
                     }
-                    if (DeviceDetailPage.CurrentDevice.Firmware != 3)
+                    if (DeviceDetailPage.CurrentDevice.Firmware != (byte)EnumMqttFirmwareType.IRRIDRIVE)
                     {
-                        byte? y = dev.GetDataType("mode")?.GetValue();
-                        if (y != null && ((int?)y) == 0xAA)
+                        byte? mode = configuration.GetDataType("mode")?.GetValue();
+                        if (mode != null && mode == 0xAA)
                         {
-                            var str = DeviceDetailPage.CurrentDevice.GetStructure(EnumMqttDefaultTopics.PROGRAM);
-                            byte? autoProgram = str?.GetValue("autoProgram");
+                            var programStructure = DeviceDetailPage.CurrentDevice.GetStructure(EnumMqttDefaultTopics.PROGRAM);
+                            byte? autoProgram = programStructure?.GetValue("autoProgram");
                             switch (autoProgram)
                             {
                                 case 0:
@@ -301,16 +300,16 @@ namespace ZalriLia.App.Helpers
                                     // reported as success so callers show no error.
                                     return new ResponseObj() { Success = true };
                                 case 1:
-                                    progGroup = 13;
+                                    progGroup = (byte)EnumMqttDefaultTopics.OBJ_PROGRAM_1;
                                     break;
                                 case 2:
-                                    progGroup = 14;
+                                    progGroup = (byte)EnumMqttDefaultTopics.OBJ_PROGRAM_2;
                                     break;
                                 case 3:
-                                    progGroup = 15;
+                                    progGroup = (byte)EnumMqttDefaultTopics.OBJ_PROGRAM_3;
                                     break;
                                 case 4:
-                                    progGroup = 16;
+                                    progGroup = (byte)EnumMqttDefaultTopics.OBJ_PROGRAM_4;
                                     break;
                             }
                         }

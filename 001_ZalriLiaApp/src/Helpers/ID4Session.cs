@@ -364,18 +364,18 @@ namespace ZalriLia.App.Helpers
                                         // it here. Its speed and rainfall entries pass a null
                                         // value instead of 0.
                                         group.AddSetting<GroupSeparatorView>(AppResources.Zone.Replace("{-idx-}", "4"), null);
-                                        group.AddSetting($"p_meters_4", null, null, ValuesType.ValueHide);
-                                        group.AddSetting($"p_speed_4", st.GetDataType($"p_meters_4"), null, ValuesType.ValueHide);
-                                        group.AddSetting($"p_rainfall_4", st.GetDataType($"p_meters_4"), null, ValuesType.ValueHide);
+                                        group.AddSetting("p_meters_4", null, null, ValuesType.ValueHide);
+                                        group.AddSetting("p_speed_4", st.GetDataType("p_meters_4"), null, ValuesType.ValueHide);
+                                        group.AddSetting("p_rainfall_4", st.GetDataType("p_meters_4"), null, ValuesType.ValueHide);
 
                                         group.AddSetting<GroupSeparatorView>(AppResources.OtherData, null);
-                                        group.AddSetting($"p_startPause", null, null, ValuesType.ValueHide);
-                                        group.AddSetting($"p_endPause", null, null, ValuesType.ValueHide);
-                                        group.AddSetting($"p_stopMeter", null, null, ValuesType.ValueHide);
+                                        group.AddSetting("p_startPause", null, null, ValuesType.ValueHide);
+                                        group.AddSetting("p_endPause", null, null, ValuesType.ValueHide);
+                                        group.AddSetting("p_stopMeter", null, null, ValuesType.ValueHide);
                                         // These two settings use tmOpenSprinkler from the factory
                                         // layout, not from the manual-program layout st.
-                                        group.AddSetting($"p_meterOpenSprinkler", structure.GetDataType($"tmOpenSprinkler"), (byte)0, ValuesType.ValueHide);
-                                        group.AddSetting($"p_timeOpenSprinkler", structure.GetDataType($"tmOpenSprinkler"), (byte)0, ValuesType.ValueHide);
+                                        group.AddSetting("p_meterOpenSprinkler", structure.GetDataType("tmOpenSprinkler"), (byte)0, ValuesType.ValueHide);
+                                        group.AddSetting("p_timeOpenSprinkler", structure.GetDataType("tmOpenSprinkler"), (byte)0, ValuesType.ValueHide);
                                         groupList.Add(group);
                                     }
                                 }

@@ -177,8 +177,6 @@ namespace ZalriLia.App.Helpers
         {
             try
             {
-                var ack = true;
-
                 if (IsConnected)
                 {
                     foreach (var device in ID4Session.Devices)
@@ -189,7 +187,7 @@ namespace ZalriLia.App.Helpers
                         await SubscribeResponseAsync(device.Serial);
                     }
                 }
-                return ack;
+                return true;
             }
             catch (Exception ex)
             {
@@ -445,7 +443,7 @@ namespace ZalriLia.App.Helpers
                                 {
                                     if (DeviceDetailPage.CurrentDevice?.Serial != serial)
                                     {
-                                        var title = "" + AppResources.lblAlarm + "! " + device.DeviceName + "";
+                                        var title = AppResources.lblAlarm + "! " + device.DeviceName;
                                         var description = device.GetAlarm() ?? "";
                                         // The serial doubles as the notification id, so it must
                                         // parse as an Int32.

@@ -45,8 +45,7 @@ public class ID4DynamicStructures
         {
             if (!string.IsNullOrEmpty(Content))
             {
-                var list = Newtonsoft.Json.Linq.JArray.Parse(Content).ToObject(typeof(ZalriLia.Lib.API.LibMqttDataFromDevice[])) as ZalriLia.Lib.API.LibMqttDataFromDevice[];
-                return list;
+                return Newtonsoft.Json.Linq.JArray.Parse(Content).ToObject(typeof(ZalriLia.Lib.API.LibMqttDataFromDevice[])) as ZalriLia.Lib.API.LibMqttDataFromDevice[];
             }
             return null;
         }

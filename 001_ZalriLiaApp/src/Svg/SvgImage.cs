@@ -96,12 +96,12 @@ public class SvgImage : SKCanvasView
                 // collapse to zero.
                 if (HeightRequest == -1)
                 {
-                    HeightRequest = ((VisualElement) Application.Current.MainPage).Height;
+                    HeightRequest = Application.Current.MainPage.Height;
                 }
 
                 if (WidthRequest == -1)
                 {
-                    WidthRequest = ((VisualElement) Application.Current.MainPage).Width;
+                    WidthRequest = Application.Current.MainPage.Width;
                 }
 
                 var svg = new SKSvg();

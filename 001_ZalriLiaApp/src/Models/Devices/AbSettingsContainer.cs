@@ -175,12 +175,12 @@ namespace ZalriLia.App.Models.Devices
      bool showValues = valuesAction == ValuesType.ValueShow;
      view = (T)Activator.CreateInstance(typeof(T), parameter, Structure, ID4Device.Firmware);
      
-     if ((BaseInputView)view != null && ((BaseInputView)view).BaseModel != null)
+     if (view != null && view.BaseModel != null)
      {
-      ((BaseInputView)view).BaseModel.SetHideDataType(hideDataType, hideValues, showValues);
+      view.BaseModel.SetHideDataType(hideDataType, hideValues, showValues);
      }
 
-     Settings.Add((BaseInputView)view);
+     Settings.Add(view);
     
      return view;
     }
@@ -216,8 +216,7 @@ namespace ZalriLia.App.Models.Devices
    Settings = new ObservableCollection<BaseInputView>();
    SettingsObj = obj;
    
-   var buff = ID4Device.GetStructure(obj);
-   Structure = buff;
+   Structure = ID4Device.GetStructure(obj);
   }
 
   public void Reset()

@@ -14,10 +14,7 @@ namespace ZalriLia.App.Models.Devices
  {
   private string _GroupName;
 
-  /// <summary>
-  /// Casts BusyIndicatorColor to Color; this throws if it holds another type.
-  /// </summary>
-  public Color TilteSettingBackground => (Color)BusyIndicatorColor;
+  public Color TilteSettingBackground => BusyIndicatorColor;
 
   public string GroupName
   {
@@ -32,12 +29,12 @@ namespace ZalriLia.App.Models.Devices
   public void PrepareForSend()
   {
    if (IsDiagnostic) return;
-   tmpvalues = new Dictionary<IBaseInputModel, byte[]>();
+   previousValues = new Dictionary<IBaseInputModel, byte[]>();
    foreach (var view in Settings)
    {
     if (view.BaseModel != null)
     {
-     tmpvalues.Add(view.BaseModel, view.BaseModel.DataType.Value);
+     previousValues.Add(view.BaseModel, view.BaseModel.DataType.Value);
     }
    }
   }
@@ -45,7 +42,7 @@ namespace ZalriLia.App.Models.Devices
   public void ResetToPreviousValues()
   {
    if(IsDiagnostic) return;
-   foreach (var kp in tmpvalues)
+   foreach (var kp in previousValues)
    {
     // The false flag is passed so restoring the old value is applied as a rollback.
     kp.Key.DataType.SetValue(kp.Value, false);
@@ -56,7 +53,7 @@ namespace ZalriLia.App.Models.Devices
   {
    if(IsDiagnostic) return;
    // Only models captured by PrepareForSend are rechecked after a send.
-   foreach (var kp in tmpvalues)
+   foreach (var kp in previousValues)
    {
     kp.Key.CheckChanges();
    }
@@ -83,7 +80,7 @@ namespace ZalriLia.App.Models.Devices
   /// Filled by PrepareForSend; before the first call it is empty, so rollback and confirm do
   /// nothing.
   /// </summary>
-  private Dictionary<IBaseInputModel, byte[]> tmpvalues = new Dictionary<IBaseInputModel, byte[]>();
+  private Dictionary<IBaseInputModel, byte[]> previousValues = new Dictionary<IBaseInputModel, byte[]>();
 
   public ID4SettingsGroup(ID4Device device, ZalriLia.Lib.EnumMqttDefaultTopics obj, string title = null) 
   {

@@ -144,7 +144,7 @@ namespace ZalriLia.App.Views.Popup
             {
                 // Programs of 12 and below list the "N" settings, but only when the current
                 // device's firmware is not 3. On firmware 3 the group stays empty.
-                if (DeviceDetailPage.CurrentDevice.Firmware != 3)
+                if (DeviceDetailPage.CurrentDevice.Firmware != (byte)EnumMqttFirmwareType.IRRIDRIVE)
                 {
                     programGroup.AddSetting("N04");
                     programGroup.AddSetting("N08");
@@ -199,7 +199,7 @@ namespace ZalriLia.App.Views.Popup
             LayoutHeader.Children.Add(lblHeader);
             // On firmware 3 the program name label is left out, which matches the empty settings
             // group above.
-            if (DeviceDetailPage.CurrentDevice.Firmware != 3)
+            if (DeviceDetailPage.CurrentDevice.Firmware != (byte)EnumMqttFirmwareType.IRRIDRIVE)
             {
                 LayoutHeader.Children.Add(lblProgram);
             }
