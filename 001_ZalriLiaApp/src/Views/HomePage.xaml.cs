@@ -51,10 +51,9 @@ namespace ZalriLia.App.Views
                 {
 
                     var device = ID4Session.LightDevices[serial];
-                    var DeviceDetailPage = new DeviceDetailPage(device);
                     // The push is not awaited, so the subscription callback returns before
                     // navigation completes.
-                    Navigation.PushAsync(DeviceDetailPage, true);
+                    Navigation.PushAsync(new DeviceDetailPage(device), true);
                 }
             });
             BindingContext = new HomePageViewModel();
@@ -240,7 +239,7 @@ namespace ZalriLia.App.Views
             if (result)
             {
                 // Accepting navigates through the root MainPage to menu index 1.
-                await RootPage.NavigateFromMenu(1);
+                await RootPage.NavigateFromMenu((int)Models.MenuItemType.Profile);
             }
         }
 

@@ -71,12 +71,12 @@ namespace ZalriLia.App.Views
 
         private async void Update_Tap(object sender, EventArgs e)
         {
-            await RootPage.NavigateFromMenu(1);
+            await RootPage.NavigateFromMenu((int)Models.MenuItemType.Profile);
         }
 
         private async void Change_AppConfig(object sender, EventArgs e)
         {
-            await RootPage.NavigateFromMenu(2);
+            await RootPage.NavigateFromMenu((int)Models.MenuItemType.AppConfig);
         }
 
         private async void Change_Password(object sender, EventArgs e)

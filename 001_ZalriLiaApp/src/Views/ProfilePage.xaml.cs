@@ -52,14 +52,12 @@ namespace ZalriLia.App.Views
 
                 if (_Model.Customer.CountryPrefix != null)
                 {
-                    string CountryPrefix = _Model.Customer.CountryPrefix.TrimEnd(charsToTrim);
-                    _Model.Customer.CountryPrefix = CountryPrefix;
+                    _Model.Customer.CountryPrefix = _Model.Customer.CountryPrefix.TrimEnd(charsToTrim);
                 }
 
                 if (_Model.Customer.Telephone != null)
                 {
-                    string telephone = _Model.Customer.Telephone.TrimEnd(charsToTrim);
-                    _Model.Customer.Telephone = telephone;
+                    _Model.Customer.Telephone = _Model.Customer.Telephone.TrimEnd(charsToTrim);
                 }
                 
                 //Save Model
@@ -78,7 +76,7 @@ namespace ZalriLia.App.Views
             }
 
             //Navigate
-            await RootPage.NavigateFromMenu(0);
+            await RootPage.NavigateFromMenu((int)MenuItemType.Devices);
         }
 
         /// <summary>
@@ -122,7 +120,7 @@ namespace ZalriLia.App.Views
         private async void btnDiscard_Clicked(object sender, EventArgs e)
         {
          //Navigate
-         await RootPage.NavigateFromMenu(0);
+         await RootPage.NavigateFromMenu((int)MenuItemType.Devices);
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace ZalriLia.App.Views.Devices
             config.OkText = "Ok";
             config.Placeholder = "email@domain.com";
             config.Title = AppResources.ShareTitle;
-            config.OnAction = new Action<Acr.UserDialogs.PromptResult>(_PromptAction);
+            config.OnAction = _PromptAction;
 
             Acr.UserDialogs.UserDialogs.Instance.Prompt(config);
         }

@@ -178,17 +178,17 @@ namespace ZalriLia.App.Views.Devices
                         {
                             // A serial already present in the session's device list is rejected
                             // before anything is sent.
-                            if (ID4Session.Devices.TryGetValue(obj.Value, out var x))
+                            if (ID4Session.Devices.TryGetValue(obj.Value, out _))
                             {
                                 await Application.Current.MainPage.DisplayAlert(AppResources.AlertErrorLabel, AppResources.DeviceAlreadyAssigned, "OK");
                                 return;
                             }
                             // The response subscription is attempted only while connected. A
                             // failed subscription is reported the same way as no connection.
-                            var b = MqttHelper.IsConnected;
-                            if (b)
-                                b = await MqttHelper.SubscribeResponseAsync(obj.Value);
-                            if (b)
+                            var subscribed = MqttHelper.IsConnected;
+                            if (subscribed)
+                                subscribed = await MqttHelper.SubscribeResponseAsync(obj.Value);
+                            if (subscribed)
                             {
                                 var lastsend = await FlowHelper.SendCommandAsync(EnumCMDIndex.INIT_DISTRIBUTOR, obj.Value, true);
                                 // When the init command fails, its message is shown under the
@@ -240,8 +240,8 @@ namespace ZalriLia.App.Views.Devices
                 {
                     if (MqttHelper.IsConnected)
                     {
-                        var newCodejson = new LibMqttJoinCode(obj.Value[0], obj.Value[1], obj.Value[2], obj.Value[3], _serial);
-                        var lastsend = await FlowHelper.SendSettingsAsync(newCodejson.Obj, newCodejson.Buffer, _serial, "CODE");
+                        var joinCode = new LibMqttJoinCode(obj.Value[0], obj.Value[1], obj.Value[2], obj.Value[3], _serial);
+                        var lastsend = await FlowHelper.SendSettingsAsync(joinCode.Obj, joinCode.Buffer, _serial, "CODE");
                         // On a send failure _serial is kept, so the reopened prompt retries
                         // against the same device.
                         if (!lastsend.Success)

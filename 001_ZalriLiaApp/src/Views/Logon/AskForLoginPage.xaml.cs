@@ -54,7 +54,7 @@ namespace ZalriLia.App.Views.Logon
             this.Language.SelectedIndexChanged += Language_SelectedIndexChanged;
 
             // SelectedIndex
-            this.Language.SelectedIndex = (int)AppViewModel.CurrentLanguage;
+            this.Language.SelectedIndex = AppViewModel.CurrentLanguage;
         }
         /// <summary>
         /// Scelta lingua

@@ -223,8 +223,6 @@ namespace ZalriLia.App.Views.Popup
                 grid1.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(30, GridUnitType.Star) });
 
 
-                // The switch names do not match the captions: dangerNotifications is bound to
-                // Warnings and sits next to the warning label.
                 SfSwitch alarmNotifications = new SfSwitch
                 {
                     VisualType = VisualType.Sfswitch,
@@ -234,12 +232,12 @@ namespace ZalriLia.App.Views.Popup
                 // DeviceNotificationsViewModel set in the constructor.
                 alarmNotifications.SetBinding(SfSwitch.IsOnProperty, "Alarm");
 
-                SfSwitch dangerNotifications = new SfSwitch
+                SfSwitch warningNotifications = new SfSwitch
                 {
                     VisualType = VisualType.Sfswitch,
                     BackgroundColor = Color.Transparent
                 };
-                dangerNotifications.SetBinding(SfSwitch.IsOnProperty, "Warnings");
+                warningNotifications.SetBinding(SfSwitch.IsOnProperty, "Warnings");
 
                 SfSwitch infoNotifications = new SfSwitch
                 {
@@ -252,7 +250,7 @@ namespace ZalriLia.App.Views.Popup
 
 
                 VisualStateManager.SetVisualStateGroups(alarmNotifications, visualStateGroupForThumb);
-                VisualStateManager.SetVisualStateGroups(dangerNotifications, visualStateGroupForTrack);
+                VisualStateManager.SetVisualStateGroups(warningNotifications, visualStateGroupForTrack);
                 VisualStateManager.SetVisualStateGroups(infoNotifications, visualStateGroupForAction);
 
 
@@ -291,7 +289,7 @@ namespace ZalriLia.App.Views.Popup
                 grid1.Children.Add(alarmNotifications, 1, 0);
 
                 grid1.Children.Add(toggleSwitchLabel2, 0, 1);
-                grid1.Children.Add(dangerNotifications, 1, 1);
+                grid1.Children.Add(warningNotifications, 1, 1);
 
                 grid1.Children.Add(toggleSwitchLabel3, 0, 2);
                 grid1.Children.Add(infoNotifications, 1, 2);

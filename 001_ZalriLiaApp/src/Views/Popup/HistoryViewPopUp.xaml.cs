@@ -188,8 +188,7 @@ namespace ZalriLia.App.Views.Popup
                 // "12.3 bar".
                 if(Parameter.UnitOfMeasure.Translations.Length > 0)
                 {
-                    string _unit = Parameter.UnitOfMeasure.Translations[0].TranslationText;
-                    ret_val += " " + _unit;
+                    ret_val += " " + Parameter.UnitOfMeasure.Translations[0].TranslationText;
                 }
                 
             }

@@ -26,11 +26,11 @@ namespace ZalriLia.App.Views.UserData
             InitializeComponent();
             BindingContext = new AppViewModel();
 
-            languages.Add("Italiano", 0);
-            languages.Add("English", 1);
-            languages.Add("Français", 2);
-            languages.Add("Español", 3);
-            languages.Add("Deutsch", 4);
+            languages.Add("Italiano", (byte)Lib.LanguageTypes.I);
+            languages.Add("English", (byte)Lib.LanguageTypes.GB);
+            languages.Add("Français", (byte)Lib.LanguageTypes.F);
+            languages.Add("Español", (byte)Lib.LanguageTypes.E);
+            languages.Add("Deutsch", (byte)Lib.LanguageTypes.D);
 
             foreach (var key in languages.Keys) { Language.Items.Add(key); }
             // Set before the handler is attached so the initial selection does not count as a
@@ -44,7 +44,7 @@ namespace ZalriLia.App.Views.UserData
 
         private async System.Threading.Tasks.Task btnDiscard_ClickedAsync(object sender, EventArgs e)
         {
-            await RootPage.NavigateFromMenu(0);
+            await RootPage.NavigateFromMenu((int)Models.MenuItemType.Devices);
         }
 
         private void Language_SelectedIndexChanged(object sender, EventArgs e)
@@ -74,12 +74,12 @@ namespace ZalriLia.App.Views.UserData
                     Application.Current.MainPage = new CustomNavigationPage(new LoginPage(AppViewModel.CurrentUser.Email));
                 }
             }
-            else { await RootPage.NavigateFromMenu(0); }
+            else { await RootPage.NavigateFromMenu((int)Models.MenuItemType.Devices); }
         }
 
         private async void btnDiscard_Clicked(object sender, EventArgs e)
         {
-            await RootPage.NavigateFromMenu(0);
+            await RootPage.NavigateFromMenu((int)Models.MenuItemType.Devices);
         }
     }
 }

@@ -56,19 +56,19 @@ namespace ZalriLia.App.Views.Devices.V2
             // Service panels.
             switch (device.Firmware)
             {
-                case 2:
+                case (byte)EnumMqttFirmwareType.NORROVAN_021:
                     dashboard.Children.Add(new DashBoardF2 { Padding = _PADDING });
                     dashboard.Children.Add(new IrrigationPumps { Padding = _PADDING });
                     dashboard.Children.Add(new EnginePumps { Padding = _PADDING });
                     break;
-                case 3:
+                case (byte)EnumMqttFirmwareType.IRRIDRIVE:
                     dashboard.Children.Add(new DashBoardF3 { Padding = _PADDING });
                     dashboard.Children.Add(new CView.V2.DeviceDetail.F3.IrrigationMachines { Padding = _PADDING });
                     dashboard.Children.Add(new MachineData { Padding = _PADDING });
                     dashboard.Children.Add(new CView.V2.DeviceDetail.F3.EngineIrrigationMachines { Padding = _PADDING });
                     break;
-                case 5:
-                case 6:
+                case (byte)EnumMqttFirmwareType.NORROVAN_022S:
+                case (byte)EnumMqttFirmwareType.NORROVAN_024:
                     dashboard.Children.Add(new DashboardF5 { Padding = _PADDING });
                     dashboard.Children.Add(new IrrigationPumps { Padding = _PADDING });
                     dashboard.Children.Add(new Inverter { Padding = _PADDING });
@@ -89,13 +89,13 @@ namespace ZalriLia.App.Views.Devices.V2
         {
             Device.InvokeOnMainThreadAsync(() =>
             {
-                List<ID4SettingsGroup> lstPrograms = ID4Session.GetSettingsForDevice(CurrentDevice.Serial, SettingsType.Diagnostic);
+                List<ID4SettingsGroup> lstDiagnostics = ID4Session.GetSettingsForDevice(CurrentDevice.Serial, SettingsType.Diagnostic);
                 // Only the first diagnostic group is shown; with none, the tab stays empty.
-                if (lstPrograms.Count > 0)
+                if (lstDiagnostics.Count > 0)
                 {
                     ScrollView scrollView = new ScrollView
                     {
-                        Content = new CView.Settings.Controls.DiagnosticContainerView(lstPrograms[0])
+                        Content = new CView.Settings.Controls.DiagnosticContainerView(lstDiagnostics[0])
                     };
                     diagnosticGrid.Children.Add(scrollView);
                 }
