@@ -27,14 +27,14 @@ namespace ZalriLia.App.Views.CView.Devices
 
                 // Stays false until the first device is added, so a separator only goes before the
                 // second and later devices: three devices give two separators.
-                bool first = false;
+                bool addSplitter = false;
                 foreach (ID4LightDeviceViewModel device in group.Devices)
                 {
-                    if (first)
+                    if (addSplitter)
                     {
                         mainContainer.Children.Add(new DeviceListSplitterView());
                     }
-                    first = true;
+                    addSplitter = true;
                     mainContainer.Children.Add(new DeviceSingleView()
                     {
                         BindingContext = device

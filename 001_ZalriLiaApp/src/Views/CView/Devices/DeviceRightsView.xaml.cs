@@ -10,7 +10,6 @@ using ZalriLia.Lib.Models.MasterData.Customers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ItemTappedEventArgs = System.EventArgs;
 using System.Reflection;
 using ZalriLia.App.Views.Devices.V2;
 using System.Net.NetworkInformation;
@@ -24,17 +23,13 @@ namespace ZalriLia.App.Views.CView.Devices
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DeviceRightsView
     {
-        /// <summary>
-        /// This registers under the name ListViewReloadCommand, so bindings must use that name, not
-        /// RefreshParent.
-        /// </summary>
-        public static readonly BindableProperty RefreshParentProperty = BindableProperty.Create(nameof(ListViewReloadCommand), typeof(ICommand), typeof(DeviceRightsView), null, BindingMode.TwoWay, propertyChanged: RefreshParentPropertyChanged);
+        public static readonly BindableProperty ListViewReloadCommandProperty = BindableProperty.Create(nameof(ListViewReloadCommand), typeof(ICommand), typeof(DeviceRightsView), null, BindingMode.TwoWay, propertyChanged: ListViewReloadCommandPropertyChanged);
 
         /// <summary>
         /// This writes the new value back through SetValue, which for an equal value should not
         /// raise the change again.
         /// </summary>
-        public static void RefreshParentPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        public static void ListViewReloadCommandPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             ((DeviceRightsView)bindable).ListViewReloadCommand = newValue as ICommand;
         }
@@ -45,8 +40,8 @@ namespace ZalriLia.App.Views.CView.Devices
         /// <value>The refresh command.</value>
         public ICommand ListViewReloadCommand
         {
-            get => (ICommand)GetValue(RefreshParentProperty);
-            set => SetValue(RefreshParentProperty, value);
+            get => (ICommand)GetValue(ListViewReloadCommandProperty);
+            set => SetValue(ListViewReloadCommandProperty, value);
         }
 
         AppViewModel _Model;
@@ -65,15 +60,15 @@ namespace ZalriLia.App.Views.CView.Devices
                 ThumbBorderColor = Color.FromHex(Resx.AppTheme.IrrigationBoxColorHex),
                 ThumbColor = Color.FromHex(Resx.AppTheme.IrrigationBoxColorHex),
                 TrackBorderColor = Color.FromHex(Resx.AppTheme.IrrigationBoxColorHex),
-                TrackColor = (Color)_Model.SecondaryColor,
+                TrackColor = _Model.SecondaryColor,
                 BusyIndicatorColor = Color.FromHex(Resx.AppTheme.IrrigationBoxColorHex)
             };
             var offStateStyle = new DefaultSwitchSettings<OffState>()
             {
                 ThumbBorderColor = Color.FromHex("#12263F"),
                 ThumbColor = Color.FromHex("#12263F"),
-                TrackBorderColor = (Color)_Model.TextColor,
-                TrackColor = (Color)_Model.SecondaryColor
+                TrackBorderColor = _Model.TextColor,
+                TrackColor = _Model.SecondaryColor
             };
 
             var sfSwitchSettingsGroups = new VisualStateGroupList();

@@ -34,8 +34,8 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
 
         protected override IBaseInputModel GetInputModel()
         {
-            LibDataType selectedDataType = ((LibDynamicStructure)Structure).GetDataType(Parameter);
-            _Model = new ComboBoxViewModel(selectedDataType, (EnumMqttDefaultTopics)((LibDynamicStructure)Structure).Obj, Firmware, this.Structure);
+            LibDataType selectedDataType = Structure.GetDataType(Parameter);
+            _Model = new ComboBoxViewModel(selectedDataType, (EnumMqttDefaultTopics)Structure.Obj, Firmware, this.Structure);
 
             return _Model;
 

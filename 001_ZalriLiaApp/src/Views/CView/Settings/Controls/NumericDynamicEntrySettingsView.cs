@@ -263,7 +263,7 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
         private void EditControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             bool errorData;
-            var val = _Model.GetPickerValue(e.NewValue, out errorData);
+            _Model.GetPickerValue(e.NewValue, out errorData);
 
             if (errorData)
             {
@@ -332,28 +332,27 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
 
         protected override IBaseInputModel GetInputModel()
         {
-            // Structure must be a LibDynamicStructure or the cast throws; the parameter's data
-            // type selects the generic numeric model.
-            LibDataType dataType = ((LibDynamicStructure)Structure).GetDataType(Parameter);
+            // The parameter's data type selects the generic numeric model.
+            LibDataType dataType = Structure.GetDataType(Parameter);
             switch (dataType.ParameterType)
             {
                 case EnumDataTypes.Byte:
-                    _Model = new NumericViewModel<byte>(dataType, (EnumMqttDefaultTopics)(int)((LibDynamicStructure)Structure).Obj, Firmware, Structure, true);
+                    _Model = new NumericViewModel<byte>(dataType, (EnumMqttDefaultTopics)Structure.Obj, Firmware, Structure, true);
                     break;
                 case EnumDataTypes.Int8:
-                    _Model = new NumericViewModel<sbyte>(dataType, (EnumMqttDefaultTopics)(int)((LibDynamicStructure)Structure).Obj, Firmware, Structure, true);
+                    _Model = new NumericViewModel<sbyte>(dataType, (EnumMqttDefaultTopics)Structure.Obj, Firmware, Structure, true);
                     break;
                 case EnumDataTypes.Short:
-                    _Model = new NumericViewModel<short>(dataType, (EnumMqttDefaultTopics)(int)((LibDynamicStructure)Structure).Obj, Firmware, Structure, true);
+                    _Model = new NumericViewModel<short>(dataType, (EnumMqttDefaultTopics)Structure.Obj, Firmware, Structure, true);
                     break;
                 case EnumDataTypes.Ushort:
-                    _Model = new NumericViewModel<ushort>(dataType, (EnumMqttDefaultTopics)(int)((LibDynamicStructure)Structure).Obj, Firmware, Structure, true);
+                    _Model = new NumericViewModel<ushort>(dataType, (EnumMqttDefaultTopics)Structure.Obj, Firmware, Structure, true);
                     break;
                 // Int, Float and Double all use a double model.
                 case EnumDataTypes.Int:
                 case EnumDataTypes.Float:
                 case EnumDataTypes.Double:
-                    _Model = new NumericViewModel<double>(dataType, (EnumMqttDefaultTopics)(int)((LibDynamicStructure)Structure).Obj, Firmware, Structure, true);
+                    _Model = new NumericViewModel<double>(dataType, (EnumMqttDefaultTopics)Structure.Obj, Firmware, Structure, true);
                     break;
                 // For other types _Model stays null and the constructor fails when it reads
                 // _Model.Title.

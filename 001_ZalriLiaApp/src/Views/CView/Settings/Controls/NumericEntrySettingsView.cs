@@ -74,7 +74,7 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
             }
             else
             {
-                EditControl.SelectedItemTextColor = (Color)_Model.TextColor;
+                EditControl.SelectedItemTextColor = _Model.TextColor;
             }
         }
 
@@ -141,15 +141,15 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
             // picker.
             container = new Grid { Padding = new Thickness(10, 4, 10, 2), RowSpacing = 0 };
             SetFocusCommand = new Command(() => SetFocus());
-            container.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength((double)10, GridUnitType.Star) });
-            container.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength((double)90, GridUnitType.Star) });
-            container.ColumnDefinitions.Add(new ColumnDefinition() { Width = (double)1 });
-            container.RowDefinitions.Add(new RowDefinition() { Height = (double)2 });
-            container.RowDefinitions.Add(new RowDefinition() { Height = (double)35 });
+            container.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(10, GridUnitType.Star) });
+            container.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(90, GridUnitType.Star) });
+            container.ColumnDefinitions.Add(new ColumnDefinition() { Width = 1 });
+            container.RowDefinitions.Add(new RowDefinition() { Height = 2 });
+            container.RowDefinitions.Add(new RowDefinition() { Height = 35 });
 
             // The title spans both rows of the first column, and the undo image is later placed
             // over its lower cell.
-            Label label = new Label { Text = _Model.Title, FontSize = _Model.TextSmall, TextColor = (Color)_Model.TextColor, HorizontalTextAlignment = TextAlignment.Start, VerticalTextAlignment = TextAlignment.Center };
+            Label label = new Label { Text = _Model.Title, FontSize = _Model.TextSmall, TextColor = _Model.TextColor, HorizontalTextAlignment = TextAlignment.Start, VerticalTextAlignment = TextAlignment.Center };
             UIHelper.AddChild(container, label, 0, 0, 1, 2);
 
 
@@ -210,30 +210,30 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
             EditControl.ShowColumnHeader = false;
             // Overridden further down, where looping is set back to false.
             EditControl.EnableLooping = true;
-            EditControl.HeaderBackgroundColor = (Color)_Model.TextColor;
-            EditControl.HeaderTextColor = (Color)_Model.MainBackgroundColor;
+            EditControl.HeaderBackgroundColor = _Model.TextColor;
+            EditControl.HeaderTextColor = _Model.MainBackgroundColor;
             EditControl.HeaderFontSize = _Model.TextSmall;
             EditControl.HeaderFontAttribute = FontAttributes.None;
             // Combo-box text is 2 larger than TextSmall and numeric text 4 larger; with TextSmall
             // 14 that gives 16 and 18.
             EditControl.UnSelectedItemFontSize = _Model.TextSmall + (_Model.IsComboBox ? 2 : 4);
-            EditControl.BackgroundColor = (Color)_Model.MainBackgroundColor;
-            EditControl.UnSelectedItemTextColor = (Color)_Model.TextColor;
+            EditControl.BackgroundColor = _Model.MainBackgroundColor;
+            EditControl.UnSelectedItemTextColor = _Model.TextColor;
             EditControl.SelectedItemFontAttribute = FontAttributes.Bold;
             EditControl.SelectedItemFontSize = _Model.TextSmall + (_Model.IsComboBox ? 2 : 4);
             EditControl.SelectionBackgroundColor = Color.White;
 
-            EditControl.SelectedItemTextColor = (Color)_Model.TextColor;
+            EditControl.SelectedItemTextColor = _Model.TextColor;
             EditControl.OnColumnLoaded += EditControl_OnColumnLoaded;
 
-            EditControl.OKButtonBackgroundColor = (Color)_Model.MainBackgroundColor;
-            EditControl.CancelButtonBackgroundColor = (Color)_Model.MainBackgroundColor;
+            EditControl.OKButtonBackgroundColor = _Model.MainBackgroundColor;
+            EditControl.CancelButtonBackgroundColor = _Model.MainBackgroundColor;
             EditControl.OKButtonTextColor = Color.FromHex(AppTheme.IrrigationBoxColorHex);
-            EditControl.CancelButtonTextColor = (Color)_Model.TitleColor;
+            EditControl.CancelButtonTextColor = _Model.TitleColor;
 
             EditControl.SetBinding(Syncfusion.SfPicker.XForms.SfPicker.SelectedItemProperty, new Binding("SelectedItem"));
 
-            EditControl.SelectedItemTextColor = (Color)_Model.TextColor;
+            EditControl.SelectedItemTextColor = _Model.TextColor;
             EditControl.BorderColor = Color.White;
             EditControl.EnableLooping = false;
 

@@ -26,18 +26,18 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
             EditControl = new Label();
             // _Model is already set because the base constructor calls GetInputModel before this
             // body runs.
-            BackgroundColor = (Color)_Model.MainBackgroundColor;
+            BackgroundColor = _Model.MainBackgroundColor;
             container = new Grid { Padding = new Thickness(10, 0, 10, 0), RowSpacing = 0, ColumnSpacing = 0 };
-            container.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength((double)10, GridUnitType.Star) });
-            container.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength((double)90, GridUnitType.Star) });
-            container.ColumnDefinitions.Add(new ColumnDefinition() { Width = (double)1 });
-            container.RowDefinitions.Add(new RowDefinition() { Height = (double)30 });
-            container.RowDefinitions.Add(new RowDefinition() { Height = (double)30 });
-            Label label = new Label { Text = _Model.Title, FontSize = _Model.TextSmall, LineBreakMode = LineBreakMode.WordWrap, TextColor = (Color)_Model.TextColor, HorizontalTextAlignment = TextAlignment.Start, VerticalTextAlignment = TextAlignment.Center };
+            container.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(10, GridUnitType.Star) });
+            container.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(90, GridUnitType.Star) });
+            container.ColumnDefinitions.Add(new ColumnDefinition() { Width = 1 });
+            container.RowDefinitions.Add(new RowDefinition() { Height = 30 });
+            container.RowDefinitions.Add(new RowDefinition() { Height = 30 });
+            Label label = new Label { Text = _Model.Title, FontSize = _Model.TextSmall, LineBreakMode = LineBreakMode.WordWrap, TextColor = _Model.TextColor, HorizontalTextAlignment = TextAlignment.Start, VerticalTextAlignment = TextAlignment.Center };
             UIHelper.AddChild(container, label, 0, 0, 1, 2);
             StackLayout stackLayout = new StackLayout { Padding = 0, Orientation = StackOrientation.Horizontal, Spacing = 3, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.End };
-            stackLayout.BackgroundColor = (Color)_Model.MainBackgroundColor;
-            Label labelWithNoChild = new Label { FontSize = _Model.TextSmall, TextColor = (Color)_Model.TextColor, HorizontalTextAlignment = TextAlignment.End, VerticalTextAlignment = TextAlignment.Center, HorizontalOptions = LayoutOptions.EndAndExpand, BackgroundColor = Color.Transparent };
+            stackLayout.BackgroundColor = _Model.MainBackgroundColor;
+            Label labelWithNoChild = new Label { FontSize = _Model.TextSmall, TextColor = _Model.TextColor, HorizontalTextAlignment = TextAlignment.End, VerticalTextAlignment = TextAlignment.Center, HorizontalOptions = LayoutOptions.EndAndExpand, BackgroundColor = Color.Transparent };
             // Like the entry view, the label keeps its own width while ScreenWidth is not known yet.
             if (UIHelper.ScreenWidth.HasValue && !_Model.IsComboBox)
             {
@@ -47,7 +47,7 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
             {
                 labelWithNoChild.WidthRequest = UIHelper.ScreenWidth.Value * 0.8;
             }
-            labelWithNoChild.TextColor = (Color)_Model.TextColor;
+            labelWithNoChild.TextColor = _Model.TextColor;
             labelWithNoChild.SetBinding(Label.TextProperty, new Binding("ValueToShow"));
 
             stackLayout.Children.Add(labelWithNoChild);

@@ -65,7 +65,7 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
                 if (someChanges && !await Application.Current.MainPage.DisplayAlert(Model.ID4Device.Serial ?? "", confirmRequest, "OK", AppResources.lblDiscard))
                     return;
                 var buff = Model.GetBufferToSend();
-                await FlowHelper.SetSettingsAsync((Model.Structure as LibDynamicStructure).Obj, buff, Model.GroupName, Model.ID4Device);
+                await FlowHelper.SetSettingsAsync(Model.Structure.Obj, buff, Model.GroupName, Model.ID4Device);
             }
             catch
             {

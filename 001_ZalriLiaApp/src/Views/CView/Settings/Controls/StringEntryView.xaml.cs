@@ -65,8 +65,8 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
         /// </summary>
         protected override IBaseInputModel GetInputModel()
         {
-            var type = (Structure as LibDynamicStructure).GetDataType(Parameter);
-            _Model = new ViewModels.Devices.Settings.StringViewModel(type, (EnumMqttDefaultTopics)(Structure as LibDynamicStructure).Obj, Firmware, Structure);
+            var type = Structure.GetDataType(Parameter);
+            _Model = new ViewModels.Devices.Settings.StringViewModel(type, (EnumMqttDefaultTopics)Structure.Obj, Firmware, Structure);
             return _Model;
         }
 

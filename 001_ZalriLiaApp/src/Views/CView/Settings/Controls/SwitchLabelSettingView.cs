@@ -106,8 +106,7 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
 
 
 
-            // The view subscribes to the model's changes here, and the shown code never
-            // unsubscribes.
+            // The view subscribes to the model's changes here and never unsubscribes.
             _Model.PropertyChanged += _Model_PropertyChanged;
 
 			this.Content = this.container;

@@ -39,8 +39,8 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
                 ThumbBorderColor = AppThemeView.SecondaryColorStatic,
                 ThumbColor = AppThemeView.TextColorStatic,
                 TrackBorderColor = AppThemeView.SecondaryColorStatic,
-                TrackColor = (Color)AppViewModel.SecondaryColorStatic,
-                BusyIndicatorColor = (Color)AppViewModel.TextColorStatic,
+                TrackColor = AppViewModel.SecondaryColorStatic,
+                BusyIndicatorColor = AppViewModel.TextColorStatic,
                 ThumbHeightRequest = AppThemeView.DefaultTextSize,
                 ThumbWidthRequest = AppThemeView.DefaultTextSize,
                 TrackHeightRequest = AppThemeView.DefaultTextSize + 2,
@@ -85,11 +85,10 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
 
         protected override IBaseInputModel GetInputModel()
         {
-            // Structure must be a LibDynamicStructure, or the cast throws an InvalidCastException;
-            // the model is also kept in _Model.
-            var dataType = ((LibDynamicStructure)Structure).GetDataType(Parameter);
+            // The model is also kept in _Model.
+            var dataType = Structure.GetDataType(Parameter);
             _Model = new SwitchViewModel(dataType,
-                (EnumMqttDefaultTopics)((LibDynamicStructure)Structure).Obj,
+                (EnumMqttDefaultTopics)Structure.Obj,
                 Firmware,
                 Structure);
             return _Model;

@@ -26,7 +26,7 @@ namespace ZalriLia.App.Views.CView.V2.Settings
         /// Changing ParameterItemView rebuilds the whole content through InitializeComponent, so
         /// set it after the model is in place.
         /// </summary>
-        public static readonly BindableProperty ItemSourceProperty =
+        public static readonly BindableProperty ParameterItemViewProperty =
           BindableProperty.Create(propertyName: "ParameterItemView",
               returnType: typeof(Grid),
               declaringType: typeof(MenuPickerView),
@@ -60,11 +60,11 @@ namespace ZalriLia.App.Views.CView.V2.Settings
         {
             get
             {
-                return (Grid)GetValue(ItemSourceProperty);
+                return (Grid)GetValue(ParameterItemViewProperty);
             }
             set
             {
-                SetValue(ItemSourceProperty, value);
+                SetValue(ParameterItemViewProperty, value);
             }
         }
 
@@ -186,11 +186,11 @@ namespace ZalriLia.App.Views.CView.V2.Settings
         /// </summary>
         private void EditControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var value = _Model.GetPickerValue(e.NewValue, out bool errors);
+            _Model.GetPickerValue(e.NewValue, out bool errors);
 
             if (errors)
             {
-                EditControl.SelectedItemTextColor = ((Color)Color.Red);
+                EditControl.SelectedItemTextColor = Color.Red;
 
                 try
                 {
@@ -200,7 +200,7 @@ namespace ZalriLia.App.Views.CView.V2.Settings
             }
             else
             {
-                EditControl.SelectedItemTextColor = (Color)_Model.TextColor;
+                EditControl.SelectedItemTextColor = _Model.TextColor;
             }
         }
 
@@ -377,9 +377,7 @@ namespace ZalriLia.App.Views.CView.V2.Settings
         {
             base.SetParameter();
 
-            var view = SetInputModel();
-
-            SetInputViewModel(view);
+            SetInputViewModel(SetInputModel());
         }
 
         protected override IBaseInputModel GetInputViewModel()

@@ -80,7 +80,7 @@ namespace ZalriLia.App.Views.CView.V2.Settings
                     var buffer = i.GetBufferToSend();
                     // Groups are sent in list order, and the first failed send stops the rest, so
                     // later groups stay unsent.
-                    if (!await FlowHelper.SetSettingsAsync(((LibDynamicStructure)i.Structure).Obj, buffer, i.GroupName, Model.Device))
+                    if (!await FlowHelper.SetSettingsAsync(i.Structure.Obj, buffer, i.GroupName, Model.Device))
                         break;
                 }
             }

@@ -30,8 +30,8 @@ namespace ZalriLia.App.Views.CView.V2.Settings
                 ThumbBorderColor = AppThemeView.SecondaryColorStatic,
                 ThumbColor = AppThemeView.TextColorStatic,
                 TrackBorderColor = AppThemeView.SecondaryColorStatic,
-                TrackColor = (Color)AppViewModel.SecondaryColorStatic,
-                BusyIndicatorColor= (Color)AppViewModel.TextColorStatic
+                TrackColor = AppViewModel.SecondaryColorStatic,
+                BusyIndicatorColor= AppViewModel.TextColorStatic
             };
             // Both states must sit in one group: the visual state manager treats states in a group
             // as mutually exclusive, so entering "On" leaves "Off".

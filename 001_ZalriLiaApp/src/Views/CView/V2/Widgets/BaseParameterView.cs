@@ -108,9 +108,9 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
         /// </summary>
         public void SetStatusColor(string statusListValueName, EnumMqttDefaultTopics statusListValueDataFrom, params StatusColor[] statusColors)
         {
-            LibDataType workingValueName_DataType = BaseModel?.ID4Device?.GetDataType(statusListValueName, statusListValueDataFrom);
-            if (workingValueName_DataType is not null)
-                BaseModel?.SetStatusColor(workingValueName_DataType, statusColors);
+            LibDataType statusListValue_DataType = BaseModel?.ID4Device?.GetDataType(statusListValueName, statusListValueDataFrom);
+            if (statusListValue_DataType is not null)
+                BaseModel?.SetStatusColor(statusListValue_DataType, statusColors);
         }
 
         public void SetDiabledColor(Color color)
@@ -237,9 +237,8 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
             if (HideDataParameter1 is not null
                  && !string.IsNullOrEmpty(HideParameter1Name) && HideParameter1Values.Length >= 1)
             {
-                // Expects the topic structure to be a LibDynamicStructure. A name unknown in that
-                // structure leaves the widget without a hide rule.
-                LibDataType dataType = (HideDataParameter1 as LibDynamicStructure).GetDataType(HideParameter1Name);
+                // A name unknown in the topic structure leaves the widget without a hide rule.
+                LibDataType dataType = HideDataParameter1.GetDataType(HideParameter1Name);
                 if (dataType is not null)
                     BaseModel.SetHideDataType(dataType, HideParameter1Values, InvertResultsHideParameter1);
             }
@@ -339,7 +338,7 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
             if (HideDataParameter2 is not null
                  && !string.IsNullOrEmpty(HideParameter2Name) && HideParameter2Values.Length >= 1)
             {
-                LibDataType dataType = (HideDataParameter2 as LibDynamicStructure).GetDataType(HideParameter2Name);
+                LibDataType dataType = HideDataParameter2.GetDataType(HideParameter2Name);
                 if (dataType is not null)
                     BaseModel.SetHideDataType2(dataType, HideParameter2Values, InvertResultsHideParameter2);
             }

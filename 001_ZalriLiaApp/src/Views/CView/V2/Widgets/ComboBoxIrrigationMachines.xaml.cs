@@ -27,12 +27,10 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
         private void Picker_OnSendingDataEvent(object sender, OnSendingDataEventArgs e)
         {
             var buffer = e.Buffer;
-            var min = e.NewValue[0];
-            var settings3Structure = (LibDynamicStructure)e.Structure;
-            var settings3Struct_Mode = settings3Structure.GetDataType("mode");
+            var settings3Struct_Mode = e.Structure.GetDataType("mode");
             // Only index 0 of the new value is tested: zero writes 0x55 into the mode byte, any
             // other value writes 0xAA, so the buffer always holds one of the two fixed codes.
-            if (min == 0)
+            if (e.NewValue[0] == 0)
             {
                 buffer[settings3Struct_Mode.Index] = 0x55;
             }

@@ -31,8 +31,7 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
 
         void Picker_OnSendingDataEvent(object sender, Settings.OnSendingDataEventArgs e)
         {
-            var autoModeToMultiStructure = (LibDynamicStructure)e.Structure;
-            LibDataType modeDataType = (autoModeToMultiStructure).GetDataType("mode");
+            LibDataType modeDataType = e.Structure.GetDataType("mode");
 
             // The first picker entry (value 0) puts the controller in multi mode; any other entry
             // puts it in automatic mode, so the mode byte is written into the outgoing buffer.

@@ -82,10 +82,10 @@ namespace ZalriLia.App.Views.CView.V2.Widgets
                     {
                         // The name is built from obj.Text, while the length checks above measure
                         // obj.Value.
-                        var placeolder = new DeviceName { Name = obj.Text.ToString(), Serial = Model.Serial };
+                        var newName = new DeviceName { Name = obj.Text, Serial = Model.Serial };
 
                         var res = await DependencyService.Get<Interfaces.IService>()
-                                .ChangeDeviceName(placeolder, ViewModels.AppViewModel.CurrentUser.Token);
+                                .ChangeDeviceName(newName, ViewModels.AppViewModel.CurrentUser.Token);
 
                         if (res.Success)
                         {
