@@ -263,7 +263,7 @@ namespace ZalriLia.App.ViewModels.Devices
                 StatusColorBrush = new SolidColorBrush(StatusColor);
                 if (this.Warnings)
                 {
-                    StatusSecondaryColorBursh = new SolidColorBrush((Color)AppViewModel.WarningsColorStatic);
+                    StatusSecondaryColorBursh = new SolidColorBrush(AppViewModel.WarningsColorStatic);
                 }
                 else
                 {

@@ -131,7 +131,7 @@ namespace ZalriLia.App.Views.Popup
                 var visualStateGroupForAction = new VisualStateGroupList();
 
                 var toggleButtonThumbStateGroup = new VisualStateGroup();
-                var toggleButtonThumbStateGroup1 = new VisualStateGroup();
+                var toggleButtonTrackStateGroup = new VisualStateGroup();
 
                 var toggleSwitchActionState = new VisualStateGroup();
 
@@ -149,27 +149,27 @@ namespace ZalriLia.App.Views.Popup
                 toggleButtonThumbStateGroup.States.Add(toggleButtonOnState);
                 toggleButtonThumbStateGroup.States.Add(toggleButtonOffState);
 
-                toggleButtonThumbStateGroup1.States.Add(toggleButtonOnState);
-                toggleButtonThumbStateGroup1.States.Add(toggleButtonOffState);
+                toggleButtonTrackStateGroup.States.Add(toggleButtonOnState);
+                toggleButtonTrackStateGroup.States.Add(toggleButtonOffState);
 
                 toggleSwitchActionState.States.Add(toggleButtonOnState);
                 toggleSwitchActionState.States.Add(toggleButtonOffState);
 
                 // Add state group to state group list
                 visualStateGroupForThumb.Add(toggleButtonThumbStateGroup);
-                visualStateGroupForTrack.Add(toggleButtonThumbStateGroup1);
+                visualStateGroupForTrack.Add(toggleButtonTrackStateGroup);
                 visualStateGroupForAction.Add(toggleSwitchActionState);
 
-                Frame Frame1 = new Frame();
-                Frame1.WidthRequest = PopUpWidth;
-                Frame1.HeightRequest = PopUpHeight;
-                Frame1.BorderColor = Color.White;
-                Frame1.CornerRadius = 25;
+                Frame frame = new Frame();
+                frame.WidthRequest = PopUpWidth;
+                frame.HeightRequest = PopUpHeight;
+                frame.BorderColor = Color.White;
+                frame.CornerRadius = 25;
 
-                Frame1.HorizontalOptions = LayoutOptions.Center;
-                Frame1.VerticalOptions = LayoutOptions.Center;
+                frame.HorizontalOptions = LayoutOptions.Center;
+                frame.VerticalOptions = LayoutOptions.Center;
 
-                Frame1.BackgroundColor = ViewModels.AppViewModel.MainBackgroundColorStatic;
+                frame.BackgroundColor = ViewModels.AppViewModel.MainBackgroundColorStatic;
 
                 Syncfusion.XForms.Buttons.SfButton CancelButton = new Syncfusion.XForms.Buttons.SfButton();
 
@@ -186,9 +186,9 @@ namespace ZalriLia.App.Views.Popup
                 CancelButton.HorizontalOptions = LayoutOptions.End;
                 CancelButton.Clicked += Cancel_Clicked;
 
-                ScrollView ScrollView1 = new ScrollView();
+                ScrollView scrollView = new ScrollView();
 
-                ScrollView1.Padding = new Thickness(0);
+                scrollView.Padding = new Thickness(0);
                 StackLayout set = new StackLayout();
                 set.Spacing = 20;
                 //																						Labels
@@ -214,13 +214,13 @@ namespace ZalriLia.App.Views.Popup
                 set.Children.Add(lblDeviceName);
 
 
-                Grid grid1 = new Grid();
+                Grid grid = new Grid();
 
 
                 // Star widths 70 and 30 give the labels 70% and the switches 30% of the grid
                 // width.
-                grid1.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(70, GridUnitType.Star) });
-                grid1.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(30, GridUnitType.Star) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(70, GridUnitType.Star) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(30, GridUnitType.Star) });
 
 
                 SfSwitch alarmNotifications = new SfSwitch
@@ -258,7 +258,7 @@ namespace ZalriLia.App.Views.Popup
 
 
 
-                Label toggleSwitchLabel1 = new Label
+                Label alarmLabel = new Label
                 {
 
                     TextColor = _Model.TextColor,
@@ -268,14 +268,14 @@ namespace ZalriLia.App.Views.Popup
                 };
 
 
-                Label toggleSwitchLabel2 = new Label
+                Label warningLabel = new Label
                 {
                     TextColor = _Model.TextColor,
                     FontSize = _Model.TextSize,
                     VerticalTextAlignment = TextAlignment.Center,
                     Text = AppResources.WarningNotifications,
                 };
-                Label toggleSwitchLabel3 = new Label
+                Label infoLabel = new Label
                 {
                     TextColor = _Model.TextColor,
                     FontSize = _Model.TextSize,
@@ -285,19 +285,19 @@ namespace ZalriLia.App.Views.Popup
 
                 // Each label goes in column 0 and its switch in column 1 of the same row: alarm in
                 // row 0, warning in row 1, info in row 2.
-                grid1.Children.Add(toggleSwitchLabel1, 0, 0);
-                grid1.Children.Add(alarmNotifications, 1, 0);
+                grid.Children.Add(alarmLabel, 0, 0);
+                grid.Children.Add(alarmNotifications, 1, 0);
 
-                grid1.Children.Add(toggleSwitchLabel2, 0, 1);
-                grid1.Children.Add(warningNotifications, 1, 1);
+                grid.Children.Add(warningLabel, 0, 1);
+                grid.Children.Add(warningNotifications, 1, 1);
 
-                grid1.Children.Add(toggleSwitchLabel3, 0, 2);
-                grid1.Children.Add(infoNotifications, 1, 2);
+                grid.Children.Add(infoLabel, 0, 2);
+                grid.Children.Add(infoNotifications, 1, 2);
 
-                ScrollView1.Content = grid1;
+                scrollView.Content = grid;
 
 
-                set.Children.Add(ScrollView1);
+                set.Children.Add(scrollView);
                 // Transparent spacer that keeps 20 units between the switches and the close
                 // button.
                 BoxView boxView = new BoxView
@@ -309,9 +309,9 @@ namespace ZalriLia.App.Views.Popup
                 set.Children.Add(boxView);
                 //																							Buttons
                 set.Children.Add(CancelButton);
-                Frame1.Content = set;
+                frame.Content = set;
 
-                this.Content = Frame1;
+                this.Content = frame;
             }
             catch (Exception ex)
             {

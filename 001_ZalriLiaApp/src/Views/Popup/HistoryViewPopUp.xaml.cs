@@ -49,15 +49,15 @@ namespace ZalriLia.App.Views.Popup
                 //  Status
                 //  Alarm over status
                 if (
-                        lib.DataStruct.TryGetValue("alarm", out Lib.Models.MasterData.LibDataType lblAlarm)
+                        lib.DataStruct.TryGetValue("alarm", out Lib.Models.MasterData.LibDataType alarm)
                             &&
-                        lblAlarm.Value.Length != 0
+                        alarm.Value.Length != 0
                             &&
-                        lblAlarm.Value[0] > 0)
+                        alarm.Value[0] > 0)
                 {
                     // Status is set here only when the alarm field has a translation. Otherwise it
                     // stays null, even though the alarm branch still skips the state branch.
-                    if (lblAlarm.GetCurrentDataValue() is Lib.Models.MasterData.LibDataValue val
+                    if (alarm.GetCurrentDataValue() is Lib.Models.MasterData.LibDataValue val
                         && val.Translations != null
                         && val.Translations.Length != 0)
                     {
@@ -68,9 +68,9 @@ namespace ZalriLia.App.Views.Popup
                 else
                 
                 //  is irrigating
-                if (lib.DataStruct.TryGetValue("state", out Lib.Models.MasterData.LibDataType lblState))
+                if (lib.DataStruct.TryGetValue("state", out Lib.Models.MasterData.LibDataType state))
                 {
-                    if (lblState.GetCurrentDataValue() is Lib.Models.MasterData.LibDataValue val
+                    if (state.GetCurrentDataValue() is Lib.Models.MasterData.LibDataValue val
                         && val.Translations != null
                         && val.Translations.Length != 0)
                     {
@@ -80,7 +80,7 @@ namespace ZalriLia.App.Views.Popup
 
                     // The raw state value is cast to EnumDeviceStatus. Any value without a case
                     // here gets the unknown colour.
-                    switch (((Lib.EnumDeviceStatus)lblState.GetValue()))
+                    switch (((Lib.EnumDeviceStatus)state.GetValue()))
                     {
                         case Lib.EnumDeviceStatus.Alarm:
                             StatusColor = Color.FromHex(Resx.AppTheme.AlarmColorHex);
@@ -102,14 +102,14 @@ namespace ZalriLia.App.Views.Popup
                 }
 
                 //  Warning lights
-                if (lib.DataStruct.TryGetValue("warningLight", out Lib.Models.MasterData.LibDataType wlight))
+                if (lib.DataStruct.TryGetValue("warningLight", out Lib.Models.MasterData.LibDataType warningLight))
                 {
-                    var intValue = wlight.GetValue();
+                    var intValue = warningLight.GetValue();
                     if (intValue != null)
                     {
                        // This yields one allowed value for each flag set in the warning bitmask. A
                        // mask with no set bits adds no rows.
-                       var bits =  wlight.AllowedValuesList.GetByBooleans(intValue);
+                       var bits =  warningLight.AllowedValuesList.GetByBooleans(intValue);
 
                         foreach (Lib.Models.MasterData.IDataValue item in bits)
                         {
@@ -143,7 +143,7 @@ namespace ZalriLia.App.Views.Popup
                         Logs.Add(
                             new HistoryLog
                             {
-                                HistoryColor = (Color)ViewModels.AppViewModel.SubtitleColorStatic,
+                                HistoryColor = ViewModels.AppViewModel.SubtitleColorStatic,
                                 HistoryTitle = title,
                                 HistoryDescription = val
                             });

@@ -238,7 +238,7 @@ namespace ZalriLia.App.Views.Popup
                 UIHelper.AddChild(windowContainer, warningContainer, 3, 0, 1, 2);
             }
 
-            var warningText1 = new Label
+            var cyclesWarningText = new Label
             {
                 TextColor = Color.FromHex(AppTheme.AlarmColorHex),
                 FontSize = AppViewModel.TextSizeStatic
@@ -253,8 +253,8 @@ namespace ZalriLia.App.Views.Popup
             // collapses to nothing.
             if (!String.IsNullOrEmpty(warning))
             {
-                warningText1.Text = warning;
-                UIHelper.AddChild(windowContainer, warningText1, 2, 0, 1, 2);
+                cyclesWarningText.Text = warning;
+                UIHelper.AddChild(windowContainer, cyclesWarningText, 2, 0, 1, 2);
             }
 
             var btnAbort = new SfButton
@@ -277,7 +277,7 @@ namespace ZalriLia.App.Views.Popup
             // can only be cancelled.
             if (String.IsNullOrEmpty(warning))
             {
-                var btnOntime = new SfButton
+                var btnStart = new SfButton
                 {
                     Text = AppResources.Start,
                     FontSize = AppViewModel.TextSizeDouble,
@@ -291,7 +291,7 @@ namespace ZalriLia.App.Views.Popup
                     HorizontalOptions = LayoutOptions.Center,
                     Command = _Model.YesCommand
                 };
-                windowContainer.Children.Add(btnOntime, 1, 4);
+                windowContainer.Children.Add(btnStart, 1, 4);
             }
 
             // The overlay and the window share the same single cell. Adding the overlay first

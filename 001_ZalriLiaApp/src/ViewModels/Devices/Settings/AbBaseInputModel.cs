@@ -58,7 +58,7 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
                 {
                     return Color.FromHex("#12263F");
                 }
-                return (Color)MainBackgroundColor;
+                return MainBackgroundColor;
             }
         }
 
@@ -1092,7 +1092,7 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
 
                 if (Device != null && !Device.Connected)
                 {
-                    this.IconColor = (Color)this.MainBackgroundColor;
+                    this.IconColor = this.MainBackgroundColor;
                 }
                 else if ((matches && working) && Device != null && Device.Connected)
                 {
@@ -1104,7 +1104,7 @@ namespace ZalriLia.App.ViewModels.Devices.Settings
                 }
                 else
                 {
-                    this.IconColor = (Color)this.SecondaryColor;
+                    this.IconColor = this.SecondaryColor;
                 }
 
                 // Raised only when a working index was set.

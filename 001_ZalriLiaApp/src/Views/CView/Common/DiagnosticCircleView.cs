@@ -50,7 +50,7 @@ namespace ZalriLia.App.Views.CView.Common
         /// Inner ellipse is diameter minus offset; with diameter 20 and default offset 2 it is 18,
         /// leaving a 1-unit ring on each side.
         /// </summary>
-        public DiagnosticCircleView( double diameter, Color borderColor, Color FillingColor, double offset = 2.0 )
+        public DiagnosticCircleView( double diameter, Color borderColor, Color fillingColor, double offset = 2.0 )
         {
             var grid = new Grid
             {
@@ -101,7 +101,7 @@ namespace ZalriLia.App.Views.CView.Common
             // The inner fill hides when this view is disabled, leaving only the ring.
             innerCircle.SetBinding( IsVisibleProperty, new Binding( "IsEnabled" ) );
 
-            SetFillingColor( FillingColor );
+            SetFillingColor( fillingColor );
 
             grid.Children.Add( innerCircle, 0, 0 );
 

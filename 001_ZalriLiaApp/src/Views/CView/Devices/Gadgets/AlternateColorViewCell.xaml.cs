@@ -26,16 +26,16 @@ namespace ZalriLia.App.Views.CView.Devices.Gadgets
             base.OnAppearing();
 
             // Only a cell hosted directly by a ListView is supported; any other parent throws.
-            ListView Parent = this.Parent as ListView;
-            if (Parent == null)
+            ListView listView = this.Parent as ListView;
+            if (listView == null)
                 throw new Exception(String.Format("The Binding Context is not {0}. This component works only with {1}.", typeof(ListView), typeof(ListView)));
 
             // With grouping on, the index is the position within the item's group, so alternation
             // restarts in each group.
-            if (Parent.IsGroupingEnabled)
-                Idx = Parent.TemplatedItems.GetGroupAndIndexOfItem(BindingContext).Item2;
+            if (listView.IsGroupingEnabled)
+                Idx = listView.TemplatedItems.GetGroupAndIndexOfItem(BindingContext).Item2;
             else
-                Idx = Parent.TemplatedItems.IndexOf(this);
+                Idx = listView.TemplatedItems.IndexOf(this);
 
             // Raised after Idx is set, so handlers can read the new position.
             OnAppearingEvent?.Invoke(this, new EventArgs());

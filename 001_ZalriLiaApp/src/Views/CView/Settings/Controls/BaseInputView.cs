@@ -89,7 +89,7 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
         public BaseInputView()
         {
             BindingContext = GetInputModel();
-            SetBinding(OpacityProperty, new Binding($"{nameof(IBaseInputModel.Opacity)}"));
+            SetBinding(OpacityProperty, new Binding(nameof(IBaseInputModel.Opacity)));
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
             {
                 Structure = Views.Devices.V2.DeviceDetailPage.CurrentDevice?.GetStructure(EnumMqttDefaultTopics.Settings);
             }
-            SetBinding(OpacityProperty, new Binding($"{nameof(IBaseInputModel.Opacity)}"));
+            SetBinding(OpacityProperty, new Binding(nameof(IBaseInputModel.Opacity)));
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
         /// </summary>
         public BaseInputView(string parameter, LibMqttDataFromDevice structure, byte firmware)
         {
-            SetBinding(OpacityProperty, new Binding($"{nameof(IBaseInputModel.Opacity)}"));
+            SetBinding(OpacityProperty, new Binding(nameof(IBaseInputModel.Opacity)));
             Parameter = parameter;
             Structure = structure;
             Firmware = firmware;
@@ -127,7 +127,7 @@ namespace ZalriLia.App.Views.CView.Settings.Controls
                 UndoImage.HorizontalOptions = LayoutOptions.Start;
                 // The icon shows only while the model reports an edited value, and a single tap
                 // runs the model's reset.
-                UndoImage.SetBinding(VisualElement.IsVisibleProperty, new Binding($"{nameof(IBaseInputModel.ValueChanged)}"));
+                UndoImage.SetBinding(VisualElement.IsVisibleProperty, new Binding(nameof(IBaseInputModel.ValueChanged)));
                 UndoImage.GestureRecognizers.Add(new TapGestureRecognizer()
                 {
                     NumberOfTapsRequired = 1,
