@@ -288,7 +288,7 @@ namespace ZalriLia.App.Helpers
                     if (DeviceDetailPage.CurrentDevice.Firmware != (byte)EnumMqttFirmwareType.IRRIDRIVE)
                     {
                         byte? mode = configuration.GetDataType("mode")?.GetValue();
-                        if (mode != null && mode == 0xAA)
+                        if (mode == 0xAA)
                         {
                             var programStructure = DeviceDetailPage.CurrentDevice.GetStructure(EnumMqttDefaultTopics.PROGRAM);
                             byte? autoProgram = programStructure?.GetValue("autoProgram");

@@ -738,9 +738,9 @@ namespace ZalriLia.App.ViewModels.Devices
                                 LibDataType d2 = GetDataType(item.HideDataType2.Name, item.HideDataType2.ParentObjType);
                                 item.SetHideDataType(d2, item.HideValues2, item.InvertResults2);
                             }
-                            // _currentDataType's ParentObjType selects the structure handed to the model. A
-                            // field the _current structure lacks, as in manual mode (UNDEFINED),
-                            // leaves the model as it was.
+                            // _currentDataType's ParentObjType selects the structure handed to the
+                            // model. A field the _current structure lacks, as in manual mode
+                            // (UNDEFINED), leaves the model as it was.
                             if (_currentDataType != null)
                             {
                                 item.SetCurrentDataType(_currentDataType, GetStructure(_currentDataType.ParentObjType));

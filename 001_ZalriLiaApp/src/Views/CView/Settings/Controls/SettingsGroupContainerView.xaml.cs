@@ -2,7 +2,6 @@ using ZalriLia.App.Helpers;
 using ZalriLia.App.Models.Devices;
 using ZalriLia.App.Resx;
 using ZalriLia.App.ViewModels;
-using ZalriLia.Lib.Models.MasterData;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -3,7 +3,6 @@ using ZalriLia.App.ViewModels;
 using ZalriLia.App.ViewModels.Devices.Settings;
 using ZalriLia.Lib;
 using ZalriLia.Lib.API;
-using ZalriLia.Lib.Models.MasterData;
 using System;
 using System.Windows.Input;
 using Xamarin.Forms;

@@ -2,7 +2,6 @@ using ZalriLia.App.ViewModels;
 using ZalriLia.App.ViewModels.Devices.Settings;
 using ZalriLia.Lib;
 using ZalriLia.Lib.API;
-using ZalriLia.Lib.Models.MasterData;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
 

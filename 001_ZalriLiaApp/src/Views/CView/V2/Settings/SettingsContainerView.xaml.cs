@@ -5,7 +5,6 @@ using ZalriLia.App.Services;
 using ZalriLia.App.ViewModels.Devices.Settings;
 using ZalriLia.App.Views.CView.Settings;
 using ZalriLia.App.Views.CView.Settings.Controls;
-using ZalriLia.Lib.Models.MasterData;
 using Syncfusion.XForms.Accordion;
 using System;
 using System.Collections.Generic;

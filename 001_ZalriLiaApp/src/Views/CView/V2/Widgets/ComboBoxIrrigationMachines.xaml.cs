@@ -1,6 +1,5 @@
 using ZalriLia.App.Views.CView.V2.Settings;
 using ZalriLia.App.Views.Devices.V2;
-using ZalriLia.Lib.Models.MasterData;
 
 using System;
 using Xamarin.Forms;
